@@ -1,0 +1,323 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.Collections;
+using System.Globalization;
+
+public class SpecialEventStatusState : GameState
+{
+	const string uiScreenName = "SpecialEventStatusMenu"; 
+	
+	static UISpecialEventStatusScreen _uiScreen;
+
+	static SpecialEventStatusState instance = null;
+
+	static GameObject _stateObj;
+	static GameObject _screenObj;			// prefab object that holds ui screen
+
+	public static GameObject Obj
+	{
+		get
+		{
+			string className = "SpecialEventTermsState";
+			if (_stateObj == null)
+			{
+				_stateObj = GameObject.Find( className );
+				if (_stateObj == null)
+				{
+					_stateObj = new GameObject( className );
+				}
+				
+				_stateObj.transform.parent = GameStateManager.Instance.transform;
+			}
+			return _stateObj;
+		}
+	}
+	
+	public static	SpecialEventStatusState	Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				instance = Obj.GetComponent<SpecialEventStatusState>();
+				if (instance == null)
+				{
+					instance = Obj.AddComponent<SpecialEventStatusState>();
+				}
+			}
+			return instance;
+		}
+	}
+	
+	public static GameObject UIScreenObj
+	{
+		get
+		{
+			if (_screenObj == null)
+			{
+				_screenObj = GameObject.Find(uiScreenName);
+			}
+			
+			return _screenObj;
+		}
+	}
+	
+	public static UISpecialEventStatusScreen UIScreen
+	{
+		get
+		{
+			if (_uiScreen == null && UIScreenObj != null)
+			{
+				_uiScreen = UIScreenObj.GetComponent<UISpecialEventStatusScreen>();
+			}
+			return _uiScreen;
+		}
+	}
+		
+	public static void OnPlayAgainBtn(ITouchable sender)
+	{
+		// if the special event has ended, then simply close this menu
+		if(!SpecialEventManager.Instance.SpecialEventOnNow)
+		{
+			PopMe(sender);
+			return;
+		}
+		
+		LoadingView.Instance.tip = StringManager.Get("Special Event Tip");
+		
+		PopMe(null);
+		ValriTec.specialEventMode = true;
+		LvlSelectState.source = LvlSelectState.Source.MAIN_MENU;
+		
+		string levelName = SpecialEventManager.Instance.levelName;
+
+		string requiredAssetNameForGameMode = null;
+		string requiredSceneNameForGameMode = null;
+		SceneBasedState sceneBasedState = null;
+
+		// Get level name and check if level name corresponds to a balcony shot. 
+		// At this time, there are only balcony shots and streetstyles.
+		if (levelName.Contains("Balcony Shot"))
+		{
+			LvlSelectState.gameType = PluginManager.eGameType.BALCONY_SHOT;
+			
+			levelName = levelName.Substring("Balcony Shot ".Length);
+
+			requiredAssetNameForGameMode = BalconyShot.AdjustAssetNameForGameAndDevice(levelName);
+			requiredSceneNameForGameMode = GameManager.GetAssetName("balconyshot");
+			sceneBasedState = BalconyShotState.Instance;
+		}
+		else
+		{
+			LvlSelectState.gameType = PluginManager.eGameType.STREET_STYLE;
+			
+			levelName = levelName.Substring("StreetStyle ".Length);
+
+			requiredAssetNameForGameMode = StreetStyle.AdjustAssetNameForGameAndDevice(levelName);
+			requiredSceneNameForGameMode = GameManager.GetAssetName("streetstyle");
+			sceneBasedState = StreetStyleState.Instance;
+		}
+
+		ResourceManager rm = ResourceManager.Instance;
+		rm.bundlesRequiringDownloadAndInstantiation.Clear();
+
+		if (PluginManager.Instance.isDLCGameMode(requiredAssetNameForGameMode, requiredSceneNameForGameMode))
+		{
+			rm.allRequiredBundlesDownloaded = false; 
+			rm.allRequiredBundlesInstantiated = false;	// Need to be downloaded and instantiated.
+
+			if (rm.isDLCScene(requiredSceneNameForGameMode))
+			{
+				rm.bundlesRequiringDownloadAndInstantiation.Add(requiredSceneNameForGameMode);
+			}
+
+			if (rm.isDLCScene(requiredAssetNameForGameMode))
+			{
+				rm.bundlesRequiringDownloadAndInstantiation.Add(requiredAssetNameForGameMode);
+			}
+			
+			// Bundle is not a scene and is not available.  Display DLC popup.
+			if (requiredAssetNameForGameMode != null && !(PluginManager.Instance.isGameModeAvailable(requiredAssetNameForGameMode, requiredSceneNameForGameMode)))
+			{	
+				PluginManager.Instance.displayGameModeDLCPopup(levelName, sceneBasedState, requiredAssetNameForGameMode,	requiredSceneNameForGameMode);
+				return;  // Do not do anything else if we will display the DLC popup.
+			}
+
+			// Otherwise must be scene that is installed or bundle that is already downloaded.
+			rm.allRequiredBundlesDownloaded = true;
+		}
+
+		// Start the game
+		LvlSelectState.Instance.startGame(sceneBasedState, levelName);
+	}
+	
+	public static void OnRegisterStateBtn(ITouchable sender)
+	{
+		if(SpecialEventManager.Instance.SpecialEventOnNow && !SpecialEventManager.Instance.UserRegistered)
+		{
+			SpecialEventRegisterState.continueAction = null;
+			SpecialEventRegisterState.PushMe(sender);
+		}
+	}
+	
+	/// <summary>
+	/// call to free memory associated with this ctrler
+	/// </summary>
+	public void Destroy()
+	{
+		// destroy what we instantiated
+		if (_screenObj != null)
+		{
+			Destroy(_screenObj);
+        }
+		
+		_screenObj = null;
+    }
+	
+	public static void PushMe(ITouchable sender)
+	{
+		Instance.show();
+	}
+
+	public static void PopMe(ITouchable sender)
+	{
+		Instance.hide();
+	}
+
+	public override void Awake()
+	{
+		base.Awake();
+	}
+
+	public override void OnDestroy()
+	{
+		base.OnDestroy();
+	}
+
+	public override YieldInstruction OnAdd()
+	{
+		return StartCoroutine(Load());
+	}
+
+	public System.Collections.IEnumerator Load()
+	{
+		if (UIScreenObj != null)
+		{
+			OnLoad(UIScreenObj);
+		}
+		else
+		{
+			yield return LoadFromScene.Request(uiScreenName, uiScreenName, OnLoad);
+		}
+	}
+	
+	public void OnLoad(GameObject obj)
+	{
+		UIScreen.InitCoroutine();
+	}
+	
+	public override YieldInstruction OnRemove()
+	{
+		return StartCoroutine(OnRemoveRoutine());
+	}
+	
+	public System.Collections.IEnumerator OnRemoveRoutine()
+	{
+		Time.timeScale = 1.0f;
+		yield return null;
+	}
+	
+	public override YieldInstruction OnSuspend()
+	{
+		if (UIScreen == null)
+		{
+			return null;
+		}
+
+		return UIScreen.RequestAnimateOut();
+	}
+
+	public override YieldInstruction OnResume()
+	{
+		if (UIScreen == null)
+		{
+			return null;
+		}
+
+		if(MainMenuState.Instance != null)
+		{
+			MainMenuState.Instance.NewsFeed.SlideOut();
+		}
+
+		return StartCoroutine(resumeRoutine());
+	}
+	
+	System.Collections.IEnumerator resumeRoutine()
+	{
+		while (!SpecialEventManager.Instance.isInited || !UIScreen.IsInited)
+		{
+			yield return null;
+		}
+		
+		UIScreen.Title.text = SpecialEventManager.Instance.eventName;
+		UIScreen.Title.resetText();
+		
+		string bestScore = "SE-BestEntry-" + SpecialEventManager.Instance.eventName;
+		bestScore = bestScore.Load();
+		if(bestScore == null)
+			bestScore = "N/A";
+		
+		UIScreen.BestAttempt.text = bestScore;
+		UIScreen.BestAttempt.resetText();
+		
+		string lastScore = "SE-LastEntry-" + SpecialEventManager.Instance.eventName;
+		lastScore = lastScore.Load();
+		if(lastScore == null)
+			lastScore = "N/A";
+		
+		UIScreen.LastAttempt.text = lastScore;
+		UIScreen.LastAttempt.resetText();
+		
+		if (SpecialEventManager.Instance != null)
+		{
+			if (SpecialEventManager.Instance.SpecialEventOnNow)
+			{
+				if (SpecialEventManager.Instance.levelName.Contains("Balcony Shot"))
+				{
+					UIScreen.GameType.text = "[Balcony Shot]";
+					UIScreen.LevelName.text = "[" + SpecialEventManager.Instance.levelName.Substring("Balcony Shot ".Length) + "]";
+				}
+				else
+				{
+					UIScreen.GameType.text = "[StreetStyle]";
+					
+					int levelIndex;
+					for (levelIndex = 0; levelIndex < StreetStyle.Levels.Length; levelIndex++)
+					{
+						if (StreetStyle.Levels[levelIndex] == SpecialEventManager.Instance.levelName.Substring("StreetStyle ".Length)) 
+						{
+							break;
+						}
+					}
+					
+					if (levelIndex < StreetStyle.Levels.Length)
+					{
+						UIScreen.LevelName.text = "[StreetStyle " + (levelIndex + 1).ToString() + "]";
+					}
+				}	
+				
+				UIScreen.GameType.resetText();
+				UIScreen.LevelName.resetText();
+				UIScreen.Dates.text = SpecialEventManager.Instance.eventStartTime.ToLocalTime().ToString("MMM d", CultureInfo.CreateSpecificCulture(StringManager.Get("DateCulture"))) + 
+					" - " + SpecialEventManager.Instance.eventEndTime.ToLocalTime().ToString("MMM d", CultureInfo.CreateSpecificCulture(StringManager.Get("DateCulture")));
+				UIScreen.Dates.resetUIText();
+				UIScreen.Dates.resetText();		
+			}
+		}
+		
+		UIScreen.RefreshRegisterState();
+		
+		yield return UIScreen.RequestAnimateIn();
+		yield return LoadingView.Instance.hideView();
+	}
+}

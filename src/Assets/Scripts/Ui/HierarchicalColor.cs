@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class HierarchicalColor : MonoBehaviour 
+{ 
+	public HierarchicalColor()
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UITemplateScreen : UIIngameSubscreen 
+{
+	public override void Init ()
+	{
+		base.Init();
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class MaterialHolder : MonoBehaviour 
+{
+    public Material m_Material = null;
+
+    protected void OnDestroy()
+    {
+        m_Material = null;
+    }
+}

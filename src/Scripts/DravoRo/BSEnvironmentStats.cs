@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BSEnvironmentStats : MonoBehaviour
+{
+    public BSEnvironmentStatsAsset m_Asset;
+
+    protected void OnDestroy()
+    {
+        m_Asset = null;
+    }
+}

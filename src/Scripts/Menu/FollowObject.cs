@@ -1,0 +1,39 @@
+using UnityEngine;
+
+public class FollowObject : MonoBehaviour 
+{
+	public GameObject Target;
+
+	public bool X = false;
+	public bool Y = false;
+	public bool Z = false;
+
+	private Vector3 m_vInitialTargetPosition;
+	private Vector3 m_vInitialSelfPosition;
+
+    protected void OnDestroy() { this.Target=null; }
+
+	void Start () 
+	{
+		if (Target == null)
+			return;
+
+		m_vInitialTargetPosition = Target.transform.position;
+		m_vInitialSelfPosition = this.transform.position;	
+	}
+
+	void Update () 
+	{
+		if (Target == null)
+			return;
+		
+		Vector3 posigap = Target.transform.position - m_vInitialTargetPosition;
+
+		Vector3 vt = transform.position;
+		Vector3 vr = (m_vInitialSelfPosition + posigap);
+		
+		transform.position = new Vector3(X ? vr.x : vt.x, Y ? vr.y : vt.y, Z ? vr.z : vt.z);
+
+	}
+
+}

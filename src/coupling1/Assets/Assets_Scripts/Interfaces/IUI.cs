@@ -1,0 +1,4 @@
+public interface IUI{
+  bool IsCreated{ get;}
+  void Create();
+}
