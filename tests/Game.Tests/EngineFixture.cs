@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts from an empty scene at time 0, with PlayerPrefs in a folder of its own.
+public abstract class EngineTest : IDisposable
+{
+	protected readonly string m_DataPath;
+
+	protected EngineTest()
+	{
+		m_DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(m_DataPath);
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_DataPath);
+		EngineLoop.Reset();
+	}
+
+	public virtual void Dispose()
+	{
+		EngineLoop.Reset();
+		try { Directory.Delete(m_DataPath, true); } catch (IOException) { }
+	}
+
+	protected static void RunUntil(Func<bool> condition, float seconds = 5f)
+	{
+		Assert.True(EngineLoop.RunUntil(condition, seconds), "condition not met in " + seconds + " s");
+	}
+}
