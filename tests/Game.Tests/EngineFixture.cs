@@ -28,4 +28,10 @@ public abstract class EngineTest : IDisposable
 	{
 		Assert.True(EngineLoop.RunUntil(condition, seconds), "condition not met in " + seconds + " s");
 	}
+
+	// For waits on real I/O (a local HTTP server): each frame also lets some real time pass.
+	protected static void RunUntilServed(Func<bool> condition)
+	{
+		Assert.True(EngineLoop.RunUntil(() => { System.Threading.Thread.Sleep(5); return condition(); }, 60f), "not served in time");
+	}
 }
