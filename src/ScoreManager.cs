@@ -407,7 +407,7 @@ public class ScoreManager : MonoBehaviour {
 			HighScoresSmartSet( medalKey, "Got" );
 			
 			//increment the count for the number of medals we have of this type
-			HighScoresSmartAdd( gameKey + " " + medal.ToString(), 1 );
+			HighScoresSmartAdd( m_CurrentGame.AsString( "GameType" ) + " " + medal.ToString(), 1 );
 		}
 	}
 

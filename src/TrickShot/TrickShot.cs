@@ -1663,7 +1663,7 @@ public class TrickShot : RBStateBasedGame
 		else
 		{
 			RemoveUIControl("multiplier");
-			RemoveUIControl("splash");
+			RemoveUIControl("splat");
 		}
 		}
 	}
@@ -2232,7 +2232,7 @@ public class TrickShot : RBStateBasedGame
 	
 	public void HighestScoreNetHit(SoccerNet net)
 	{
-		StringExtensions.Save("TRICKSHOT_HIGHNETHIT_" + TrickShot.Instance.m_TrickShotLevel, "T");
+		StringExtensions.Save("T", "TRICKSHOT_HIGHNETHIT_" + TrickShot.Instance.m_TrickShotLevel);
 		bool allLevels = false;
 		foreach(string s in levelsInOrder)
 		{

@@ -80,7 +80,7 @@ public class RSSNewsFeed : UIAccessors {
 				if (NewsFeedScrollingTxt != null)
 				{
 					string title = m_RSS.GetTitle();
-					while (title.Length == 0)
+					while (title != null && title.Length == 0)
 					{
 						m_RSS.Next();
 						title = m_RSS.GetTitle();
@@ -102,7 +102,7 @@ public class RSSNewsFeed : UIAccessors {
 					float width = NewsFeedScrollingTxt.uitextI.width;
 					
 					Vector3 newpos = m_StartingPosition + Vector3.right * width;
-					if (GameManager.GetGameQualitySetting() == GameManager.GameQualitySetting.Low)
+					if (GameManager.GetGameQualitySetting() == GameManager.GameQualitySetting.Performance)
 					{
 						newpos = m_StartingPosition - new Vector3(UI.instance.Screen_width * 0.5f, 0.0f, 0.0f);
 					}
@@ -117,7 +117,7 @@ public class RSSNewsFeed : UIAccessors {
 			}
 			else
 			{
-				if (GameManager.GetGameQualitySetting() != GameManager.GameQualitySetting.Low)
+				if (GameManager.GetGameQualitySetting() != GameManager.GameQualitySetting.Performance)
 				{
 				
 				float width = NewsFeedScrollingTxt.uitextI.width;
@@ -284,7 +284,7 @@ public class RSSNewsFeed : UIAccessors {
 			case GameManager.deviceID.iPhone4S:
 				Offset.y = 90f;
 				break;
-			case GameManager.deviceID.iPad:
+			case GameManager.deviceID.UI_TYPE_IPAD:
 				Offset.y = 180f;
 			
 				NewsFeedScrollingTxt.textLineWrapWidth *= 2f;

@@ -10,3 +10,10 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteInEditMode : Attribute { }
 }
+
+namespace UnityEngine.Internal
+{
+	// Unity's namespace of internal attributes; the scripts only name it in a using.
+	[AttributeUsage(AttributeTargets.Parameter | AttributeTargets.Method)]
+	public sealed class ExcludeFromDocsAttribute : Attribute { }
+}

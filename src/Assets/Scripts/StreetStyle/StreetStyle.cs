@@ -485,7 +485,7 @@ public class StreetStyle : RBStateBasedGame
     protected override void OnTutorialBegin()
     {
         _la = 3;
-        HowToPlayState.PushMe();
+        HowToPlayState.PushMe(null);
     }
     protected override void OnTutorialUpdate()
     {
@@ -629,7 +629,7 @@ public class StreetStyle : RBStateBasedGame
             }
         }
 
-        if (locationIncl == SSComboSequence.LocationComboInclusion.No)
+        if (locationIncl == SSComboSequence.LocationComboInclusion.YesIncludedFromStart)
         {
             //Clean up any PlayerPrefs to handle the special case where a playerprefs was saved unlocked:
             SSComboSequence[] comboSequences = m_TrackControl.AllComboSequences;
@@ -731,11 +731,11 @@ public class StreetStyle : RBStateBasedGame
             scoreManager.SetStat("Time in Overflow", timeInTiers[4].ToString("F1"));
             scoreManager.EndGame();
             
-            if (scoreManager.GetMedalCount("Street style", ValriTec.MedalLevel.SILVER) >= 5)
+            if (scoreManager.GetMedalCount("Street Style", ValriTec.MedalLevel.SILVER) >= 5)
             {
                 Award(StreetStyle.Achievements.SilverStyle);
             }
-            if (scoreManager.GetMedalCount("Street style", ValriTec.MedalLevel.GOLD) >= 5)
+            if (scoreManager.GetMedalCount("Street Style", ValriTec.MedalLevel.GOLD) >= 5)
             {
                 Award(StreetStyle.Achievements.GoldStyle);
             }
@@ -809,7 +809,7 @@ public class StreetStyle : RBStateBasedGame
 
     private int _lastMessageColor;
 
-    public void ShowPointPopUp(int points, Vector3 position, string caption = null, int timeBonus = 0)
+    public override void ShowPointPopUp(int points, Vector3 position, string caption = null, int timeBonus = 0)
     {
 
         base.AddPoints(points);
@@ -838,7 +838,7 @@ public class StreetStyle : RBStateBasedGame
             if (pop.Overlaps(newPop))
             {
                 pop.Absorb(newPop);
-                pop.Hide();
+                newPop.Hide();
                 return;
             }
         }

@@ -48,7 +48,7 @@ public class UIHowToPlayScreen : UIIngameSubscreen
 		}
 		
 		UITextGO textGO = SpecialDesc.GetComponent<UITextGO>();
-		textGO.text = StringManager.Get(LvlSelectState.gameType == GameType.BALCONYSHOTS ? "BALCONYSHOT_HOWTOPLAY_SPECIALS" : string.Empty);
+		textGO.text = StringManager.Get(LvlSelectState.gameType == PluginManager.eGameType.BALCONY_SHOT ? "BALCONYSHOT_HOWTOPLAY_SPECIALS" : string.Empty);
 		textGO.resetUIText();
 		textGO.resetText();
 		

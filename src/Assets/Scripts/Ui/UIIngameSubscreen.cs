@@ -63,7 +63,7 @@ public class UIIngameSubscreen: UISubscreen {
         float inc = 0;
         float lasttime = Time.realtimeSinceStartup;
 		Color c = obj.uiObject.color;
-		if(GameManager.GetGameQualitySetting() != GameManager.GameQualitySetting.LOW )
+		if(GameManager.GetGameQualitySetting() != GameManager.GameQualitySetting.Performance )
 		{
 	    	for(float i=0; i < 1.0f; i = inc)
 	        {
@@ -96,7 +96,7 @@ public class UIIngameSubscreen: UISubscreen {
         float lasttime = Time.realtimeSinceStartup;
 
 		Color c = obj.uiObject.color;
-		if(GameManager.GetGameQualitySetting() != GameManager.GameQualitySetting.LOW )
+		if(GameManager.GetGameQualitySetting() != GameManager.GameQualitySetting.Performance )
 		{
     		for(float i=1; i > 0.0f; i = dec) {
             	dec -= Mathf.Min(minFade, (Time.realtimeSinceStartup - lasttime) / sec);

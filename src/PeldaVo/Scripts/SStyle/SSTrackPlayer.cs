@@ -142,7 +142,7 @@ public class SSTrackPlayer
             {
                 if ( postureToReplenish == -1 || postureToReplenish == ( int )thisReader.m_Posture ) // -1 is the initial generation, so we include everything
                 {
-                    if(   thisReader.m_ComboLocationInclusion[ sceneI ] == SSComboSequence.LocationComboInclusion.YesAlwaysAvailable || 
+                    if(   thisReader.m_ComboLocationInclusion[ sceneI ] == SSComboSequence.LocationComboInclusion.YesIncludedFromStart || 
                         ( thisReader.m_ComboLocationInclusion[ sceneI ] == SSComboSequence.LocationComboInclusion.YesUnlockable && ( StringExtensions.SaveExists( "SS_Combo_Unlocked_" + seqName ) ) ) )
                         lle_toFillOut.Add( thisReader ) ;
                 }
@@ -500,7 +500,7 @@ public class SSTrackPlayer
                             if
                                 (
                                     (
-                                        ( aniPlayer.GetEndPosition() == SSAnimation.BodyLocation.Stand && aniPlayer.GetStartPosition() == SSAnimation.BodyLocation.Stand )
+                                        ( aniPlayer.GetEndPosition() == SSAnimation.BodyLocation.Foot && aniPlayer.GetStartPosition() == SSAnimation.BodyLocation.Foot )
                                         || ( aniPlayer.GetEndPosition() == SSAnimation.BodyLocation.Sit && aniPlayer.GetStartPosition() == SSAnimation.BodyLocation.Sit )
                                     )
                                     && gestureManager.QualifyForFlub()

@@ -370,6 +370,9 @@ public abstract class ValriTec : MonoBehaviour, IScoreWatcher
         scoreManager.AddPoints( points );
     }
 
+    public virtual void ShowPointPopUp( int points, Vector3 position, string caption = null, int timeBonus = 0 )
+    { }
+
     public int GetPoints()
     {
         return scoreManager.GetPoints();

@@ -18,7 +18,7 @@ public class SpecialEventStatusState : GameState
 	{
 		get
 		{
-			string className = "SpecialEventTermsState";
+			string className = "SpecialEventStatusState";
 			if (_stateObj == null)
 			{
 				_stateObj = GameObject.Find( className );

@@ -541,13 +541,15 @@ public class SSAnimationPlayer : MonoBehaviour
 	
 	public void ClearJuggles(float start, float end)
 	{
-		for(int i = 0; i < m_PendingJuggles.Count; i++)
+		for(int i = 0; i < m_PendingJuggles.Count; )
 		{
 			JuggleEntry entry = m_PendingJuggles[i];
 			float juggleStart = entry.m_Time;
 			float juggleEnd = entry.m_Time + SSGestureManager.JuggleTimeToShowHint + SSGestureManager.JuggleTimeToEndPointCurve;
 			if(end < juggleStart || start > juggleEnd)
 				i++;
+			else
+				m_PendingJuggles.Remove(i);
 		}
 	}
 	

@@ -245,7 +245,7 @@ public class NewsFeedState : GameState
             }
         }
 
-        if (GameManager.GetGameQualitySetting() != GameManager.GameQualitySetting.POOR)
+        if (GameManager.GetGameQualitySetting() != GameManager.GameQualitySetting.Performance)
         {
             NewsFeedPage.FadeUIInChildren(true, 0.7f);
             yield return new WaitForSeconds(0.7f);

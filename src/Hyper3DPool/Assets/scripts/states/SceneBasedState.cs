@@ -126,7 +126,7 @@ public class SceneBasedState : GameState {
                 levelName = StreetStyle.AdjustAssetNameForGameAndDevice(ValriTec.levelOverride);
             }
             
-            if (this.name != null)
+            if (levelName != null)
             {
                 yield return LoadFromScene.Request(levelName, levelName);
             }

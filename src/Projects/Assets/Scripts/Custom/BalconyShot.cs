@@ -61,6 +61,7 @@ public class BalconyShot : RBStateBasedGame
 		Split,
 		Count,	
 		None,
+		MaxDrapingTypes = Triple,
 	}
 	
 	public enum SpecialType
@@ -912,7 +913,7 @@ public class BalconyShot : RBStateBasedGame
     	LvlSelectState.Instance.show();
     }
 	
-	private void OnApplicationFocos(Boolean gettingFocus)
+	private void OnApplicationFocus(Boolean gettingFocus)
 	{
 		if (!gettingFocus && GameStateManager.Instance.isStateOnTop(BalconyShotState.Instance))
 		{

@@ -150,13 +150,13 @@ public class TalkingHeadState : GameState {
 		
 		if (LvlSelectState.gameType == eGameType.STREETSTYLE) 
 		{
-			tkInfo.m_Name = "BalconyShotTalkingHeadFE";
-			tkInfo.m_Filename = "balconyshotfe";
+			tkInfo.m_Name = "StreetStyleTalkingHeadFE";
+			tkInfo.m_Filename = "streetstylefe";
 		}
 		else
 		{
-			tkInfo.m_Name = "StreetStyleTalkingHeadFE";
-			tkInfo.m_Filename = "streetstylefe";
+			tkInfo.m_Name = "BalconyShotTalkingHeadFE";
+			tkInfo.m_Filename = "balconyshotfe";
 		}
 		m_StateUIToolkitLoader = new UIToolKitLoader(tkInfo);
 		

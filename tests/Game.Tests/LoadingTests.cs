@@ -1,0 +1,153 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Xml;
+using UnityEngine;
+using Xunit;
+
+public class LoadingTests : EngineTest
+{
+	readonly List<string> m_ScenesLoaded = new List<string>();
+
+	// A caller that yields on the request, as the menu states do.
+	class Caller : MonoBehaviour
+	{
+		public bool m_Done;
+
+		public IEnumerator Load(string scene)
+		{
+			yield return LoadFromScene.Request(scene, scene);
+			m_Done = true;
+		}
+	}
+
+	// In place of the scenes: loading one builds its root, named after it, except "Missing", which is not in the build.
+	public LoadingTests()
+	{
+		Application.SceneLoader = (name, index, additive) =>
+		{
+			m_ScenesLoaded.Add(name);
+			if (name == "Missing")
+				return false;
+			new GameObject(name);
+			return true;
+		};
+	}
+
+	public override void Dispose()
+	{
+		Application.SceneLoader = null;
+		base.Dispose();
+	}
+
+	[Fact]
+	public void RequestLoadsTheSceneCallsBackWithItsRootAndHandsTheRegisteredRootToALaterRequest()
+	{
+		List<GameObject> roots = new List<GameObject>();
+		LoadFromScene.Request("NewsFeedBar", "NewsFeedBar", roots.Add, false, true);
+		RunUntil(() => roots.Count == 1);
+		LoadFromScene.Request("NewsFeedBar", "NewsFeedBar", roots.Add);
+		RunUntil(() => roots.Count == 2);
+
+		Assert.Same(GameObject.Find("/NewsFeedBar"), roots[0]);
+		Assert.Same(roots[0], roots[1]);
+		Assert.Equal(new[] { "NewsFeedBar" }, m_ScenesLoaded);
+	}
+
+	[Fact]
+	public void ACallerWaitsUntilTheRootOfASceneNotInTheBuildTurnsUp()
+	{
+		Caller caller = new GameObject("Caller").AddComponent<Caller>();
+		caller.StartCoroutine(caller.Load("Missing"));
+		EngineLoop.Run(1f);
+		Assert.False(caller.m_Done);
+
+		new GameObject("Missing");
+		RunUntil(() => caller.m_Done);
+	}
+
+	[Fact]
+	public void ResourceListLoadsTheDevicesVariantAndRegisteredAssetsLoadByName()
+	{
+		SSTrack track = ScriptableObject.CreateInstance<SSTrack>();
+		track.name = "Track Brazil";
+		string common = GameManager.GetAssetName("common");
+		Application.SceneLoader = (name, index, additive) =>
+		{
+			m_ScenesLoaded.Add(name);
+			new GameObject(name).AddComponent<ResourceList>().m_Resources = new UnityEngine.Object[] { track };
+			return true;
+		};
+		bool registered = false;
+
+		ResourceList.LoadAssets("common", root => { root.GetComponent<ResourceList>().Register(); registered = true; }, false, true);
+		RunUntil(() => registered);
+
+		Assert.Equal(new[] { common }, m_ScenesLoaded);
+		Assert.Same(track, ResourceManager.load("Track Brazil", typeof(SSTrack)));
+	}
+
+	[Fact]
+	public void XmlReaderCallsBackWithTheServersDocumentOrWithNullWhenTheRequestFails()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		string root = "http://127.0.0.1:" + port + "/";
+		using (HttpListener server = new HttpListener())
+		{
+			server.Prefixes.Add(root);
+			server.Start();
+			server.BeginGetContext(Serve, server);
+
+			List<XmlDocument> answers = new List<XmlDocument>();
+			XmlReader reader = new GameObject("SpecialEventManager").AddComponent<XmlReader>();
+			reader.onLoadCallback = answers.Add;
+			reader.Load(root + "events.xml");
+			RunUntilServed(() => answers.Count == 1);
+			reader.Load(root + "missing.xml");
+			RunUntilServed(() => answers.Count == 2);
+
+			Assert.Equal("Cup Final", answers[0].GetElementsByTagName("SpecialEvent")[0].Attributes["Name"].Value);
+			Assert.Null(answers[1]);
+		}
+	}
+
+	static void Serve(IAsyncResult result)
+	{
+		HttpListener server = (HttpListener)result.AsyncState;
+		HttpListenerContext context;
+		try { context = server.EndGetContext(result); }
+		catch (Exception) { return; }
+		server.BeginGetContext(Serve, server);
+		if (context.Request.Url.AbsolutePath != "/events.xml")
+		{
+			context.Response.StatusCode = 404;
+			context.Response.Close();
+			return;
+		}
+		byte[] body = Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><SpecialEvents><SpecialEvent Name=\"Cup Final\" Level=\"Brazil\" ID=\"0\"/></SpecialEvents>");
+		context.Response.ContentType = "text/xml; charset=utf-8";
+		context.Response.OutputStream.Write(body, 0, body.Length);
+		context.Response.Close();
+	}
+
+	[Fact]
+	public void AnAwardedMedalIsSeenByGetMedalForAndCountedOncePerLevel()
+	{
+		ScoreManager scores = ScoreManager.Instance;
+		scores.StartGame("Balcony Shot", BalconyShot.Levels[1]);
+		scores.AwardMedal(ValriTec.MedalLevel.SILVER);
+		scores.AwardMedal(ValriTec.MedalLevel.SILVER);
+		scores.StartGame("Balcony Shot", BalconyShot.Levels[2]);
+		scores.AwardMedal(ValriTec.MedalLevel.SILVER);
+
+		Assert.Equal(ValriTec.MedalLevel.SILVER, scores.GetMedalFor(PluginManager.eScoreMode.BALCONY_SHOT_STAGE_2));
+		Assert.Equal(ValriTec.MedalLevel.NONE, scores.GetMedalFor(PluginManager.eScoreMode.BALCONY_SHOT_STAGE_1));
+		Assert.Equal(2, scores.GetMedalCount("Balcony Shot", ValriTec.MedalLevel.SILVER));
+	}
+}
