@@ -14,6 +14,7 @@ public class BalconyShotTests : EngineTest
 	public BalconyShotTests()
 	{
 		TargetUtility.UnregisterAll();
+		InputManager.isTouchEnabled = true;
 		ValriTec.levelOverride = "Brazil";
 
 		GameObject camera = new GameObject("Main Camera");
@@ -139,9 +140,6 @@ public class BalconyShotTests : EngineTest
 		RunUntil(() => launcher.m_ShotState != BallLauncher.State.Shooting, 0.5f);
 	}
 
-	public void CurvedX() { StartRound(); ExtraRunner.Curved(this, m_Game, m_High); }
-	public void SplitX() { StartRound(); m_Game.GetLauncher().ActivateSplitShot(); Swipe(m_High.transform.position); EngineLoop.RunFrames(40); foreach (SoccerBall b in Object.FindObjectsOfType(typeof(SoccerBall)) as SoccerBall[]) System.Console.WriteLine("ball " + b.m_BallID + " " + b.transform.position.x + " " + b.transform.position.z + " v " + b.rigidbody.velocity.x); EngineLoop.RunFrames(60); System.Console.WriteLine("pts " + m_Game.GetPoints() + " streak " + m_Game.GetStreak()); }
-	public void FireX() { StartRound(); m_Game.GetLauncher().ActivateFireShot(); Swipe(m_High.transform.position); EngineLoop.RunFrames(60); System.Console.WriteLine("pts " + m_Game.GetPoints()); }
 	[Fact]
 	public void ABallSwipedAtABalconyFliesIntoItAndScoresItsFloor()
 	{
