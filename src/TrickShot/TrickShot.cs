@@ -1606,22 +1606,22 @@ public class TrickShot : RBStateBasedGame
 		}
 		AddUITextInstance("BallCountText", "TSFontSmallInverse", StringManager.Get("TRIES") + ":", 0, 0);
 		AsTextInstance("BallCountText").alignMode = UITextAlignMode.Left;
-		AsTextInstance("BallCountText").verticalAlignMode = UITextVerticalAlignMode.Left;
+		AsTextInstance("BallCountText").verticalAlignMode = UITextVerticalAlignMode.Top;
 		AsTextInstance("BallCountText").pixelsFromBottomRight((int)(.01f*a), (int)(.5f*b));
 		
 		AddUITextInstance("BallCountLabel", "TSFontSmall", m_BallCount + "/" + m_LevelBallCount, 0, 0);
 		AsTextInstance("BallCountLabel").alignMode = UITextAlignMode.Left;
-		AsTextInstance("BallCountLabel").verticalAlignMode = UITextVerticalAlignMode.Left;
+		AsTextInstance("BallCountLabel").verticalAlignMode = UITextVerticalAlignMode.Top;
 		AsTextInstance("BallCountLabel").pixelsFromBottomRight((int)(.011f*a), (int)(.42f*b));
 		
 		AddUITextInstance("PointsText", "TSFontSmallInverse", StringManager.Get("SCORE") + ":", 0, 0);
 		AsTextInstance("PointsText").alignMode = UITextAlignMode.Left;
-		AsTextInstance("PointsText").verticalAlignMode = UITextVerticalAlignMode.Left;
+		AsTextInstance("PointsText").verticalAlignMode = UITextVerticalAlignMode.Top;
 		AsTextInstance("PointsText").pixelsFromTopLeft((int)(.01f*a), (int)(.01f*b));
 		
 		AddUITextInstance("PointsLabel", "TSFontSmall", ""+GetPoints(), 0, 0);
 		AsTextInstance("PointsLabel").alignMode = UITextAlignMode.Left;
-		AsTextInstance("PointsLabel").verticalAlignMode = UITextVerticalAlignMode.Left;
+		AsTextInstance("PointsLabel").verticalAlignMode = UITextVerticalAlignMode.Top;
 		AsTextInstance("PointsLabel").pixelsFromTopLeft((int)(.01f*a), (int)(.18f*b));
 		
 		UpdateMultiplier(m_Multiplier);

@@ -213,7 +213,7 @@ public class Utility : MonoBehaviour
 		}
 	}
 	
-	public static void WasDisableUIElementInChildren(GameObject go, bool disable)
+	public static void WasDisableUIElementInChildren(GameObject go, bool disable = false)
 	{
 		var all = go.GetComponentsInChildren<UIElement>();
 		foreach(var one in all){
@@ -289,7 +289,7 @@ public class Utility : MonoBehaviour
 		}
 	}
 	
-	public static void WasHideUIElementInChildren(GameObject go, bool hide)
+	public static void WasHideUIElementInChildren(GameObject go, bool hide = false)
 	{
 		var all = go.GetComponentsInChildren<UIElementGO>(false);
 		foreach(var one in all){

@@ -9,6 +9,8 @@ public class UIElement : MonoBehaviour
 	public bool wasDisabled;
 	bool hiddenFlag;
 
+	public bool isHidden() { return hidden; }
+
 	public bool hidden
 	{
 		get { return uiObject != null ? uiObject.hidden : hiddenFlag; }

@@ -16,6 +16,7 @@ public class BalconyShotTests : EngineTest
 		TargetUtility.UnregisterAll();
 		InputManager.isTouchEnabled = true;
 		ValriTec.levelOverride = "Brazil";
+		new GameObject("UI").AddComponent<UI>();
 
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";

@@ -14,8 +14,8 @@ public class SSPopUp : BSPopUp
 		m_Location =  Camera.main.WorldToViewportPoint( position );
 		
 		m_PointsDest.z = 5f;
-		m_PointsDest.x = pointsDest.x / ( Screen.width / 2f ) - 1;
-		m_PointsDest.y = ( Screen.height - pointsDest.y ) / ( Screen.height / 2f ) - 1;
+		m_PointsDest.x = pointsDest.x / Screen.width;
+		m_PointsDest.y = ( Screen.height - pointsDest.y ) / Screen.height;
 		
 		PositionPieces();
 		Update();

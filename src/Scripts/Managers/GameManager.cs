@@ -22,8 +22,21 @@ public class GameManager : MonoBehaviour
 	// Screens whose shorter side has this many pixels get the tablet UI.
 	const int TABLET_MIN_SIDE = 768;
 
-	// THE START (issue 4): Awake creates what scene 0 holds for the menus (the UI manager with its cameras, the LoadingView,
-	// the "PluginManager" object, the audio managers) and pushes MainMenuState.
+	// The start: what scene 0 holds for the menus (the UI manager with its cameras, the loading view, the plugin and audio managers),
+	// then the main menu.
+	void Awake()
+	{
+		new GameObject("UI", typeof(UI));
+		new GameObject("LoadingView", typeof(LoadingView));
+		new GameObject("PluginManager", typeof(PluginManager));
+		new GameObject("AudioManager", typeof(AudioManager));
+		new GameObject("MusicPlayer", typeof(MusicPlayer));
+	}
+
+	void Start()
+	{
+		MainMenuState.PushMe(null);
+	}
 
 	// A bundle or scene name in the variant for this device: "name_low" on a low-end one.
 	public static string GetAssetName(string name)

@@ -48,7 +48,7 @@ public class LoadFromScene : MonoBehaviour
 			root = GameObject.Find("/" + sceneName);
 			if (root == null)
 			{
-				Debug.Log("LoadFromScene: waiting for the root '" + sceneName + "' of scene '" + sceneName + "'");
+				Debug.Log("LoadFromScene: no root '" + sceneName + "' after loading scene '" + sceneName + "'; waiting for it");
 				while ((root = GameObject.Find("/" + sceneName)) == null)
 				{
 					yield return null;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -94,6 +95,43 @@ public class PluginManager : MonoBehaviour
 		GoldStyle
 	}
 
+	public enum eSNType
+	{
+		FACEBOOK,
+		TWITTER
+	}
+
+	// Which of the player's names a score is posted under: the social network's name, or the e-mail a special event registered.
+	public enum eScoreNameType
+	{
+		FACEBOOK_ID,
+		EMAIL
+	}
+
+	// The leaderboard's time filters, in the screen's order.
+	public enum eLeftFilter
+	{
+		ALL_TIME,
+		THIS_WEEK,
+		TODAY
+	}
+
+	// The leaderboard's whose-scores filters, in the screen's order (a LeaderboardType's _country).
+	public enum eRightFilter
+	{
+		EVERYONE,
+		COUNTRY,
+		FRIENDS
+	}
+
+	// The score service's time scopes (a LeaderboardType's _time): the days they reach back, 0 for all time.
+	public enum eScoreloopTimeType
+	{
+		ALL_TIME = 0,
+		TODAY = 1,
+		THIS_WEEK = 7
+	}
+
 	// Which leaderboard: the level's mode and the time, country and social filters.
 	public class LeaderboardType
 	{
@@ -111,7 +149,41 @@ public class PluginManager : MonoBehaviour
 		public int size;
 	}
 
+	// The device's user: "" fields until known; the country is "" until looked up and "--" when the lookup could not be made.
+	public class UserInfo
+	{
+		public string name = string.Empty;
+		public string email = string.Empty;
+		public string countryCode = string.Empty;
+		public string countryName = string.Empty;
+		public string fbID = string.Empty;
+	}
+
+	// A page of a leaderboard for the query queryType: the entries from the page's first position on, the board's size and the player's place (-1 when not on it).
+	public class Scores
+	{
+		public LeaderboardType queryType;
+		public int size;
+		public int myPosition = -1;
+		public int myScore = -1;
+		public List<ScoreEntry> entries = new List<ScoreEntry>();
+	}
+
+	public class ScoreEntry
+	{
+		public int position;
+		public int score;
+		public string name;
+		public int xp;
+	}
+
 	const float NETWORK_CHECK_INTERVAL = 1f;
+	// A game's score modes start this far after the previous game's.
+	const int GAME_MODE_STEP = 50;
+
+	static readonly string[] m_LeftFilterTitles = { "[All Time]", "[This Week]", "[Today]" };
+	static readonly string[] m_RightFilterTitles = { "[Everyone]", "[My Country]", "[Friends]" };
+	static readonly eScoreloopTimeType[] m_TimeTypes = { eScoreloopTimeType.ALL_TIME, eScoreloopTimeType.THIS_WEEK, eScoreloopTimeType.TODAY };
 
 	// The string table's loading hints are HINT_BS_1, HINT_BS_2, ... for Balcony Shot, HINT_TS_n for Trick Shot, HINT_SS_n for Street Style.
 	static readonly string[] m_HintPrefixes = { "HINT_BS_", "HINT_TS_", "HINT_SS_" };
@@ -120,11 +192,18 @@ public class PluginManager : MonoBehaviour
 	static PluginManager m_Instance;
 	static bool m_WasOnline = true;
 
+	// Leaderboard pages already loaded, by mode and then by filters and first position.
+	static readonly Dictionary<eScoreMode, Dictionary<string, Scores>> m_Cache = new Dictionary<eScoreMode, Dictionary<string, Scores>>();
+
+	public static UserInfo myUserInfo = new UserInfo();
+
 	Dictionary<eScoreMode, RankInfo> m_Ranks = new Dictionary<eScoreMode, RankInfo>();
 	float m_NextNetworkCheck;
 
 	// Raised when the network comes back after being seen offline.
 	public static event Action networkConnectionIsOnline;
+	// Raised when myUserInfo or the player's XP changes.
+	public static event Action userInfoUpdated;
 
 	public static PluginManager Instance
 	{
@@ -147,6 +226,17 @@ public class PluginManager : MonoBehaviour
 		}
 	}
 
+	// The plugin starts from the device's user: signed in to Facebook or not, and its country looked up.
+	void Awake()
+	{
+		myUserInfo = new UserInfo();
+		if (isLoggedInSN(eSNType.FACEBOOK))
+		{
+			myUserInfo.name = SocialNetwork.LocalUserName;
+		}
+		StartCoroutine(loadLocation());
+	}
+
 	void Update()
 	{
 		if (Time.realtimeSinceStartup >= m_NextNetworkCheck)
@@ -156,9 +246,225 @@ public class PluginManager : MonoBehaviour
 		}
 	}
 
+	public static void logEvent(string eventName)
+	{
+		Analytics.LogEvent(eventName, null);
+	}
+
+	public static void logEvent(string eventName, string key, string value)
+	{
+		Dictionary<string, string> parameters = new Dictionary<string, string>();
+		parameters.Add(key, value);
+		Analytics.LogEvent(eventName, parameters);
+	}
+
 	public static void logEvent(string eventName, Dictionary<string, string> parameters)
 	{
 		Analytics.LogEvent(eventName, parameters);
+	}
+
+	public static void showBannerAd()
+	{
+		Ads.ShowBanner();
+	}
+
+	public static void hideBannerAd()
+	{
+		Ads.HideBanner();
+	}
+
+	public static void OpenURL(string url)
+	{
+		Application.OpenURL(url);
+	}
+
+	public static void showMediaPicker()
+	{
+		if (MediaPicker.Pick() == null)
+		{
+			Debug.Log("PluginManager: media picker cancelled");
+		}
+	}
+
+	public static void setAchieved(eAchievement achievement)
+	{
+		AchievementCenter.Report(achievement.ToString());
+	}
+
+	public static bool isLoggedInSN(eSNType type)
+	{
+		return SocialNetwork.IsSignedIn(type.ToString());
+	}
+
+	// Signs the player in to the network; Facebook gives the player's name. callback (may be null) hears whether it worked.
+	public static void loginSN(eSNType type, Action<bool> callback)
+	{
+		bool success = SocialNetwork.SignIn(type.ToString());
+		if (success && type == eSNType.FACEBOOK)
+		{
+			myUserInfo.name = SocialNetwork.LocalUserName;
+			NotifyUserChange();
+		}
+		if (callback != null)
+		{
+			callback(success);
+		}
+	}
+
+	// Posts to the network, signing the player in first when needed.
+	public static void postToSN(eSNType type, string title, string message, string imageURL)
+	{
+		if (!isLoggedInSN(type))
+		{
+			loginSN(type, null);
+		}
+		if (isLoggedInSN(type))
+		{
+			SocialNetwork.Post(type.ToString(), title, message, imageURL);
+		}
+	}
+
+	public static void NotifyUserChange()
+	{
+		if (userInfoUpdated != null)
+		{
+			userInfoUpdated();
+		}
+	}
+
+	// Looks up the device's country (the lookup needs the network) and tells the leaderboard and the screens.
+	public IEnumerator loadLocation()
+	{
+		if (!NetworkStatus.IsOnline)
+		{
+			if (myUserInfo.countryCode == string.Empty)
+			{
+				myUserInfo.countryCode = "--";
+			}
+			yield break;
+		}
+		myUserInfo.countryCode = DeviceLocation.CountryCode;
+		myUserInfo.countryName = DeviceLocation.CountryName;
+		UpdateUserOnDB();
+		NotifyUserChange();
+	}
+
+	// Sends the leaderboard the player's country and XP.
+	public void UpdateUserOnDB()
+	{
+		Leaderboard.UpdatePlayer(Leaderboard.LocalPlayer, myUserInfo.countryCode, ScoreManager.Instance.GetXP());
+	}
+
+	public void setEmail(string email)
+	{
+		myUserInfo.email = email;
+		NotifyUserChange();
+	}
+
+	// Posts the player's score to the leaderboard of mode (an eScoreMode or a special event's), under the name nameType says.
+	public void submitScore(int score, int mode, eScoreNameType nameType)
+	{
+		string name = nameType == eScoreNameType.EMAIL ? myUserInfo.email : myUserInfo.name;
+		Leaderboard.Submit(mode, Leaderboard.LocalPlayer, score, name, DateTime.UtcNow);
+	}
+
+	// A score mode by its name or number, as a special event's ID gives it.
+	public static eScoreMode getScoreMode(string id)
+	{
+		return (eScoreMode)Enum.Parse(typeof(eScoreMode), id);
+	}
+
+	// The level's name for a leaderboard title, as a string table key in brackets.
+	public static string getScoreModeName(eScoreMode mode)
+	{
+		int game = (int)mode / GAME_MODE_STEP;
+		string[] levels = game == 0 ? BalconyShot.Levels : (game == 1 ? TrickShot.Levels : StreetStyle.Levels);
+		return "[" + levels[(int)mode - game * GAME_MODE_STEP] + "]";
+	}
+
+	public static string getLeftFilterTitle(eLeftFilter filter)
+	{
+		return m_LeftFilterTitles[(int)filter];
+	}
+
+	public static string getRightFilterTitle(eRightFilter filter)
+	{
+		return m_RightFilterTitles[(int)filter];
+	}
+
+	public static eScoreloopTimeType getScoreloopTimeType(eLeftFilter filter)
+	{
+		return m_TimeTypes[(int)filter];
+	}
+
+	static string CacheKey(LeaderboardType type, int offset)
+	{
+		return type._time + "/" + type._country + "/" + type._social + "/" + offset;
+	}
+
+	public static bool haveCached(LeaderboardType type, int offset)
+	{
+		Dictionary<string, Scores> pages;
+		return m_Cache.TryGetValue(type._mode, out pages) && pages.ContainsKey(CacheKey(type, offset));
+	}
+
+	public static void ClearCache(eScoreMode mode)
+	{
+		m_Cache.Remove(mode);
+	}
+
+	public static void FlushCache()
+	{
+		m_Cache.Clear();
+	}
+
+	// Gives callback the page of count entries from position offset + 1 of the leaderboard type asks for, from the cache or else
+	// from the leaderboard (null when it cannot be reached). The player's row is told by myPosition and myScore.
+	public void loadLeaderboard(LeaderboardType type, int offset, int count, Action<Scores> callback)
+	{
+		Dictionary<string, Scores> pages;
+		if (!m_Cache.TryGetValue(type._mode, out pages))
+		{
+			m_Cache[type._mode] = pages = new Dictionary<string, Scores>();
+		}
+		string key = CacheKey(type, offset);
+		Scores scores;
+		if (!pages.TryGetValue(key, out scores))
+		{
+			if (!NetworkStatus.IsOnline)
+			{
+				callback(null);
+				return;
+			}
+			string country = type._country == (int)eRightFilter.COUNTRY ? myUserInfo.countryCode : null;
+			List<string> players = null;
+			if (type._country == (int)eRightFilter.FRIENDS)
+			{
+				players = new List<string>(SocialNetwork.Friends);
+				players.Add(Leaderboard.LocalPlayer);
+			}
+			List<Leaderboard.Entry> ranked = Leaderboard.Ranked((int)type._mode, type._time, country, players);
+			scores = new Scores();
+			scores.size = ranked.Count;
+			int mine = ranked.FindIndex(e => e.player == Leaderboard.LocalPlayer);
+			if (mine >= 0)
+			{
+				scores.myPosition = mine + 1;
+				scores.myScore = ranked[mine].score;
+			}
+			for (int i = Mathf.Max(offset, 0); i < offset + count && i < ranked.Count; i++)
+			{
+				ScoreEntry entry = new ScoreEntry();
+				entry.position = i + 1;
+				entry.score = ranked[i].score;
+				entry.name = ranked[i].name;
+				entry.xp = ranked[i].xp;
+				scores.entries.Add(entry);
+			}
+			pages[key] = scores;
+		}
+		scores.queryType = type;
+		callback(scores);
 	}
 
 	// Calls online or offline (either may be null) by the network's state now.

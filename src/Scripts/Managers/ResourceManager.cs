@@ -41,7 +41,8 @@ public class ResourceManager : MonoBehaviour
 
 	public static UnityEngine.Object load(string name, Type type)
 	{
-		return Resources.Load(name, type);
+		UnityEngine.Object registered = ResourceList.Find(name, type);
+		return registered != null ? registered : Resources.Load(name, type);
 	}
 
 	// Whether a bundle or scene (in any device variant) is downloadable content rather than part of the game.

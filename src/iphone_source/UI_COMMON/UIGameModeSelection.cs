@@ -59,11 +59,9 @@ public class UIGameModeSelection : MonoBehaviour {
 		UIPrecision precision = Anchor.AnchorPrecision;
 		switch (precision)
 		{
-		case UIPrecision.Screen:
+		case UIPrecision.Pixels:
 			break;
-		case UIPrecision.Viewport:
-			break;
-		case UIPrecision.Relative:
+		case UIPrecision.RateOfParent:
 			
 			anchorOffsetSpacing = 1f / (float)item.count;
 			

@@ -17,7 +17,7 @@ public class UIAnchor : MonoBehaviour
 	public UIyAnchor UIyAnchor;
 	public UIzAnchor UIzAnchor;
 	private float AnchorDepth;
-	public UIPrecision AnchorPrecision = UIPrecision.units;
+	public UIPrecision AnchorPrecision = UIPrecision.Pixels;
 	public Vector3 AnchorOffset = Vector3.zero;
 	public Vector3 AnchorEulerAngles = Vector3.zero;
 	public GameObject AlternateAnchor;
@@ -221,7 +221,7 @@ public class UIAnchor : MonoBehaviour
 		}
 	}
 
-	public void animatePosition(float duration, Utility.EasingFunc easing, bool toAlternate)
+	public void animatePosition(float duration, Utility.EasingFunc easing, bool toAlternate = false)
 	{
 		this.toAlternate = toAlternate;
 		this.interpolation = true;
@@ -346,10 +346,10 @@ public class UIAnchor : MonoBehaviour
 		float max = Mathf.Abs(farZ - nearZ);
 		switch (AnchorPrecision)
 		{
-		case UIPrecision.percent:
+		case UIPrecision.RateOfParent:
 			afterRef += max * AnchorOffset.z;
 			break;
-		case UIPrecision.units:
+		case UIPrecision.Pixels:
 			afterRef += AnchorOffset.z;
 			break;
 		}

@@ -99,13 +99,13 @@ public  class HowToPlayState : GameState
     public IEnumerator LoadHowToPlayMenu()
     {
         if (m_StateUIToolkitLoader == null||
-            (LvlSelectState.gameType == PluginManager.eGameType.ORIGINAL && m_StateUIToolkitLoader.getNameOfToolkitToLoad(0)!="BalconyShotFE3D")||
+            (LvlSelectState.gameType == PluginManager.eGameType.BALCONY_SHOT && m_StateUIToolkitLoader.getNameOfToolkitToLoad(0)!="BalconyShotFE3D")||
             (LvlSelectState.gameType == PluginManager.eGameType.STREET_STYLE && m_StateUIToolkitLoader.getNameOfToolkitToLoad(0)!="StreetStyleFE3D"))
         {
             UIToolKitLoader.ToolkitInfo tkInfo = new UIToolKitLoader.ToolkitInfo();
             tkInfo.m_Alpha = true;
             tkInfo.m_Layer = "UIToolkit3DLayer+4";
-            if (LvlSelectState.gameType == PluginManager.eGameType.ORIGINAL)
+            if (LvlSelectState.gameType == PluginManager.eGameType.BALCONY_SHOT)
             {
                 tkInfo.m_Name = "BalconyShotFE3D";
                 tkInfo.m_Filename = "balconyshotfe";

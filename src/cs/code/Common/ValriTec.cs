@@ -254,7 +254,7 @@ public abstract class ValriTec : MonoBehaviour, IScoreWatcher
         UITextInstance scoreTxt = AsTextInstance( textID );
         scoreTxt.text = text;
         scoreTxt.alignMode = UITextAlignMode.Center;
-        scoreTxt.verticalAlignMode = UITextVerticalAlignMode.Middle;
+        scoreTxt.verticalAlignMode = UITextVerticalAlignMode.Center;
         scoreTxt.pixelsFromCenter( (int)( -UI.instance.Screen_height * .2f ), 0 );
 
         string imgID = "achPopupImg";

@@ -57,15 +57,15 @@ public class UILvlSelectItem : UIAccessors
 		int row = item.index % ROW_MAX;
 		int col = item.index / ROW_MAX;
 
-		Anchor.UIxAnchor = ( ((col%COL_MAX)==0)? UIAnchor.UIxAnchorEnum.AnchorRight : UIAnchor.UIxAnchorEnum.AnchorLeft);
+		Anchor.UIxAnchor = ( ((col%COL_MAX)==0)? UIxAnchor.Right : UIxAnchor.Left);
 		
 		switch (Anchor.AnchorPrecision)
 		{
-		case UIAnchor.UIPrecision.precise:
+		case UIPrecision.Pixels:
 			anchorOffsetSpacing = Elt.Height/2.0f;
 			Anchor.AnchorOffset.y += row*anchorOffsetSpacing;
 			break;
-		case UIAnchor.UIPrecision.imprecise:
+		case UIPrecision.RateOfParent:
 			anchorOffsetSpacing = 0.3f;
 			Anchor.AnchorOffset.y += row*anchorOffsetSpacing;
 			break;

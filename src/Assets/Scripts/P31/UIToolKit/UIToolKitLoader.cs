@@ -19,7 +19,7 @@ public class UIToolKitLoader
 	{
 	}
 	
-	public UIToolKitLoader(ToolkitInfo[] toolkitsToLoad)
+	public UIToolKitLoader(params ToolkitInfo[] toolkitsToLoad)
 	{
 		m_ToolkitsToLoad = toolkitsToLoad;
 	}

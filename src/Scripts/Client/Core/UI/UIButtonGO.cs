@@ -72,7 +72,7 @@ public class UIButtonGO : MonoBehaviour, IUI
 		Touchable.touchable = btn;
 
 		btn.highlightedTouchOffsets = new UIEdgeOffsets(30);
-		btn.onTouchUpInside += Touchable.CallbackDelegate;
+		btn.onTouchUpInside += (Action<UIButton>)Touchable.CallbackDelegate;
 		
 		if(gameObject.name == "BackButton" )
 			m_TouchUpSFX = "BackButton";

@@ -87,7 +87,7 @@ public class UIElementGO : UIElement
 			{
 				uiObject = new UITouchableObject(this, width, height, usingAnchor ? uiAnchor.anchorInfo : UIAnchorInfo.DefaultAnchorInfo());
 				Touchable.touchable = (uiObject as UITouchableObject);
-				(uiObject as UITouchableObject).onTouch += Touchable.CallbackDelegate;
+				(uiObject as UITouchableObject).onTouch += (System.Action<UITouchableObject>)Touchable.CallbackDelegate;
 				drawVertices = false;
 				UIToolkit uiToolkit = UI.instance.getToolkit( gameObject.layer );
 				uiToolkit.addTouchable( Touchable.touchable );

@@ -76,9 +76,9 @@ public class UIAchievementItem : MonoBehaviour
     {
         switch (Anchor.AnchorPrecision)
         {
-            case UIPrecision.World:
+            case UIPrecision.Pixels:
                 break;
-            case UIPrecision.Elements:
+            case UIPrecision.RateOfParent:
                 anchorOffsetSpacing = 1.0f/item.count;
                 Anchor.AnchorOffset.y += item.index*anchorOffsetSpacing;
                 break;

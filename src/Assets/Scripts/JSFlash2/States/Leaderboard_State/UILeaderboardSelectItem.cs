@@ -54,17 +54,15 @@ public class UILeaderboardSelectItem : UIAccessors
         int col = (item.index % ROW_MAX);
         int row = (item.index / ROW_MAX);
 
-        Anchor.UIxAnchor = (row % 2) == 0 ? UIxAnchor.right : UIxAnchor.left;
+        Anchor.UIxAnchor = (row % 2) == 0 ? UIxAnchor.Right : UIxAnchor.Left;
 
         switch (Anchor.AnchorPrecision)
         {
-            case UIPrecision.World:                
-                break;
-            case UIPrecision.Custom:
+            case UIPrecision.Pixels:
                 anchorOffsetSpacing = Elt.Height / 2;
                 Anchor.AnchorOffset.y += col * anchorOffsetSpacing;
                 break;
-            case UIPrecision.Elements:
+            case UIPrecision.RateOfParent:
                 anchorOffsetSpacing = 1.0F / ROW_MAX;                
                 Anchor.AnchorOffset.y += col * anchorOffsetSpacing;
                 break;

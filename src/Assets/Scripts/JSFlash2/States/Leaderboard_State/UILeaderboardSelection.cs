@@ -60,9 +60,9 @@ public class UILeaderboardSelection : MonoBehaviour
     {
         switch (Anchor.AnchorPrecision)
         {
-            case UIPrecision.World:
+            case UIPrecision.Pixels:
                 break;
-            case UIPrecision.Elements:
+            case UIPrecision.RateOfParent:
                 anchorOffsetSpacing = 1.0f / item.count;
                 Anchor.AnchorOffset.y += item.index * anchorOffsetSpacing;
                 break;

@@ -148,7 +148,7 @@ public class TalkingHeadState : GameState {
 		tkInfo.m_Alpha = true;
 		tkInfo.m_Layer = "UIToolkit3DLayer+2";
 		
-		if (LvlSelectState.gameType == eGameType.STREETSTYLE) 
+		if (LvlSelectState.gameType == PluginManager.eGameType.STREET_STYLE) 
 		{
 			tkInfo.m_Name = "StreetStyleTalkingHeadFE";
 			tkInfo.m_Filename = "streetstylefe";

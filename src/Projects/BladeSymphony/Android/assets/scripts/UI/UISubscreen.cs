@@ -44,11 +44,15 @@ public class UISubscreen : UIAccessors
 			onInitDone(this);
 		yield return null;
 		if(disableOnInitDone)
-			Utility.DisableUIElementInChildren(gameObject, inChildrenOnly: true);
+		{
+			Utility.inChildrenOnly = true;
+			Utility.DisableUIElementInChildren(gameObject, true);
+			Utility.inChildrenOnly = false;
+		}
 		initInProgress = false;
 	}
 
-	public void InitCoroutine(bool lateInit)
+	public void InitCoroutine(bool lateInit = false)
 	{
 		if(initInProgress)
 			return;
@@ -102,7 +106,7 @@ public class UISubscreen : UIAccessors
 		Utility.inChildrenOnly = true;
 		Utility.RestoreDisabledUIElementInChildren(gameObject);
 		Utility.RestoreHiddenUIElementInChildren(gameObject);
-		Utility.FadeUIInChildren(gameObject, fading: true, fadeTime: GameManager.GetGameQualitySetting() != GameManager.GameQualitySetting.Performance ? fadingAnimTime : 0.01f);
+		Utility.FadeUIInChildren(gameObject, true, GameManager.GetGameQualitySetting() != GameManager.GameQualitySetting.Performance ? fadingAnimTime : 0.01f);
 		Utility.inChildrenOnly = false;
 		yield break;
 	}
@@ -110,7 +114,7 @@ public class UISubscreen : UIAccessors
 	protected IEnumerator FadeOut()
 	{
 		Utility.inChildrenOnly = true;
-		Utility.FadeUIInChildren(gameObject, fading: false, fadeTime: GameManager.GetGameQualitySetting() != GameManager.GameQualitySetting.Performance ? fadingAnimTime : 0.01f);
+		Utility.FadeUIInChildren(gameObject, false, GameManager.GetGameQualitySetting() != GameManager.GameQualitySetting.Performance ? fadingAnimTime : 0.01f);
 		Utility.DisableUIElementInChildren(gameObject, true, true);
 		Utility.HideUIElementInChildren(gameObject, true, true);
 		Utility.inChildrenOnly = false;
