@@ -170,10 +170,11 @@ public class UITextInstance : UIObject
 		set { position = new Vector3(value, position.y, position.z); }
 	}
 
+	// The world y of the text, as xPos is its world x: negative going down the screen.
 	public float yPos
 	{
-		get { return -position.y; }
-		set { position = new Vector3(position.x, -value, position.z); }
+		get { return position.y; }
+		set { position = new Vector3(position.x, value, position.z); }
 	}
 
 	public int depth
