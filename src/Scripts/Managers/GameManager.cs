@@ -22,7 +22,7 @@ public class GameManager : MonoBehaviour
 	// Screens whose shorter side has this many pixels get the tablet UI.
 	const int TABLET_MIN_SIDE = 768;
 
-	// The start: what scene 0 holds for the menus (the UI manager with its cameras, the loading view, the plugin and audio managers),
+	// The start: what scene 0 holds for the menus (the UI manager with its cameras, the loading view, the plugin, audio and special-event managers),
 	// then the main menu.
 	void Awake()
 	{
@@ -31,6 +31,7 @@ public class GameManager : MonoBehaviour
 		new GameObject("PluginManager", typeof(PluginManager));
 		new GameObject("AudioManager", typeof(AudioManager));
 		new GameObject("MusicPlayer", typeof(MusicPlayer));
+		SpecialEventManager.Instance.eventURL = StringManager.Get("EVENT_URL");
 	}
 
 	void Start()

@@ -10,7 +10,7 @@ public static class StringManager
 	const string TABLE_FOLDER = "Strings/";
 
 	// Settings an environment variable of the same name may override, to point the game at another server.
-	static readonly string[] m_Settings = { "FEED_URL", "FEED_SITE", "FEED_LOCALE_CODE", "DateCulture" };
+	static readonly string[] m_Settings = { "FEED_URL", "FEED_SITE", "FEED_LOCALE_CODE", "DateCulture", "EVENT_URL" };
 
 	// The language of the table loaded; the game ships English only.
 	static SystemLanguage m_Language = SystemLanguage.English;
