@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +17,11 @@ public abstract class EngineTest : IDisposable
 		Directory.CreateDirectory(m_DataPath);
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_DataPath);
 		EngineLoop.Reset();
+		// as in a new process, no handler of an earlier test's objects stays on the game's static events
+		foreach (Type type in typeof(GameStateManager).Assembly.GetTypes())
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !type.ContainsGenericParameters)
+					field.SetValue(null, null);
 	}
 
 	public virtual void Dispose()

@@ -1,8 +1,20 @@
 using UnityEngine;
 using Xunit;
 
+// Street Style. The spline a curve gesture follows; and the juggle rings: the test builds what the game's
+// scene holds for them (the game under its state with its tuning and sounds, the HUD's points text, the ball,
+// the animation set naming the ring and ring-meter prefabs), and puts a ring where an animation's hit event does.
 public class StreetStyleTests : EngineTest
 {
+	StreetStyle m_Game;
+
+	// the game goes before the camera it reads when it is destroyed
+	public override void Dispose()
+	{
+		if (m_Game != null) Object.DestroyImmediate(m_Game.gameObject);
+		base.Dispose();
+	}
+
 	// An L: 3 along x, then 4 up y; total 7.
 	static SplineData MakeL()
 	{
@@ -42,5 +54,97 @@ public class StreetStyleTests : EngineTest
 		Assert.Equal(new Vector3(1.5f, 0f, 0f), data.closestPointOnSpline(new Vector3(1.5f, 0.9f, 0f)));
 		Assert.Equal(new Vector3(3f, 2f, 0f), data.closestPointOnSpline(new Vector3(2f, 2f, 0f)));
 		Assert.Equal(new Vector3(3f, 4f, 0f), data.closestPointOnSpline(new Vector3(5f, 6f, 0f)));
+	}
+
+	StreetStyle MakeGame()
+	{
+		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		camera.transform.position = new Vector3(0f, 1f, -10f);
+		new GameObject("Ball").transform.position = new Vector3(0f, 1f, 0f);
+		GameObject guy = new GameObject("StreetStyleGuy");
+		new GameObject("Locator_Guy1");
+		new GameObject("UI").AddComponent<UI>();
+		new GameObject("FXManager").AddComponent<FXManager>();
+
+		GameObject go = new GameObject("StreetStyleGame");
+		go.transform.parent = StreetStyleState.Instance.transform;
+		StreetStyle game = m_Game = go.AddComponent<StreetStyle>();
+		game.enabled = false; // its round does not run: the rings are put in play by the test
+		game.m_SSTweak = ScriptableObject.CreateInstance<StreetStyleVariables>();
+		game.m_SSTweak.m_JugglePointCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+		game.m_BSSounds = ScriptableObject.CreateInstance<BalconyShotSounds>();
+		game.scoreManager.StartGame(game.GetGameName(), "Argentina");
+		game.SetupHUD();
+
+		GameObject hud = new GameObject(UIStreetStyleHUD.UIName);
+		GameObject points = new GameObject("PointsTxt");
+		points.transform.parent = hud.transform;
+		points.AddComponent<UITextGO>();
+
+		GameObject ring = new GameObject("Ring");
+		ring.AddComponent<MeshRenderer>();
+		ring.AddComponent<SSRingGesture>();
+		GameObject meter = new GameObject("RingMaster");
+		meter.AddComponent<MeshRenderer>();
+		GameObject circle = new GameObject("Circle");
+		circle.transform.parent = meter.transform;
+		circle.AddComponent<MeshRenderer>();
+		meter.AddComponent<SSRingAssist>().m_Rings = new[] { circle };
+		ring.SetActiveRecursively(false);
+		meter.SetActiveRecursively(false);
+		SSAnimation set = ScriptableObject.CreateInstance<SSAnimation>();
+		set.m_RingPrefab = ring;
+		set.m_RingMasterPrefab = meter;
+		set.m_GuyPrefab = guy;
+		new GameObject("SSAnimationPlayer").AddComponent<SSAnimationPlayer>().Set(set);
+		// the game takes the ring meter out of its prefab, active as a prefab's instance is
+		SSGestureManager.ringMaster.gameObject.SetActiveRecursively(true);
+		return game;
+	}
+
+	// the ring's hit comes JuggleTimeToShowHint after it starts; the finger lands on the ring meter
+	static SSRingGesture RingHitAt(float hitTime)
+	{
+		GameObject ring = (GameObject)Object.Instantiate(SSAnimationPlayer.Instance.GetRingPrefab());
+		ring.SetActiveRecursively(true);
+		SSRingGesture gesture = ring.GetComponent<SSRingGesture>();
+		gesture.Set(hitTime - SSGestureManager.JuggleTimeToShowHint, Vector3.zero);
+		return gesture;
+	}
+
+	static void Tap()
+	{
+		Vector2 meter = SSGestureManager.GestureCam.WorldToScreenPoint(SSGestureManager.ringMaster.transform.position);
+		Input.TouchDown(0, meter);
+		EngineLoop.Step();
+		Input.TouchUp(0);
+		EngineLoop.Step();
+	}
+
+	[Fact]
+	public void ARingTouchedAtItsHitScoresPerfectAndOneTouchedTooEarlyIsAFalseHit()
+	{
+		StreetStyle game = MakeGame();
+		SSGestureManager manager = SSGestureManager.Instance;
+
+		float hit = Time.time + 2f;
+		SSRingGesture ring = RingHitAt(hit);
+		RunUntil(() => Time.time >= hit - 0.05f);
+		Tap();
+
+		Assert.Equal(SSRingGesture.State.SUCCESS, ring.state);
+		Assert.Equal(game.tweak.m_JugglePoints, game.GetPoints());
+		Assert.Equal(1, manager.GetTapStreak());
+
+		hit = Time.time + 2f;
+		ring = RingHitAt(hit);
+		RunUntil(() => Time.time >= hit - 0.5f);
+		Tap();
+
+		Assert.Equal(SSRingGesture.State.FAIL, ring.state);
+		Assert.Equal(game.tweak.m_JugglePoints, game.GetPoints());
+		Assert.Equal(0, manager.GetTapStreak());
 	}
 }

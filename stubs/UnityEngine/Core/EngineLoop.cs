@@ -91,9 +91,14 @@ namespace UnityEngine
 		// Destroys every object and sets time, input and the engine's state back to the start.
 		public static void Reset()
 		{
-			foreach (GameObject go in s_Objects.ToArray())
-				if (!go.m_Destroyed && go.transform.parent == null) DestroyNow(go);
-			foreach (ScriptableObject so in s_Assets.ToArray()) DestroyNow(so);
+			// what a script's OnDestroy creates goes too, so that no object outlives the reset
+			for (int pass = 0; pass < 5 && (s_Objects.Count > 0 || s_Assets.Count > 0); pass++)
+			{
+				foreach (GameObject go in s_Objects.ToArray())
+					if (!go.m_Destroyed && go.transform.parent == null) DestroyNow(go);
+				foreach (ScriptableObject so in s_Assets.ToArray()) DestroyNow(so);
+				s_Objects.RemoveAll(go => go.m_Destroyed);
+			}
 			s_Objects.Clear();
 			s_Assets.Clear();
 			s_PendingStart.Clear();
@@ -103,6 +108,18 @@ namespace UnityEngine
 			Exceptions.Clear();
 			Time.Reset();
 			resetting?.Invoke();
+		}
+
+		// For tests: keeps a GameObject tree out of the scene, as Unity keeps a prefab asset; Instantiate makes active copies of it.
+		public static GameObject KeepAsPrefab(GameObject prefab)
+		{
+			foreach (Transform t in prefab.GetComponentsInChildren<Transform>(true))
+			{
+				s_Objects.Remove(t.gameObject);
+				s_PendingStart.RemoveAll(mb => mb.gameObject == t.gameObject);
+				t.gameObject.m_Active = true;
+			}
+			return prefab;
 		}
 
 		internal static void Report(Exception e)
