@@ -616,7 +616,7 @@ public class ScoreManager : MonoBehaviour {
 
 		for( int i = m_Ranks.Length - 1; i > 0; i -- )
 		{
-			if( m_Ranks[i-1].XP <= xp )
+			if( m_Ranks[i-1].XP <= xp && xp < m_Ranks[i].XP )
 			{
 				return m_Ranks[i].XP;
 			}
