@@ -315,9 +315,9 @@ public class SpecialEventStatusState : GameState
 			}
 		}
 		
-		UIScreen.RefreshRegisterState();
-		
 		yield return UIScreen.RequestAnimateIn();
+		
+		UIScreen.RefreshRegisterState();
 		yield return LoadingView.Instance.hideView();
 	}
 }
