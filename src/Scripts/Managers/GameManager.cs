@@ -22,10 +22,11 @@ public class GameManager : MonoBehaviour
 	// Screens whose shorter side has this many pixels get the tablet UI.
 	const int TABLET_MIN_SIDE = 768;
 
-	// The start: what scene 0 holds for the menus (the UI manager with its cameras, the loading view, the plugin, audio and special-event managers),
+	// The start: what scene 0 holds for the menus (the main camera, the UI manager with its cameras, the loading view, the plugin, audio and special-event managers),
 	// then the main menu.
 	void Awake()
 	{
+		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
 		new GameObject("UI", typeof(UI));
 		new GameObject("LoadingView", typeof(LoadingView));
 		new GameObject("PluginManager", typeof(PluginManager));
