@@ -114,6 +114,7 @@ public abstract class RBStateBasedGame : ValriTec
 	protected override void OnStart()
 	{
 		base.OnStart();
+		HowToPlayState.Instance.SetHowToPlayText( GetHowToPlayTitle(), GetHowToPlayDesc() );
 		PopulateStates();
 		SetState( State.Loading );
 	}
