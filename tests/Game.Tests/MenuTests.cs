@@ -33,6 +33,8 @@ public class MenuTests : EngineTest
 	public override void Dispose()
 	{
 		Application.SceneLoader = null;
+		// a level select left open listens to the network
+		PluginManager.networkConnectionIsOnline -= LvlSelectState.UpdateRanks;
 		Environment.SetEnvironmentVariable("FEED_URL", null);
 		Leaderboard.Clear();
 		SocialNetwork.Reset();
@@ -55,11 +57,34 @@ public class MenuTests : EngineTest
 		return Node(parent, name).AddComponent<T>();
 	}
 
-	static UITextureGO Texture(GameObject parent, string name)
+	static UITextureGO Texture(GameObject go)
 	{
-		UITextureGO texture = Add<UITextureGO>(parent, name);
-		texture.filename = name + ".png";
+		UITextureGO texture = go.AddComponent<UITextureGO>();
+		texture.filename = go.name + ".png";
 		return texture;
+	}
+
+	// An element placed by its anchor, and the anchor it slides in from.
+	static GameObject Sliding(GameObject parent, string name)
+	{
+		GameObject from = Node(parent, name + "_out");
+		from.AddComponent<UIAnchor>().AnchorOffset = new Vector3(-300f, 0f, 0f);
+		from.AddComponent<UIElementGO>();
+		GameObject go = Node(parent, name);
+		go.AddComponent<UIAnchor>().AlternateAnchor = from;
+		return go;
+	}
+
+	// A list cloning its item template count times.
+	static UIArray Array(GameObject parent, string name, GameObject template, int count)
+	{
+		GameObject list = Node(parent, name);
+		list.active = false;
+		UIArray array = list.AddComponent<UIArray>();
+		array.itemTemplate = template;
+		array.itemCount = count;
+		list.active = true;
+		return array;
 	}
 
 	static UIButtonGO Button(GameObject parent, string name, string callback)
@@ -109,8 +134,8 @@ public class MenuTests : EngineTest
 			foreach (string text in new[] { "UserName", "UserCountry", "Rank", "Experience" })
 				Add<UIAnchor>(root, text).gameObject.AddComponent<UITextGO>();
 			Add<UITextGO>(Node(Node(Node(root, "UserAccountRoot"), "IconDock"), "FacebookLink"), "Label");
-			Texture(root, "RankPic");
-			Texture(root, "XPInfo");
+			Texture(Node(root, "RankPic"));
+			Texture(Node(root, "XPInfo"));
 			Add<UIProgressBarGO>(root, "XPBar").filename = "XPBar.png";
 			return root;
 		};
@@ -119,7 +144,7 @@ public class MenuTests : EngineTest
 			GameObject root = Subscreen<UISubscreen>("QuickLinks");
 			Node(root, "GameCenter");
 			Node(root, "Itunes");
-			Add<UITextGO>(Texture(root, "ComingSoonImg").gameObject, "Txt");
+			Add<UITextGO>(Texture(Node(root, "ComingSoonImg")).gameObject, "Txt");
 			GameObject special = Node(root, "PlaySpecialEvent");
 			special.AddComponent<UITouchableGO>().Callback = "MainMenuState.LaunchSpecialEvent";
 			special.AddComponent<UITouchTextGO>();
@@ -130,7 +155,7 @@ public class MenuTests : EngineTest
 		m_Scenes["StorePurchaseMenu"] = () => new GameObject("StorePurchaseMenu");
 	}
 
-	// The popup: a title, a text 400 pixels wide and 100 high (three lines of the placeholder font), two buttons with their titles.
+	// The popup: a title, a text box 400 by 100 pixels, two buttons with their titles.
 	static GameObject PopupMenu()
 	{
 		GameObject menu = new GameObject("PopupMenu");
@@ -165,15 +190,114 @@ public class MenuTests : EngineTest
 		item.AddComponent<UILvlSelectItem>();
 		Add<UITextGO>(item, "Title");
 		Add<UITextGO>(item, "Info");
-		Texture(item, "Flag");
+		Texture(Node(item, "Flag"));
 		Add<UIElementGO>(item, "Lock");
 		Button(item, "LvlBtn", "UILvlSelectItem.OnBtnClick");
-		GameObject list = Node(menu, "Level_list");
-		list.active = false;
-		UIArray array = list.AddComponent<UIArray>();
-		array.itemTemplate = item;
-		array.itemCount = 5;
-		list.active = true;
+		Array(menu, "Level_list", item, 5);
+		return menu;
+	}
+
+	// Level complete: the game and level names, the buttons, the medal, the score table whose rows slide in.
+	static GameObject LvlCompleteMenu()
+	{
+		GameObject menu = new GameObject("LvlCompleteMenu");
+		menu.AddComponent<UILvlCompleteScreen>();
+		Add<UITextGO>(menu, "GameTypeName");
+		Sliding(menu, "GameLevelName").AddComponent<UITextGO>();
+		Add<ParticleSystem>(menu, "GameLevelName_effect");
+		GameObject buttons = Node(Node(menu, "LvlCompleteMenuRoot"), "Buttons");
+		Add<UITextGO>(Button(buttons, "RetryBtn", "LvlCompleteState.OnRetryBtn").gameObject, "Txt");
+		Add<UITextGO>(Button(buttons, "LevelSelectBtn", "LvlCompleteState.OnLevelSelectBtn").gameObject, "Txt");
+		Add<UITextGO>(Button(buttons, "ExitBtn", "LvlCompleteState.OnExitBtn").gameObject, "Txt");
+		Button(buttons, "LeaderboardBtn", "LvlCompleteState.OnLeaderboardBtn");
+		Texture(Sliding(menu, "Medal"));
+		Texture(Node(menu, "Medal_splash"));
+		Add<ParticleSystem>(menu, "Medal_sparkle");
+		GameObject row = Node(menu, "ScoreRow");
+		row.AddComponent<UILvlCompleteScore>();
+		GameObject score = Sliding(row, "Score");
+		score.AddComponent<UIElementGO>();
+		Add<UITextGO>(score, "Key");
+		Add<UITextGO>(score, "Value");
+		Add<ParticleSystem>(score, "Value_effect1");
+		Add<ParticleSystem>(score, "Value_effect2");
+		Array(menu, "ScoreTable", row, 3);
+		return menu;
+	}
+
+	// The talking head: its picture for each game, the title and text sliding in, the two buttons, the dock of share icons.
+	static GameObject TalkingHeadMenu()
+	{
+		GameObject menu = new GameObject("TalkingHeadMenu");
+		menu.AddComponent<UITalkingHeadScreen>();
+		GameObject root = Node(menu, "TalkingHeadMenuRoot");
+		GameObject box = Node(Node(root, "TopText"), "TitleBox");
+		Sliding(box, "Title").AddComponent<UITextGO>();
+		Add<UIAnchor>(box, "Desc").gameObject.AddComponent<UITextGO>();
+		GameObject buttons = Node(root, "BtmBtns");
+		Button(buttons, "Btn1", "TalkingHeadState.OnClickBtn1");
+		Button(buttons, "Btn2", "TalkingHeadState.OnClickBtn2");
+		Texture(Sliding(root, "TalkingHeadImgBS"));
+		Texture(Sliding(root, "TalkingHeadImgSS"));
+		GameObject dock = Sliding(menu, "SNIconDock");
+		dock.AddComponent<UIElementGO>();
+		Button(dock, "FacebookLink", "TalkingHeadState.FacebookLink");
+		Button(dock, "TwitterLink", "TalkingHeadState.TwitterLink");
+		Add<ParticleSystem>(menu, "Title_effect");
+		return menu;
+	}
+
+	// The pause menu: its buttons, the music and effects sliders (200 pixels wide, at (300, 300) and (300, 400) from the top-left), the shade.
+	static GameObject PauseMenu()
+	{
+		GameObject menu = new GameObject("PauseMenu");
+		menu.AddComponent<UIPauseScreen>();
+		GameObject root = Node(menu, "PauseMenuRoot");
+		Button(root, "LvlSelectBtn", "PauseState.OnTouchLvlSelect");
+		Button(root, "ResumeBtn", "PauseState.onTouchCancel");
+		Button(root, "ResetBtn", "PauseState.onTouchReset");
+		Button(root, "MenuBtn", "PauseState.onTouchMenu");
+		Button(root, "HowToPlayBtn", "PauseState.onTouchHowToPlay");
+		string[] sliders = { "MusicSlider", "SFXSlider" };
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject holder = Node(root, sliders[i] + "Holder");
+			holder.transform.position = new Vector3(300f, -300f - 100f * i, 0f);
+			GameObject go = Node(holder, sliders[i]);
+			go.AddComponent<UITouchableGO>().Callback = i == 0 ? "PauseState.OnMusicSliderChanged" : "PauseState.OnSFXSliderChanged";
+			UIResizer size = go.AddComponent<UIResizer>();
+			size.precision = UIPrecision.Pixels;
+			size.widthEditor = 200f;
+			size.heightEditor = 20f;
+			UISliderGO slider = go.AddComponent<UISliderGO>();
+			slider.railTexFilename = "rail.png";
+			slider.knobTexFilename = "knob.png";
+		}
+		Node(menu, "FullscreenShade");
+		return menu;
+	}
+
+	// How to play: the title, the page's picture and text, the page count, the two buttons, the specials box, the back button.
+	static GameObject HowToPlayMenu()
+	{
+		GameObject menu = new GameObject("HowToPlayMenu");
+		menu.AddComponent<UIHowToPlayScreen>();
+		GameObject root = Node(menu, "HowToPlayMenuRoot");
+		Add<UITextGO>(root, "Title");
+		Add<UITextGO>(root, "PageCount");
+		GameObject border = Node(root, "ImgBorder");
+		border.AddComponent<UIResizer>();
+		Texture(border);
+		GameObject image = Node(border, "Img");
+		Texture(image);
+		Add<UITextGO>(Node(image, "DescBox"), "Desc");
+		Add<UITextGO>(Button(root, "Btn1", "HowToPlayState.onTouchButton1").gameObject, "Title");
+		Add<UITextGO>(Button(root, "Btn2", "HowToPlayState.onTouchButton2").gameObject, "Title");
+		Texture(Node(menu, "SpecialBox"));
+		GameObject special = Node(menu, "SpecialDesc");
+		special.AddComponent<UIResizer>().widthEditor = 2000f;
+		special.AddComponent<UITextGO>();
+		Button(menu, "BackButton", "");
 		return menu;
 	}
 
@@ -195,6 +319,85 @@ public class MenuTests : EngineTest
 		return MainMenuState.Instance;
 	}
 
+	// The game under the menus, in place of Balcony Shot's: it reports what the menus ask of it.
+	class Game : RBStateBasedGame
+	{
+		public readonly List<string> m_Calls = new List<string>();
+		public override string GetGameName() { return BalconyShot.GameName; }
+		protected override string GetHowToPlayDesc() { return StringManager.Get("BALCONYSHOT_HOWTOPLAY_DESC"); }
+		protected override string GetHowToPlayTitle() { return StringManager.Get("BALCONYSHOT_HOWTOPLAY_TITLE"); }
+		public override void RetryGame() { m_Calls.Add("Retry"); }
+		// the font of its achievement popups, as Balcony Shot's
+		protected override void OnStart() { base.OnStart(); AddUIText("text", "BalconyShotMedium"); }
+		public override void ExitGame() { m_Calls.Add("Exit"); base.ExitGame(); }
+	}
+
+	// Balcony Shot's state loads the game and the in-game screens from their scenes, as after choosing Brazil in level select.
+	Game InGame()
+	{
+		MainMenuScenes();
+		m_Scenes["balconyshot"] = () => Resources("balconyshot");
+		m_Scenes["BalconyShotGame"] = () => new GameObject("BalconyShotGame", typeof(Game));
+		m_Scenes["LvlCompleteMenu"] = LvlCompleteMenu;
+		m_Scenes["TalkingHeadMenu"] = TalkingHeadMenu;
+		m_Scenes["PauseMenu"] = PauseMenu;
+		m_Scenes["HowToPlayMenu"] = HowToPlayMenu;
+		// what scene 0 holds
+		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+		new GameObject("UI").AddComponent<UI>();
+		ValriTec.levelOverride = "Brazil";
+		BalconyShotState.PushMe(null);
+		Settle(BalconyShotState.Instance);
+		return (Game)BalconyShotState.Instance.GetGameInstance();
+	}
+
+	// A round ends with the points.
+	static void Finish(Game game, int points)
+	{
+		ScoreManager scores = game.scoreManager;
+		scores.StartGame(game.GetGameName(), game.GetLevelName());
+		// the stats Balcony Shot keeps
+		scores.SetStat("Multiplier", 1);
+		scores.SetStat("Best Streak", 1);
+		for (int i = 0; i < 6; i++)
+			scores.SetStat(((BalconyShot.Reward)i).ToString(), 0);
+		game.AddPoints(points);
+		game.OnGameEnd();
+	}
+
+	// A round ends with 2500 points (silver), and its summary shows.
+	static void Summary(Game game)
+	{
+		Finish(game, 2500);
+		game.ShowSummaryScreen("Brazil", new[] { "[SCORE]", "Time" }, new[] { 2500f, 35f });
+		Settle(LvlCompleteState.Instance);
+	}
+
+	// What a touch on the button does: the handler its Callback string binds.
+	static void Press(Component button)
+	{
+		UIButtonGO go = button.GetComponent<UIButtonGO>();
+		go.Touchable.CallbackDelegate.DynamicInvoke(go.btn);
+	}
+
+	static void Press(UIAccessors screen, string name)
+	{
+		Press(screen.gameObject.FindChildByName(name).transform);
+	}
+
+	static void Tap(float x, float y)
+	{
+		Input.TouchDown(0, new Vector2(x, Screen.height - y));
+		EngineLoop.Step();
+		Input.TouchUp(0);
+		EngineLoop.Step();
+	}
+
+	static string Image(UITextureGO texture)
+	{
+		return (string)typeof(UISprite).GetField("frameName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(texture.texture);
+	}
+
 	static void Settle(GameState top)
 	{
 		RunUntil(() => GameStateManager.Instance.isStateActive(top));
@@ -204,7 +407,7 @@ public class MenuTests : EngineTest
 	[Fact]
 	public void BootPushesTheMainMenuWhichLoadsItsScenesAndBecomesActive()
 	{
-		MainMenuState menu = Boot();
+		Boot();
 
 		Assert.Equal(new[] { "common", "mainmenu", "PopupMenu", "LvlSelectMenu", "MainMenuRoot", "NewsFeedBar", "LeaderBoard", "Achievements", "UserAccount", "QuickLinks", "StorePurchaseMenu" }, m_Requested);
 		Assert.Empty(EngineLoop.Exceptions);
@@ -239,7 +442,7 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
-	public void SpecialEventButtonFollowsTheEventManagerAndTheUserPageOpens()
+	public void SpecialEventButtonFollowsTheEventManager()
 	{
 		MainMenuState menu = Boot();
 		SpecialEventManager events = SpecialEventManager.Instance;
@@ -273,7 +476,7 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
-	public void UserPageOpensOverTheMainMenuWithThePlayersName()
+	public void UserPageOpensOverTheMainMenuWithThePlayersNameAndGoesBack()
 	{
 		MainMenuState menu = Boot();
 		PluginManager.loginSN(PluginManager.eSNType.FACEBOOK, null);
@@ -283,6 +486,9 @@ public class MenuTests : EngineTest
 		Assert.Equal(GameState.eGameStateStatus.STATE_INACTIVE, menu.gameStateStatus);
 		Assert.Equal(SocialNetwork.LocalUserName, UserPageState.Instance.UserScreen.UserName.uitextI.text);
 		Assert.False(menu.NewsFeed.isVisible);
+
+		UserPageState.PopMe(null);
+		Settle(menu);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -294,23 +500,230 @@ public class MenuTests : EngineTest
 		MainMenuState menu = Boot();
 		MainMenuState.LaunchBalconyShot(null);
 		Settle(LvlSelectState.Instance);
-		UILvlSelectItem[] items = Array.ConvertAll(LvlSelectState.UIScreen.Level_list.items, item => item.GetComponent<UILvlSelectItem>());
+		UILvlSelectItem[] items = System.Array.ConvertAll(LvlSelectState.UIScreen.Level_list.items, item => item.GetComponent<UILvlSelectItem>());
 
-		Assert.Equal(new[] { "Brazil", "Amsterdam", "Munich", "Sydney", "Tokyo" }, Array.ConvertAll(items, item => item.Title.uitextI.text));
+		Assert.Equal(new[] { "Brazil", "Amsterdam", "Munich", "Sydney", "Tokyo" }, System.Array.ConvertAll(items, item => item.Title.uitextI.text));
 		Assert.Equal("Score: 1200\nPosition: 2 / 2", items[0].Info.uitextI.text);
 		Assert.Equal("Score: --\nPosition: -- / 0", items[1].Info.uitextI.text);
 
 		// Munich comes in a level pack the store has not sold
-		UILvlSelectItem.OnBtnClick(items[2].LvlBtn.btn);
+		Press(items[2].LvlBtn);
 		EngineLoop.RunFrames(3);
 		Assert.True(GameStateManager.Instance.isStateActive(LvlSelectState.Instance));
 		Assert.False(GameStateManager.Instance.doesStateExistOnStack(BalconyShotState.Instance));
 
-		UILvlSelectItem.OnBtnClick(items[0].LvlBtn.btn);
+		Press(items[0].LvlBtn);
 		RunUntil(() => m_Requested.Contains("balconyshot"));
 		Assert.Equal("Brazil", ValriTec.levelOverride);
 		Assert.Same(BalconyShotState.Instance, GameStateManager.Instance.getState(0));
 		Assert.Equal(1, GameStateManager.Instance.getCurrentStateTotal());
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void LevelCompleteRollsUpTheRowsThenTheMedalLands()
+	{
+		Game game = InGame();
+		Summary(game);
+		UILvlCompleteScreen screen = LvlCompleteState.UIScreen;
+		UILvlCompleteScore[] rows = { screen.GetScore(0), screen.GetScore(1) };
+		Assert.Equal(new[] { "0", "0" }, System.Array.ConvertAll(rows, row => row.Value.uitextI.text));
+
+		RunUntil(() => rows[1].Value.uitextI.text == "35");
+		EngineLoop.Run(2f);
+		Assert.Equal("Balcony Shot", screen.GameName.uitextI.text);
+		Assert.Equal("Brazil", screen.LevelName.uitextI.text);
+		Assert.Equal(new[] { "Score", "Time" }, System.Array.ConvertAll(rows, row => row.Key.uitextI.text));
+		Assert.Equal(new[] { "2500", "35" }, System.Array.ConvertAll(rows, row => row.Value.uitextI.text));
+		Assert.True(screen.GetScore(2).Value.uitextI.hidden);
+		Assert.Equal("SilverMedal.png", Image(screen.MedalTex));
+		Assert.False(screen.MedalTex.texture.hidden);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void LevelCompleteRetriesThenLevelSelectLeavesForTheGamesLevelSelect()
+	{
+		Game game = InGame();
+		Summary(game);
+		Press(LvlCompleteState.UIScreen.RetryBtn);
+		Settle(BalconyShotState.Instance);
+		Assert.Equal(new[] { "Retry" }, game.m_Calls);
+
+		Summary(game);
+		Press(LvlCompleteState.UIScreen.LevelSelectBtn);
+		Settle(LvlSelectState.Instance);
+		Assert.Equal(new[] { "Retry", "Exit" }, game.m_Calls);
+		Assert.Equal(PluginManager.eGameType.BALCONY_SHOT, LvlSelectState.gameType);
+		Assert.Same(MainMenuState.Instance, GameStateManager.Instance.getState(1));
+		Assert.Equal(2, GameStateManager.Instance.getCurrentStateTotal());
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void LevelCompleteLeaderboardAsksASignedOutPlayerToSignInAndExitLeavesForTheMainMenu()
+	{
+		Game game = InGame();
+		Summary(game);
+		Press(LvlCompleteState.UIScreen, "LeaderboardBtn");
+		Settle(PopupState.Instance);
+		UIPopupScreen popup = PopupState.Instance.PopupScreen;
+		Assert.Equal("Leaderboards", popup.PopupTitle.uitextI.text);
+		Assert.Equal(new[] { "Log in", "Maybe later" }, new[] { popup.Btn1Title.uitextI.text, popup.Btn2Title.uitextI.text });
+		PopupState.PopMe(null);
+		Settle(LvlCompleteState.Instance);
+
+		Press(LvlCompleteState.UIScreen.ExitBtn);
+		Settle(MainMenuState.Instance);
+		Assert.Equal(new[] { "Exit" }, game.m_Calls);
+		Assert.Equal(1, GameStateManager.Instance.getCurrentStateTotal());
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void TalkingHeadTellsOfEachNewAwardInTurnSharesItThenLevelCompleteFollows()
+	{
+		Game game = InGame();
+		Finish(game, 1200);
+		game.AwardAchievement(PluginManager.eAchievement.SkilledShooter);
+		Finish(game, 2500);
+		ScoreManager scores = game.scoreManager;
+		scores.GrantXP(scores.GetNextXPThreshold() - scores.GetXP(), "test");
+		string rank = scores.GetRankTitle().Translate();
+		game.ShowSummaryScreen("Brazil", new[] { "[SCORE]" }, new[] { 2500f });
+		Settle(TalkingHeadState.Instance);
+		UITalkingHeadScreen screen = TalkingHeadState.UIScreen;
+		Assert.Equal("Skilled Shooter", screen.Title.uitextI.text);
+		Press(screen, "FacebookLink");
+
+		Press(screen.Btn2);
+		Assert.Equal("New high score!", screen.Title.uitextI.text);
+		Assert.Equal("You scored 2500, 1300 more than your best before.", screen.Desc.uitextI.text);
+		Press(screen, "TwitterLink");
+
+		Press(screen.Btn2);
+		Assert.Equal("New rank!", screen.Title.uitextI.text);
+		Assert.Equal("You are now " + rank + " with " + scores.GetXP() + " XP.", screen.Desc.uitextI.text);
+		Press(screen, "FacebookLink");
+
+		Press(screen.Btn2);
+		Settle(LvlCompleteState.Instance);
+		Assert.Equal(new[] { "FACEBOOK:I earned the achievement Skilled Shooter!", "TWITTER:I scored 2500 points in Balcony Shot: Brazil!", "FACEBOOK:I reached the rank of " + rank + "!" },
+			SocialNetwork.Posts.ConvertAll(post => post.network + ":" + post.message));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void PauseStopsTimeTheSlidersSetTheVolumesAndResumeStartsTimeAgain()
+	{
+		Game game = InGame();
+		game.ShowPauseScreen();
+		Settle(PauseState.Instance);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.False(game.gameObject.active);
+
+		Tap(350f, 300f);	// a quarter along the music slider
+		Tap(450f, 400f);	// three quarters along the effects slider
+		Assert.Equal(0.25f, AudioManager.Instance.BGMVolume, 2);
+		Assert.Equal(0.75f, AudioManager.Instance.SFXVolume, 2);
+
+		Press(PauseState.PauseScreen, "ResumeBtn");
+		Settle(BalconyShotState.Instance);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(game.gameObject.active);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void PauseResetsTheGameShowsHowToPlayAndLeavesThroughTheMenuForLevelSelect()
+	{
+		Game game = InGame();
+		game.ShowPauseScreen();
+		Settle(PauseState.Instance);
+		Press(PauseState.PauseScreen, "ResetBtn");
+		Settle(BalconyShotState.Instance);
+		Assert.Equal(new[] { "Retry" }, game.m_Calls);
+		Assert.Equal(1f, Time.timeScale);
+
+		game.ShowPauseScreen();
+		Settle(PauseState.Instance);
+		Press(PauseState.PauseScreen, "HowToPlayBtn");
+		Settle(HowToPlayState.Instance);
+		Press(HowToPlayState.HowToPlayScreen, "Btn1");	// back, as the tutorial has been seen
+		Settle(PauseState.Instance);
+		Assert.Equal(0f, Time.timeScale);
+
+		Press(PauseState.PauseScreen.LvlSelectBtn);
+		Settle(LvlSelectState.Instance);
+		Assert.Equal(new[] { "Retry", "Exit" }, game.m_Calls);
+		Assert.Equal(PluginManager.eGameType.BALCONY_SHOT, LvlSelectState.gameType);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void HowToPlayTurnsItsPagesSavesThatTheTutorialWasSeenAndTheLastPageCloses()
+	{
+		Game game = InGame();
+		Assert.False(HowToPlayState.HasTutorialsBeenShown());
+		HowToPlayState.PushMe(null);
+		Settle(HowToPlayState.Instance);
+		UIHowToPlayScreen screen = HowToPlayState.HowToPlayScreen;
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal("YES", "TUTORIALS_ALREADY_SHOWN".Load());
+		Assert.Null("TUTORIALS_ALREADY_SHOWN_SS".Load());
+		Assert.Equal(new[] { "1/5", "Game rules", "Skip", "Next" }, new[] { screen.PageCount.uitextI.text, screen.Title.uitextI.text, screen.Btn1Title.uitextI.text, screen.Btn2Title.uitextI.text });
+		Assert.Equal(StringManager.Get("BALCONYSHOT_HOWTOPLAY_DESC").Split('\n')[0], screen.Desc.uitextI.text);
+		Assert.True(screen.SpecialDesc.hidden);
+
+		for (int page = 2; page <= 5; page++)
+			Press(screen, "Btn2");
+		Assert.Equal(new[] { "5/5", "Specials", "Tut5.png" }, new[] { screen.PageCount.uitextI.text, screen.Title.uitextI.text, Image(screen.Img) });
+		Assert.False(screen.SpecialDesc.hidden);
+
+		Press(screen, "Btn2");
+		Settle(BalconyShotState.Instance);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void NotificationShowsALongTextAPageAtATimeAndItsOkButtonTurnsThePagesThenCloses()
+	{
+		new GameObject("UI").AddComponent<UI>();
+		m_Scenes["PopupMenu"] = PopupMenu;
+		PopupState.CreateAndPushNotification("[No Network]", "One\nTwo\nThree\nFour\nFive");
+		Settle(PopupState.Instance);
+		UIPopupScreen screen = PopupState.Instance.PopupScreen;
+		Assert.Equal("No network connection. Please try again later.", screen.PopupTitle.uitextI.text);
+		Assert.True(screen.Btn1.btn.hidden);
+		Assert.Equal("OK", screen.Btn2Title.uitextI.text);
+		Assert.Equal("One\nTwo", screen.PopupText.uitextI.text);
+
+		Press(screen.Btn2);
+		Assert.Equal("Three\nFour\nFive", screen.PopupText.uitextI.text);
+		Assert.True(GameStateManager.Instance.isStateActive(PopupState.Instance));
+		Press(screen.Btn2);
+		EngineLoop.RunFrames(5);
+		Assert.False(GameStateManager.Instance.doesStateExistOnStack(PopupState.Instance));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void DialogAnswersYesOrNoThroughItsTwoButtons()
+	{
+		new GameObject("UI").AddComponent<UI>();
+		m_Scenes["PopupMenu"] = PopupMenu;
+		List<string> answers = new List<string>();
+		PopupState.CreateAndPushDialog("[SKIP TUTORIALS]", "[SKIP TUTS TEXT]", false, () => answers.Add("yes"), () => answers.Add("no"));
+		Settle(PopupState.Instance);
+		UIPopupScreen screen = PopupState.Instance.PopupScreen;
+		Assert.Equal(new[] { "Yes", "No" }, new[] { screen.Btn1Title.uitextI.text, screen.Btn2Title.uitextI.text });
+		Assert.False(screen.Btn1.btn.hidden);
+
+		Press(screen.Btn1);
+		Press(screen.Btn2);
+		Assert.Equal(new[] { "yes", "no" }, answers);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
