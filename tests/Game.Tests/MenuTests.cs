@@ -33,8 +33,6 @@ public class MenuTests : EngineTest
 	public override void Dispose()
 	{
 		Application.SceneLoader = null;
-		// a level select left open listens to the network
-		PluginManager.networkConnectionIsOnline -= LvlSelectState.UpdateRanks;
 		Environment.SetEnvironmentVariable("FEED_URL", null);
 		Leaderboard.Clear();
 		SocialNetwork.Reset();
