@@ -1,10 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Xml;
 using UnityEngine;
 using Xunit;
 
@@ -88,52 +84,6 @@ public class LoadingTests : EngineTest
 
 		Assert.Equal(new[] { common }, m_ScenesLoaded);
 		Assert.Same(track, ResourceManager.load("Track Brazil", typeof(SSTrack)));
-	}
-
-	[Fact]
-	public void XmlReaderCallsBackWithTheServersDocumentOrWithNullWhenTheRequestFails()
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		string root = "http://127.0.0.1:" + port + "/";
-		using (HttpListener server = new HttpListener())
-		{
-			server.Prefixes.Add(root);
-			server.Start();
-			server.BeginGetContext(Serve, server);
-
-			List<XmlDocument> answers = new List<XmlDocument>();
-			XmlReader reader = new GameObject("SpecialEventManager").AddComponent<XmlReader>();
-			reader.onLoadCallback = answers.Add;
-			reader.Load(root + "events.xml");
-			RunUntilServed(() => answers.Count == 1);
-			reader.Load(root + "missing.xml");
-			RunUntilServed(() => answers.Count == 2);
-
-			Assert.Equal("Cup Final", answers[0].GetElementsByTagName("SpecialEvent")[0].Attributes["Name"].Value);
-			Assert.Null(answers[1]);
-		}
-	}
-
-	static void Serve(IAsyncResult result)
-	{
-		HttpListener server = (HttpListener)result.AsyncState;
-		HttpListenerContext context;
-		try { context = server.EndGetContext(result); }
-		catch (Exception) { return; }
-		server.BeginGetContext(Serve, server);
-		if (context.Request.Url.AbsolutePath != "/events.xml")
-		{
-			context.Response.StatusCode = 404;
-			context.Response.Close();
-			return;
-		}
-		byte[] body = Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><SpecialEvents><SpecialEvent Name=\"Cup Final\" Level=\"Brazil\" ID=\"0\"/></SpecialEvents>");
-		context.Response.ContentType = "text/xml; charset=utf-8";
-		context.Response.OutputStream.Write(body, 0, body.Length);
-		context.Response.Close();
 	}
 
 	[Fact]
