@@ -382,6 +382,7 @@ public class TrickShot : RBStateBasedGame
 	}
 	
 	public override void StartLoadLevel(string name){
+		levelOverride = m_TrickShotLevel = name;
 		LvlSelectState.Instance.StartCoroutine(LoadLevelRoutine(name));
 	}
 	
