@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 // A Trick Shot level built in place of its scene: the ball sits at the origin under a camera looking along +z,
-// the obstacles a test adds go below it, and the game is driven from its start to the first aim.
+// the obstacles a test adds go below it, and the game is driven from its start through the level's choice to the first aim.
 public class TrickShotTests : EngineTest
 {
 	TrickShot m_Game;
@@ -29,7 +29,10 @@ public class TrickShotTests : EngineTest
 	{
 		GameObject ball = Make(name, pos, parent);
 		ball.layer = LayerMask.NameToLayer("TSSoccerBall");
-		ball.AddComponent<SphereCollider>().radius = 0.5f;
+		SphereCollider sphere = ball.AddComponent<SphereCollider>();
+		sphere.radius = 0.5f;
+		// a bouncy ball: the obstacles read its velocity after the bounce
+		sphere.sharedMaterial = new PhysicMaterial { bounciness = 1f };
 		ball.AddComponent<Rigidbody>();
 		AddVisible<TSSoccerBall>(ball);
 		ball.AddComponent<BallEvents>();
@@ -45,12 +48,37 @@ public class TrickShotTests : EngineTest
 		return prefab;
 	}
 
+	// the blinking corners, on the layer taps reach
+	static GameObject MakeCorners(string name)
+	{
+		return MakePrefab(name, () =>
+		{
+			GameObject c = new GameObject();
+			c.layer = 12;
+			BoxCollider box = c.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = new Vector3(1f, 1f, 0.2f);
+			AddVisible<TouchCorner>(c);
+			return c;
+		});
+	}
+
 	static void Touch(Vector2 screenPos)
 	{
 		Input.TouchDown(0, screenPos);
 		EngineLoop.Step();
 		Input.TouchUp(0);
 		EngineLoop.RunFrames(2);
+	}
+
+	static void TapCorners()
+	{
+		Touch(Camera.main.WorldToScreenPoint(Object.FindObjectOfType<TouchCorner>().transform.position));
+	}
+
+	static bool Unlocked(TrickShot.Achievements achievement)
+	{
+		return ScoreManager.Instance.IsAchievementUnlocked((PluginManager.eAchievement)achievement);
 	}
 
 	Vector2 BallOnScreen()
@@ -83,25 +111,17 @@ public class TrickShotTests : EngineTest
 		m_Game.m_DotPrefab = new GameObject("Dot");
 		m_Game.m_DotPrefab.AddComponent<MeshRenderer>();
 		SpawnManager pool = m_Game.gameObject.AddComponent<SpawnManager>();
-		GameObject corners = MakePrefab("TouchCorners", () =>
-		{
-			GameObject c = new GameObject();
-			c.layer = 12;
-			BoxCollider box = c.AddComponent<BoxCollider>();
-			box.isTrigger = true;
-			box.size = new Vector3(1f, 1f, 0.2f);
-			AddVisible<TouchCorner>(c);
-			return c;
-		});
+		GameObject corners = MakeCorners("TouchCorners");
 		GameObject extraBall = MakePrefab("Ball", () => MakeBall("Ball", Vector3.zero));
 		pool.m_PoolData = new[]
 		{
 			new SpawnManager.PoolData { m_Prefab = corners, m_Count = 2 },
 			new SpawnManager.PoolData { m_Prefab = extraBall, m_Count = 2 },
+			new SpawnManager.PoolData { m_Prefab = MakePrefab("SoccerNetSparkle", () => new GameObject().AddComponent<Spawnable>().gameObject), m_Count = 4 },
 		};
 		pool.PopulatePools();
 
-		m_Level = Make("TS_Test", Vector3.zero);
+		m_Level = Make("Vancouver", Vector3.zero);
 		m_Level.AddComponent<GraffitiTouchManager>();
 		m_ShootingLocation = Make("ShootingLocation", Vector3.zero, m_Level.transform);
 		m_Ball = MakeBall("Ball", Vector3.zero, m_Level.transform).GetComponent<TSSoccerBall>();
@@ -121,6 +141,27 @@ public class TrickShotTests : EngineTest
 		AddVisible<ActiveSurface>(wall);
 	}
 
+	// an obstacle on the layer taps reach, set up before it wakes
+	T Obstacle<T>(Vector3 pos, Vector3 size, bool trigger = false, System.Action<T> setup = null) where T : Component
+	{
+		GameObject go = Make(typeof(T).Name, pos, m_ShootingLocation.transform);
+		go.active = false;
+		go.layer = 12;
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = size;
+		box.isTrigger = trigger;
+		T obstacle = AddVisible<T>(go);
+		if (setup != null)
+			setup(obstacle);
+		go.active = true;
+		return obstacle;
+	}
+
+	SoccerNet MakeNet(Vector3 pos)
+	{
+		return Obstacle<SoccerNet>(pos, Vector3.one, true);
+	}
+
 	GameObject MakeBlackHole()
 	{
 		GameObject hole = Make("BlackHole", new Vector3(0f, -4f, 0f), m_ShootingLocation.transform);
@@ -131,15 +172,20 @@ public class TrickShotTests : EngineTest
 		return hole;
 	}
 
-	// from the game's start through level select, settings and the intro to the first aim
+	public override void Dispose()
+	{
+		ValriTec.levelOverride = null;
+		base.Dispose();
+	}
+
+	// the game handed to its state as the loaded scene is, the level chosen in the level select it asks for (which
+	// starts the level's load), then settings and the intro to the first aim
 	void Play()
 	{
+		TrickShotState.Instance.OnLoadComplete(m_Game.gameObject);
 		EngineLoop.RunFrames(2);
-		m_Game.gamestate = TrickShotState.Instance;
-		m_Game.gamestate.environmentManager.Load(m_Level.name, m_Level.name);
-		RunUntil(() => !m_Game.gamestate.environmentManager.isLoading());
-		m_Game.SetState(RBState.Settings);
-		RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.AIMING), 10f);
+		m_Game.StartLoadLevel(m_Level.name);
+		RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.AIMING), 15f);
 		// the camera comes to rest on the ball
 		EngineLoop.Run(2f);
 	}
@@ -268,5 +314,210 @@ public class TrickShotTests : EngineTest
 		RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.BALLSTOP));
 		Assert.False(extra.gameObject.active);
 		Assert.True(extra.m_Dead);
+	}
+
+	[Fact]
+	public void AShotEndsWhenTheBallComesToRestAndTheNextStartsThere()
+	{
+		Make("Floor", new Vector3(0f, -3f, 0f), m_ShootingLocation.transform).AddComponent<BoxCollider>().size = new Vector3(30f, 1f, 4f);
+		Play();
+
+		Shoot(new Vector2(30f, 0f));
+		RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.BALLSTOP));
+		Vector3 rest = m_Ball.transform.position;
+		RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.AIMING));
+
+		Assert.True(rest.x > 1f && rest.y < -1.9f, "rest " + rest);
+		Assert.Equal(rest, m_Ball.transform.position);
+		Assert.Equal(2, m_Game.RemainingShots());
+	}
+
+	[Fact]
+	public void ALevelIsChosenItsGoalsShownAndItIsPlayedToTheSummaryThenRetriedAndLeft()
+	{
+		SoccerNet net = MakeNet(new Vector3(0f, -3f, 0f));
+		SoccerNet far = MakeNet(new Vector3(12f, 6f, 0f));
+		Play();
+		Assert.Equal(PluginManager.eGameType.TRICK_SHOT, LvlSelectState.gameType);
+		Assert.True(GameStateManager.Instance.doesStateExistOnStack(LvlSelectState.Instance));
+		// the intro went to each goal and left a sparkle on it
+		Assert.Equal(new[] { net.transform.position, far.transform.position },
+			m_Game.spawnPool.Outstanding("SoccerNetSparkle").ConvertAll(s => s.transform.position));
+
+		int goal = net.m_BallHitScore + net.OutsideGoalScore;
+		for (int shot = 1; shot <= 3; shot++)
+		{
+			RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.AIMING));
+			Shoot(new Vector2(0f, -100f));
+			RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.BALLSTOP));
+			Assert.Equal(shot * goal, m_Game.GetPoints());
+		}
+		// the shots are used up: the game waits for a tap, then the outro and the summary with the score
+		EngineLoop.Run(5f);
+		Assert.True(m_Game.IsGamePlayState(TrickShot.TSGamePlayState.ENDOFSHOT));
+		Touch(new Vector2(100f, 100f));
+		RunUntil(() => m_Game.GetState() == RBStateBasedGame.State.SummaryScreen);
+		Assert.Equal(3 * goal, LvlCompleteState.score);
+		Assert.Equal(new float[] { 1f, 3 * goal }, LvlCompleteState.statVals);
+		Assert.Equal(m_Level.name, LvlCompleteState.levelName);
+
+		// the summary's Retry and Exit reach the game through its state
+		TrickShotState.Instance.OnMessage(LvlCompleteState.Instance, "RetryGame");
+		RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.AIMING), 10f);
+		Assert.Equal(0, m_Game.GetPoints());
+		Assert.Equal(3, m_Game.RemainingShots());
+		Assert.True(m_Game.controls.ContainsKey("Pause"));
+		TrickShotState.Instance.OnMessage(LvlCompleteState.Instance, "ExitGame");
+		Assert.Empty(m_Game.controls);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void ABigBopBumperBouncesTheBallAsAnActiveSurfaceOnlyOnceATapLightsIt()
+	{
+		BigBopBumper bumper = Obstacle<BigBopBumper>(new Vector3(0f, -3f, 0f), new Vector3(4f, 1f, 1f), false, b =>
+		{
+			b.m_ActiveMat = new Material();
+			b.m_DeactiveMat = new Material();
+			b.m_ChildButtonMat = new Material();
+			Make("Button", b.transform.position, b.transform).AddComponent<MeshRenderer>();
+		});
+		Play();
+		Shoot(new Vector2(0f, -100f));
+		RunUntil(() => m_Ball.rigidbody.velocity.y > 0f);
+		Assert.Equal(0, m_Game.GetPoints());
+
+		RunUntil(() => m_Ball.rigidbody.velocity.y < 0f);
+		Touch(Camera.main.WorldToScreenPoint(new Vector3(1.5f, -3f, 0f)));
+		RunUntil(() => m_Ball.rigidbody.velocity.y > 0f);
+		Assert.Equal(bumper.m_BallHitScore, m_Game.GetPoints());
+		Assert.True(m_Ball.rigidbody.velocity.y >= 2f * ActiveSurface.m_ballDiameter - 1e-3f);
+	}
+
+	[Fact]
+	public void AGoodyBoxBouncesTheBallAndBreaksOnTheSecondHitIntoCoins()
+	{
+		GameObject coin = new GameObject("Coin");
+		coin.AddComponent<SphereCollider>().isTrigger = true;
+		AddVisible<Coin>(coin);
+		m_Game.m_CoinPrefab = EngineLoop.KeepAsPrefab(coin);
+		GoodyBox box = Obstacle<GoodyBox>(new Vector3(0f, -3f, 0f), new Vector3(2f, 1f, 1f), false, b => b.RandomTargetObjects = new[] { coin });
+		Play();
+
+		Shoot(new Vector2(0f, -100f));
+		RunUntil(() => m_Ball.rigidbody.velocity.y > 0f);
+		Assert.True(m_Ball.rigidbody.velocity.y >= 2f * ActiveSurface.m_ballDiameter);
+		Assert.Equal(box.m_BallHitScore, m_Game.GetPoints());
+		Assert.True(box.gameObject.active);
+		RunUntil(() => m_Game.GetPoints() == 2 * box.m_BallHitScore);
+		Assert.Equal(7, m_Game.SpawnedObjectParent.GetComponentsInChildren<Coin>().Length);
+		RunUntil(() => !box.gameObject.active);
+	}
+
+	[Fact]
+	public void AFlytrapEatsTheBallForABonusBallAndItsCornersRaiseTheMultiplier()
+	{
+		Flytrap trap = Obstacle<Flytrap>(new Vector3(0f, -3f, 0f), new Vector3(2f, 1f, 1f));
+		Play();
+		Shoot(new Vector2(0f, -100f));
+		RunUntil(() => m_Ball.HoldingBall());
+		Assert.Equal(3, m_Game.RemainingShots());
+
+		TapCorners();
+		Assert.Equal(trap.m_TouchScore, m_Game.GetPoints());
+		RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.BALLSTOP));
+		Assert.Equal(trap.m_TouchScore + 2 * trap.m_BallHitScore, m_Game.GetPoints());
+		// the next shot starts where this one did
+		RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.AIMING));
+		Assert.Equal(Vector3.zero, m_Ball.transform.position);
+	}
+
+	[Fact]
+	public void ASplitterAtomAbsorbsTheBallAndATapSplitsItIntoThree()
+	{
+		GameObject atom = Make("Atom", new Vector3(0f, -4f, 0f), m_ShootingLocation.transform);
+		atom.layer = 12;
+		SphereCollider trigger = atom.AddComponent<SphereCollider>();
+		trigger.isTrigger = true;
+		trigger.radius = 1.5f;
+		Make("moon1", atom.transform.position, atom.transform);
+		Make("moon2", atom.transform.position, atom.transform);
+		AddVisible<BallSplitterAtom>(atom);
+		Play();
+		Shoot(new Vector2(0f, -100f));
+		EngineLoop.Run(2f);
+		Assert.True((m_Ball.transform.position - atom.transform.position).magnitude < 0.5f);
+
+		// beside its corners
+		Input.TouchDown(0, Camera.main.WorldToScreenPoint(atom.transform.position + new Vector3(1.2f, 0f, 0f)));
+		EngineLoop.Step();
+		Input.TouchUp(0);
+		Assert.False(atom.active);
+		Assert.True(Unlocked(TrickShot.Achievements.ActivateSplitter));
+		Assert.Equal(2, m_Game.spawnPool.CountOutstanding("Ball"));
+		Assert.Equal(m_Ball.MaxVelocity, m_Ball.rigidbody.velocity.magnitude, 3);
+		Assert.True(m_Game.IsBallFlying());
+	}
+
+	[Fact]
+	public void AStickyBoxLitByItsCornersHoldsTheBallForTwoSeconds()
+	{
+		GameObject corners = EngineLoop.KeepAsPrefab(MakeCorners("StickyCorners"));
+		StickyBox box = Obstacle<StickyBox>(new Vector3(0f, -5f, 0f), new Vector3(2f, 1f, 1f), false, b => b._touchCorners = corners);
+		Play();
+		Assert.False(box.collider.enabled);
+
+		Shoot(new Vector2(0f, -100f));
+		TapCorners();
+		Assert.True(box.collider.enabled);
+		RunUntil(() => m_Ball.HoldingBall());
+		float held = Time.time;
+		EngineLoop.RunFrames(2);
+		Assert.Equal(Vector3.zero, m_Ball.rigidbody.velocity);
+		RunUntil(() => !m_Ball.HoldingBall());
+		Assert.InRange(Time.time - held, 1.5f, 2f);
+		Assert.False(box.collider.enabled);
+	}
+
+	[Fact]
+	public void TappingTheNetsCornersScoresWithABonusBallAndTheMultiplierAndVisitsTheCity()
+	{
+		foreach (string city in TrickShot.Levels)
+		{
+			if (city != m_Level.name)
+				"T".Save("TRICKSHOT_HIGHNETHIT_" + city);
+		}
+		SoccerNet net = MakeNet(new Vector3(0f, -3f, 0f));
+		Play();
+		Shoot(new Vector2(0f, -100f));
+		RunUntil(() => Object.FindObjectOfType<TouchCorner>() != null);
+
+		TapCorners();
+		Assert.True(m_Game.IsGamePlayState(TrickShot.TSGamePlayState.BALLSTOP));
+		Assert.Equal(3, m_Game.RemainingShots());
+		Assert.True(Unlocked(TrickShot.Achievements.X2Multiplier));
+		Assert.True(Unlocked(TrickShot.Achievements.VisitAllCities));
+		// the goal still counts as the ball settles, at the raised multiplier
+		RunUntil(() => m_Game.GetPoints() > net.m_BallHitScore);
+		Assert.Equal(net.m_BallHitScore + 2 * (net.m_BallHitScore + net.OutsideGoalScore), m_Game.GetPoints());
+	}
+
+	[Fact]
+	public void TheMultiplierStopsAtFiveAndTheScoreAchievementsComePastTheirMarks()
+	{
+		Play();
+		for (int i = 0; i < 6; i++)
+			m_Game.IncreaseEndMultiplier();
+		Assert.True(Unlocked(TrickShot.Achievements.X5Multiplier));
+
+		m_Game.AddToShotPoint(400);
+		Assert.Equal(2000, m_Game.GetPoints());
+		Assert.False(Unlocked(TrickShot.Achievements.Score2K));
+		m_Game.AddToShotPoint(1);
+		Assert.True(Unlocked(TrickShot.Achievements.Score2K));
+		Assert.False(Unlocked(TrickShot.Achievements.Score5K));
+		m_Game.AddToShotPoint(2600);
+		Assert.Equal(15005, m_Game.GetPoints());
+		Assert.True(Unlocked(TrickShot.Achievements.Score15K));
 	}
 }
