@@ -232,6 +232,11 @@ namespace UnityEngine
 			if ((object)obj == null || obj.m_Destroyed) return;
 			if (obj is GameObject go)
 			{
+				// as Unity, every script of the object is disabled before any is destroyed
+				if (go.m_Active)
+					foreach (Component c in go.m_Components.ToArray())
+						OnDeactivated(c);
+				go.m_Active = false;
 				foreach (Transform child in go.transform.Children())
 					DestroyNow(child.gameObject);
 				foreach (Component c in go.m_Components.ToArray())
