@@ -62,9 +62,11 @@ public class SplineData : ScriptableObject
 		return m_TransparentDuration + m_ShowDuration + m_PrepareDuration;
 	}
 	
+	// The instance stands in front of the gesture camera, where the other gestures are shown.
 	public GameObject CreateSplineInstance(string name, bool active)
 	{
 		GameObject obj = new GameObject(name);
+		obj.transform.position = SSGestureManager.GestureCam.transform.position + new Vector3(0.0f, 0.0f, 5.0f);
 		obj.active = false;
 		obj.AddComponent<SplineRenderer>().m_Data = this;
 		obj.active = active;
