@@ -1,17 +1,43 @@
 using UnityEngine;
 using Xunit;
 
-// Street Style. The spline a curve gesture follows; and the juggle rings: the test builds what the game's
-// scene holds for them (the game under its state with its tuning and sounds, the HUD's points text, the ball,
-// the animation set naming the ring and ring-meter prefabs), and puts a ring where an animation's hit event does.
+// Street Style. The spline a curve gesture follows; then the game: the test builds what the level's, the game's,
+// the HUD's and the tutorial's scenes hold and the prefabs and track the game is given (MakeGame), and either hands
+// the game to its state to be played with touches, or keeps its round from running and puts gestures in play itself.
 public class StreetStyleTests : EngineTest
 {
 	StreetStyle m_Game;
+	StreetStyleVariables m_Tweak;
+	SSTrack m_Track;
+
+	// the summary's screens belong to the menus: here the summary only takes its place on the stack
+	class Summary : TalkingHeadState
+	{
+		public override YieldInstruction OnAdd() { return null; }
+	}
+
+	public StreetStyleTests()
+	{
+		Random.seed = 7;
+		InputManager.isTouchEnabled = true;
+		LvlSelectState.gameType = PluginManager.eGameType.STREET_STYLE;
+		ValriTec.levelOverride = "Argentina";
+		Application.SceneLoader = (name, index, additive) =>
+		{
+			if (name == UIStreetStyleHUD.UIName) Hud();
+			else if (name == "HowToPlayMenu") HowToPlayMenu();
+			else return false;
+			return true;
+		};
+	}
 
 	// the game goes before the camera it reads when it is destroyed
 	public override void Dispose()
 	{
 		if (m_Game != null) Object.DestroyImmediate(m_Game.gameObject);
+		Application.SceneLoader = null;
+		LvlSelectState.gameType = PluginManager.eGameType.BALCONY_SHOT;
+		ValriTec.levelOverride = null;
 		base.Dispose();
 	}
 
@@ -56,77 +82,311 @@ public class StreetStyleTests : EngineTest
 		Assert.Equal(new Vector3(3f, 4f, 0f), data.closestPointOnSpline(new Vector3(5f, 6f, 0f)));
 	}
 
-	StreetStyle MakeGame()
+	static GameObject Node(string name, GameObject parent, float x = 0f, float y = 0f, float z = 0f)
 	{
-		GameObject camera = new GameObject("Main Camera");
+		GameObject go = new GameObject(name);
+		if (parent != null) go.transform.parent = parent.transform;
+		go.transform.position = new Vector3(x, y, z);
+		return go;
+	}
+
+	static T Add<T>(string name, GameObject parent) where T : Component
+	{
+		return Node(name, parent).AddComponent<T>();
+	}
+
+	static UITextureGO Texture(string name, GameObject parent)
+	{
+		UITextureGO texture = Add<UITextureGO>(name, parent);
+		texture.filename = name + ".png";
+		return texture;
+	}
+
+	// a prefab with a renderer and the named children, each with one
+	static GameObject Prefab(string name, params string[] children)
+	{
+		GameObject go = new GameObject(name);
+		go.AddComponent<MeshRenderer>();
+		foreach (string child in children)
+			Add<MeshRenderer>(child, go);
+		return EngineLoop.KeepAsPrefab(go);
+	}
+
+	// the HUD's scene: points, clock, the trick meter with its ball and the three stars
+	static GameObject Hud()
+	{
+		GameObject hud = Node(UIStreetStyleHUD.UIName, null);
+		Add<UITextGO>("PointsTxt", hud);
+		Add<UITextGO>("TimeTxt", Texture("ClockImg", hud).gameObject);
+		UIProgressBarGO bar = Add<UIProgressBarGO>("ScoreBar", Node("ScoreBarEmpty", hud));
+		bar.filename = "ScoreBar.png";
+		UITextureGO ball = Texture("ScoreBall", bar.gameObject);
+		ball.gameObject.AddComponent<UIAnchor>();
+		ball.gameObject.AddComponent<BallFlapControl>().m_Data = ScriptableObject.CreateInstance<BallFlapControlSO>();
+		foreach (string wing in new[] { "LWP", "RWP", "LWGP", "RWGP" })
+			Node(wing, ball.gameObject);
+		Texture("Glow", ball.gameObject);
+		foreach (string star in new[] { "Easy", "Medium", "Hard" })
+		{
+			UITextureGO marker = Texture("ThresholdMarker_" + star, hud);
+			marker.gameObject.AddComponent<UIAnchor>();
+			marker.gameObject.AddComponent<UIResizer>();
+		}
+		return hud;
+	}
+
+	// the tutorial's scene: the screen with its two buttons' titles, the back button and the specials' text
+	static GameObject HowToPlayMenu()
+	{
+		GameObject menu = Node("HowToPlayMenu", null);
+		menu.AddComponent<UIHowToPlayScreen>();
+		GameObject root = Node("HowToPlayMenuRoot", menu);
+		Add<UITextGO>("Title", Node("Btn1", root));
+		Add<UITextGO>("Title", Node("Btn2", root));
+		Add<UIElementGO>("BackButton", menu);
+		Add<UIElementGO>("SpecialDesc", menu);
+		return menu;
+	}
+
+	static SSAnimation.AnimationInfo Info(string name, params float[] hits)
+	{
+		SSAnimation.AnimationInfo info = new SSAnimation.AnimationInfo { m_Name = name };
+		info.GuessTransition();
+		info.m_Hits = System.Array.ConvertAll(hits, t => new SSAnimation.TimeSpace { m_Time = t });
+		return info;
+	}
+
+	static SSComboSequence Combo(string name, SSTrack.Difficulty difficulty, SSComboSequence.AnimationDetails details)
+	{
+		SSComboSequence combo = ScriptableObject.CreateInstance<SSComboSequence>();
+		combo.name = name;
+		combo.m_Difficulty = difficulty;
+		combo.m_Animations = new[] { details };
+		return combo;
+	}
+
+	// the launch's curve: 2 across the gesture camera's view, left to right
+	static SplineData Line()
+	{
+		SplineData data = ScriptableObject.CreateInstance<SplineData>();
+		data.name = "Line";
+		data.m_Segments = new[] { new Vector3(-1f, 0f, 0f), new Vector3(1f, 0f, 0f) };
+		return data;
+	}
+
+	// What the level's, the game's and the HUD's scenes hold, the prefabs the animation set names and a track:
+	// a launch along a curve, juggles on the idle's hits and one trick with a ring.
+	StreetStyle MakeGame(bool play)
+	{
+		GameObject camera = Node("Main Camera", null, 0f, 1f, -10f);
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
-		camera.transform.position = new Vector3(0f, 1f, -10f);
-		new GameObject("Ball").transform.position = new Vector3(0f, 1f, 0f);
-		GameObject guy = new GameObject("StreetStyleGuy");
-		new GameObject("Locator_Guy1");
 		new GameObject("UI").AddComponent<UI>();
 		new GameObject("FXManager").AddComponent<FXManager>();
 
-		GameObject go = new GameObject("StreetStyleGame");
-		go.transform.parent = StreetStyleState.Instance.transform;
-		StreetStyle game = m_Game = go.AddComponent<StreetStyle>();
-		game.enabled = false; // its round does not run: the rings are put in play by the test
-		game.m_SSTweak = ScriptableObject.CreateInstance<StreetStyleVariables>();
-		game.m_SSTweak.m_JugglePointCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+		GameObject level = Node("SS_Argentina", null);
+		Node("Locator_GameStartCamFrom", level, 0f, 3f, -14f);
+		Node("Locator_Guy1", level);
+		Node("SS_ShadowPlane", level);
+		Node("SS_ShadowSource", level, 0f, 10f, 0f);
+		// three cameras, the middle one never picked; the level's lights come on at the first star; a wall takes the colours
+		for (int i = 1; i <= 3; i++)
+		{
+			SSCameraStatic view = Add<SSCameraStatic>("Locator_Cam" + i, level);
+			view.transform.position = new Vector3(4f * i - 8f, 1f, -8f);
+			view.m_SelectionWeight = i == 2 ? 0f : 1f;
+			view.m_Presentation.m_JugglePosition = new Vector2(0.25f * i, 0.25f);
+		}
+		Node("b1_Lights", Node("Lights", level)).transform.parent.gameObject.AddComponent<ScoreEffectAssigner>();
+		Add<MeshRenderer>("Wall", level).sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "Wall", color = Color.red };
+		level.FindChildByName("Wall").AddComponent<StreetStyleColorControl>();
+
+		GameObject root = Node("StreetStyleGame", null);
+		GameObject guy = Node("fsguy", root);
+		Animation animation = guy.AddComponent<Animation>();
+		Node("BrireRo_Guy", guy).AddComponent<PlaneShadows>();
+		Node("spine_1", guy);
+		Node("spine_3", guy);
+		foreach (string foot in new[] { "lt_foot", "rt_foot" })
+			Add<TrailRenderer>("Foot Trail", Node(foot, guy));
+		GameObject ball = Node("Ball", Node("BallHolder", guy), 0f, 1f, 0f);
+		ball.AddComponent<Rigidbody>().isKinematic = true;
+		ball.AddComponent<PlaneShadows>();
+		ball.AddComponent<StreetStyleBall>();
+
+		SSAnimation set = ScriptableObject.CreateInstance<SSAnimation>();
+		set.m_GuyPrefab = guy;
+		set.m_Info = new[] { Info("Rt_Foot_Idle", 0.5f), Info("Rt_Foot_2_Floor"), Info("Floor_2_Foot"), Info("Floor_End_Good"), Info("Rt_Foot_Flubbin"), Info("Rt_Foot_Trick") };
+		foreach (SSAnimation.AnimationInfo info in set.m_Info)
+			animation.AddClip(new AnimationClip(), info.m_Name);
+		set.m_RingPrefab = Prefab("Ring");
+		set.m_RingPrefab.AddComponent<SSRingGesture>();
+		set.m_RingMasterPrefab = Prefab("RingMaster", "Circle");
+		set.m_RingMasterPrefab.AddComponent<SSRingAssist>().m_Rings = new[] { set.m_RingMasterPrefab.FindChildByName("Circle") };
+		set.m_HoldPrefab = Prefab("HoldBall", "Target", "Timer");
+		Add<ParticleSystem>("Sparks", set.m_HoldPrefab);
+		set.m_HoldPrefab.AddComponent<SSHoldGesture>();
+		set.m_ThumbTargetPrefab = Prefab("ThumbTarget");
+
+		SSComboSequence.AnimationDetails launch = new SSComboSequence.AnimationDetails { Name = "Rt_Foot_Launch", StartTime = 0f };
+		launch.m_GestureTiming = new[] { new SSSubSequence.GestureTiming { m_Gesture = Line() } };
+		SSComboSequence.AnimationDetails trick = new SSComboSequence.AnimationDetails { Name = "Rt_Foot_Trick", StartTime = 0f };
+		trick.m_TapTiming = new[] { new SSSubSequence.TapTiming { m_StartTime = 0.8f } };
+		m_Track = ScriptableObject.CreateInstance<SSTrack>();
+		m_Track.name = "2HComboTestTrack";
+		m_Track.m_Length = 20;
+		m_Track.m_ComboSequences = new[] { Combo("Launch", SSTrack.Difficulty.Launch, launch), Combo("Trick", SSTrack.Difficulty.VeryEasy, trick) };
+		m_Track.m_ComboSequences[1].m_ComboLocationInclusion[SSTrackPlayer.GAME_SCENE_INDEX_TO_GESTURE_EDITOR_SCENE_INDEX[1]] = SSComboSequence.LocationComboInclusion.YesUnlockable;
+		GameObject resources = new GameObject("streetstyle");
+		resources.AddComponent<ResourceList>().m_Resources = new Object[] { m_Track };
+		resources.GetComponent<ResourceList>().Register();
+
+		m_Tweak = ScriptableObject.CreateInstance<StreetStyleVariables>();
+		m_Tweak.m_JugglePointCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+		m_Tweak.m_trickMeterPointThresholds = new[] { 0, 500, 1000, 2000 };
+		StreetStyle game = m_Game = root.AddComponent<StreetStyle>();
+		game.m_SSTweak = m_Tweak;
 		game.m_BSSounds = ScriptableObject.CreateInstance<BalconyShotSounds>();
+		game.m_Animation = set;
+		game.m_Colors = ScriptableObject.CreateInstance<SSMasterColor>();
+		game.m_Colors.m_Default.m_Color[0].m_Array = new[] { Color.black, Color.white };
+		StreetStyleState.Instance.gameStateStatus = GameState.eGameStateStatus.STATE_ACTIVE;
+		if (play)
+		{
+			new GameObject("TalkingHeadState").AddComponent<Summary>();
+			StreetStyleState.Instance.OnLoadComplete(root);
+			return game;
+		}
+
+		// its round does not run: the gestures are put in play by the test
+		game.enabled = false;
+		root.transform.parent = StreetStyleState.Instance.transform;
 		game.scoreManager.StartGame(game.GetGameName(), "Argentina");
 		game.SetupHUD();
-
-		GameObject hud = new GameObject(UIStreetStyleHUD.UIName);
-		GameObject points = new GameObject("PointsTxt");
-		points.transform.parent = hud.transform;
-		points.AddComponent<UITextGO>();
-
-		GameObject ring = new GameObject("Ring");
-		ring.AddComponent<MeshRenderer>();
-		ring.AddComponent<SSRingGesture>();
-		GameObject meter = new GameObject("RingMaster");
-		meter.AddComponent<MeshRenderer>();
-		GameObject circle = new GameObject("Circle");
-		circle.transform.parent = meter.transform;
-		circle.AddComponent<MeshRenderer>();
-		meter.AddComponent<SSRingAssist>().m_Rings = new[] { circle };
-		ring.SetActiveRecursively(false);
-		meter.SetActiveRecursively(false);
-		SSAnimation set = ScriptableObject.CreateInstance<SSAnimation>();
-		set.m_RingPrefab = ring;
-		set.m_RingMasterPrefab = meter;
-		set.m_GuyPrefab = guy;
+		Hud();
 		new GameObject("SSAnimationPlayer").AddComponent<SSAnimationPlayer>().Set(set);
-		// the game takes the ring meter out of its prefab, active as a prefab's instance is
-		SSGestureManager.ringMaster.gameObject.SetActiveRecursively(true);
+		SSColorManager.Set(game.m_Colors, true);
 		return game;
+	}
+
+	// where a finger touches a point the gesture camera shows
+	static Vector2 OnScreen(Vector3 gestureWorld)
+	{
+		Vector2 pixel = SSGestureManager.GestureCam.WorldToScreenPoint(gestureWorld);
+		Assert.True(new Rect(0f, 0f, Screen.width, Screen.height).Contains(pixel), gestureWorld + " is off the screen");
+		return pixel;
+	}
+
+	// the curve of the track's launch, once it shows
+	static SplineRenderer Launch()
+	{
+		SplineRenderer launch = null;
+		RunUntil(() => (launch = Object.FindObjectOfType(typeof(SplineRenderer)) as SplineRenderer) != null);
+		return launch;
+	}
+
+	// a finger on the curve's target (there from the curve's first frame) that goes along with it until the curve is done
+	static void Trace(SplineRenderer curve)
+	{
+		EngineLoop.Step();
+		Input.TouchDown(0, OnScreen(curve.getTargetPos()));
+		while (!curve.isDone())
+		{
+			EngineLoop.Step();
+			Input.TouchMove(0, OnScreen(curve.getTargetPos()));
+		}
+		Input.TouchUp(0);
+		EngineLoop.Step();
+	}
+
+	// a finger on the ring meter, on for a frame
+	static void Tap()
+	{
+		Input.TouchDown(0, OnScreen(SSGestureManager.ringMaster.transform.position));
+		EngineLoop.Step();
+		Input.TouchUp(0);
+		EngineLoop.Step();
+	}
+
+	// taps the ring meter when a ring is at its hit
+	static void TapPerfectRings()
+	{
+		foreach (SSRingGesture ring in SSGestureManager.Instance.GetRingList())
+			if (ring != null && ring.CanTouch() && ring.GetPointRatio() >= 1f)
+			{
+				Tap();
+				return;
+			}
+	}
+
+	// the round under way: the level loaded, the intro over (the tutorial seen before), the launch traced
+	StreetStyle Play()
+	{
+		"YES".Save("TUTORIALS_ALREADY_SHOWN_SS");
+		StreetStyle game = MakeGame(true);
+		RunUntil(() => game.GetState() == RBStateBasedGame.State.Playing, 10f);
+		Trace(Launch());
+		return game;
+	}
+
+	// waits for a ring at its hit and taps it; the points it brought
+	static int Juggle(StreetStyle game)
+	{
+		int before = game.GetPoints();
+		RunUntil(() => { TapPerfectRings(); return game.GetPoints() > before; }, 3f);
+		return game.GetPoints() - before;
+	}
+
+	[Fact]
+	public void ARoundIsPlayedFromTheLaunchThroughItsRingsToTheSummaryThenRetriedAndLeft()
+	{
+		StreetStyle game = MakeGame(true);
+		m_Tweak.m_BronzePointThresholds[0] = 1000;
+		RunUntil(() => game.GetState() == RBStateBasedGame.State.Intro, 10f);
+
+		// the first time, the tutorial stops the game until it is closed
+		RunUntil(() => game.GetState() == RBStateBasedGame.State.Tutorial, 10f);
+		RunUntil(() => GameStateManager.Instance.isStateActive(HowToPlayState.Instance));
+		Assert.Equal(0f, Time.timeScale);
+		HowToPlayState.Instance.onTouchButton1(null);
+		RunUntil(() => game.GetState() == RBStateBasedGame.State.Playing);
+
+		// the clock starts once the launch is traced; every ring is then tapped at its hit until the clock runs out
+		Trace(Launch());
+		float clockStart = Time.time;
+		Assert.True(game.GetPoints() > 0);
+		RunUntil(() => { TapPerfectRings(); return game.GetState() == RBStateBasedGame.State.SummaryScreen; }, 60f);
+		Assert.True(Time.time - clockStart >= m_Track.m_Length);
+		Assert.Equal(game.GetPoints(), LvlCompleteState.score);
+		Assert.Equal(ValriTec.MedalLevel.BRONZE, LvlCompleteState.medal);
+		Assert.Equal(ValriTec.MedalLevel.BRONZE, ScoreManager.Instance.GetMedalFor(PluginManager.eScoreMode.STREET_STYLE_1));
+		RunUntil(() => GameStateManager.Instance.isStateActive(TalkingHeadState.Instance));
+
+		// the summary's retry starts a new round; leaving it stops the game and takes its gestures away
+		TalkingHeadState.PopMe(null);
+		StreetStyleState.Instance.OnMessage(TalkingHeadState.Instance, "RetryGame");
+		RunUntil(() => game.GetState() == RBStateBasedGame.State.Playing, 15f);
+		Assert.Equal(0, game.GetPoints());
+		StreetStyleState.Instance.OnMessage(TalkingHeadState.Instance, "ExitGame");
+		Assert.Equal(RBStateBasedGame.State.Idle, game.GetState());
+		RunUntil(() => GameObject.Find("GestureManager") == null);
+		Assert.Equal(60f, Camera.main.fieldOfView);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	// the ring's hit comes JuggleTimeToShowHint after it starts; the finger lands on the ring meter
 	static SSRingGesture RingHitAt(float hitTime)
 	{
 		GameObject ring = (GameObject)Object.Instantiate(SSAnimationPlayer.Instance.GetRingPrefab());
-		ring.SetActiveRecursively(true);
 		SSRingGesture gesture = ring.GetComponent<SSRingGesture>();
 		gesture.Set(hitTime - SSGestureManager.JuggleTimeToShowHint, Vector3.zero);
 		return gesture;
 	}
 
-	static void Tap()
-	{
-		Vector2 meter = SSGestureManager.GestureCam.WorldToScreenPoint(SSGestureManager.ringMaster.transform.position);
-		Input.TouchDown(0, meter);
-		EngineLoop.Step();
-		Input.TouchUp(0);
-		EngineLoop.Step();
-	}
-
 	[Fact]
 	public void ARingTouchedAtItsHitScoresPerfectAndOneTouchedTooEarlyIsAFalseHit()
 	{
-		StreetStyle game = MakeGame();
+		StreetStyle game = MakeGame(false);
 		SSGestureManager manager = SSGestureManager.Instance;
 
 		float hit = Time.time + 2f;
@@ -146,5 +406,140 @@ public class StreetStyleTests : EngineTest
 		Assert.Equal(SSRingGesture.State.FAIL, ring.state);
 		Assert.Equal(game.tweak.m_JugglePoints, game.GetPoints());
 		Assert.Equal(0, manager.GetTapStreak());
+	}
+
+	// a hold put in play as a combo's hold timing puts it: its ball shows after the hint and the preparation
+	static SSHoldGesture Hold()
+	{
+		SSHoldGesture hold = ((GameObject)Object.Instantiate(SSAnimationPlayer.Instance.GetHoldPrefab())).GetComponent<SSHoldGesture>();
+		hold.Set(new SSSubSequence.HoldTiming(), Time.time);
+		return hold;
+	}
+
+	[Fact]
+	public void AFingerHeldOnTheBallForTheHoldTimeScoresAndOneLiftedEarlyFails()
+	{
+		StreetStyle game = MakeGame(false);
+		SSHoldGesture hold = Hold();
+		RunUntil(() => hold.state == SSHoldGesture.State.GO);
+		Input.TouchDown(0, OnScreen(hold.transform.position));
+		RunUntil(() => hold.state != SSHoldGesture.State.GO, 0.6f);
+		Input.TouchUp(0);
+
+		Assert.Equal(SSHoldGesture.State.SUCCESS, hold.state);
+		Assert.Equal(100, game.GetPoints());
+		Assert.Equal(1, SSGestureManager.Instance.GetTapStreak());
+
+		hold = Hold();
+		RunUntil(() => hold.state == SSHoldGesture.State.GO);
+		Input.TouchDown(0, OnScreen(hold.transform.position));
+		EngineLoop.Run(0.4f);
+		Input.TouchUp(0);
+		RunUntil(() => hold.state != SSHoldGesture.State.GO);
+
+		Assert.Equal(SSHoldGesture.State.FAIL, hold.state);
+		Assert.Equal(100, game.GetPoints());
+		Assert.Equal(0, SSGestureManager.Instance.GetTapStreak());
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	// a curve put in play as a combo's gesture timing puts it: its target waits at the start, then moves along it
+	static SplineRenderer Curve(bool launch)
+	{
+		SSCurveGesture curve = new GameObject("Line").AddComponent<SSCurveGesture>();
+		curve.Set(new SSSubSequence.GestureTiming { m_Gesture = Line() }, Time.time);
+		if (launch) curve.UseAsLaunchGesture();
+		SplineRenderer renderer = null;
+		RunUntil(() => (renderer = curve.GetComponentInChildren<SplineRenderer>()) != null);
+		return renderer;
+	}
+
+	[Fact]
+	public void AFingerThatFollowsTheTargetScoresByTheTimeItStaysOnIt()
+	{
+		StreetStyle game = MakeGame(false);
+		Trace(Curve(false));
+		int whole = game.GetPoints();
+		Assert.InRange(whole, 95, 100);
+
+		// the finger lets go halfway along
+		SplineRenderer curve = Curve(false);
+		EngineLoop.Step();
+		Input.TouchDown(0, OnScreen(curve.getTargetPos()));
+		RunUntil(() => curve.getTargetPos().x >= curve.transform.position.x);
+		Input.TouchUp(0);
+		RunUntil(() => curve.isDone());
+		EngineLoop.Step();
+		Assert.InRange(game.GetPoints() - whole, 45, 55);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void ALaunchCurveSlowsTimeUntilTouchedAndFlubsTheComboWhenItIsNot()
+	{
+		StreetStyle game = MakeGame(false);
+		SplineRenderer curve = Curve(true);
+		RunUntil(() => Time.timeScale < 1f, 3f);
+		Assert.Equal(m_Tweak.m_BulletTimeRate, Time.timeScale);
+
+		RunUntil(() => curve.isDone(), m_Tweak.m_BulletTimeLength + 0.1f);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(SSGestureManager.Instance.QualifyForComboFail());
+		Assert.Equal(0, game.GetPoints());
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void JugglesInAStreakRaiseTheMeterPastItsStarsAndTheTierThatStartsATrickWhichUnlocksElsewhere()
+	{
+		StreetStyle game = Play();
+		SSGestureManager manager = SSGestureManager.Instance;
+		StreetStyleTrackControl track = game.GetComponentInChildren<StreetStyleTrackControl>();
+		UIStreetStyleHUD hud = UIStreetStyleHUD.Instance;
+		Assert.Equal(200, Juggle(game));
+		int clock = track.GetTimeRemaining();
+
+		// 600 points of progression: past the meter's first star, which lights, and the level-up adds time
+		Assert.Equal(300, Juggle(game));
+		Assert.True(track.GetTimeRemaining() > clock);
+		Assert.Equal(Color.white, hud.GetEasyThresholdMarker().texture.color);
+		Assert.NotEqual(Color.white, hud.GetMediumThresholdMarker().texture.color);
+		EngineLoop.Step();
+		Assert.InRange(hud.GetScoreBallFlap().m_DesiredHeight, 2f / 9f, 5f / 9f);
+
+		// the streak's bonus stops at 250; at 1000 the next tier starts the trick
+		Assert.Equal(350, Juggle(game));
+		Assert.Equal(SSGestureManager.ProgressionTier.InitJuggleOnly, manager.currentProgressionTier);
+		Assert.Equal(350, Juggle(game));
+		Assert.Equal(SSGestureManager.ProgressionTier.EasyTrick, manager.currentProgressionTier);
+		RunUntil(() => SSAnimationPlayer.Instance.isPlaying("Rt_Foot_Trick"));
+
+		// done here, where it is in from the start, it is unlocked for the level where it has to be
+		RunUntil(() => { TapPerfectRings(); return PlayerPrefs.HasKey("SS_Combo_Unlocked_Trick"); });
+		Assert.Equal(1, PlayerPrefs.GetInt("SS_Num_Combos_Unlocked"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void AtTheFirstStarTheCameraChangesToOnePickedByWeightAndEachSuccessPushesTheColours()
+	{
+		StreetStyle game = Play();
+		StreetStyleCamera cameras = SSAnimationPlayer.camera;
+		Assert.Equal("Locator_Cam1", cameras.CurrentCamera.name);
+		Assert.Null(GameObject.Find("b1_Lights"));
+		float colour = SSColorManager.Instance.m_Value;
+		Juggle(game);
+		EngineLoop.Run(0.3f);
+		Assert.True(SSColorManager.Instance.m_Value > colour);
+		Assert.Equal(game.m_Colors.m_Default.m_Color[0].m_CachedColor, GameObject.Find("Wall").renderer.sharedMaterial.color);
+
+		// the star's lights come on and the camera goes to the third, the second weighing nothing
+		Juggle(game);
+		RunUntil(() => GameObject.Find("b1_Lights") != null);
+		Assert.Equal("Locator_Cam3", cameras.CurrentCamera.name);
+		RunUntil(() => (Camera.main.transform.position - cameras.CurrentCamera.transform.position).magnitude < 0.01f);
+		Vector3 meter = SSGestureManager.GestureCam.ViewportToWorldPoint(new Vector3(0.75f, 0.25f, 5f));
+		Assert.Equal(meter, SSGestureManager.ringMaster.transform.position);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
