@@ -12,6 +12,12 @@ public class BalconyShotTests : EngineTest
 	readonly BSEnvironmentStatsAsset m_Stats;
 	readonly TargetLocation m_Low, m_High;
 
+	// the summary's screens belong to the menus: here the summary only takes its place on the stack
+	class Summary : TalkingHeadState
+	{
+		public override YieldInstruction OnAdd() { return null; }
+	}
+
 	public BalconyShotTests()
 	{
 		TargetUtility.UnregisterAll();
@@ -96,6 +102,7 @@ public class BalconyShotTests : EngineTest
 		LvlSelectState.gameType = PluginManager.eGameType.BALCONY_SHOT;
 		"YES".Save("TUTORIALS_ALREADY_SHOWN");
 		Hud();
+		new GameObject("TalkingHeadState").AddComponent<Summary>();
 		BalconyShotState.Instance.OnLoadComplete(game);
 	}
 
@@ -228,7 +235,6 @@ public class BalconyShotTests : EngineTest
 		RunUntil(() => launcher.m_ShotState != BallLauncher.State.Shooting, 0.5f);
 	}
 
-	// the summary's screens are scenes of the menus, not built here: their buttons' messages are sent to the level's state as they would
 	[Fact]
 	public void ARoundPlaysFromTheFirstTouchThroughSixtySecondsToTheSummaryWithItsPointsAndMedalAndExitLeavesIt()
 	{
@@ -248,12 +254,14 @@ public class BalconyShotTests : EngineTest
 		Assert.Equal(ValriTec.MedalLevel.SILVER, LvlCompleteState.medal);
 		Assert.Equal(new float[] { 1, 1, 20 }, LvlCompleteState.statVals);
 		// a new achievement: the talking head comes on before the level complete screen
-		Assert.True(GameStateManager.Instance.doesStateExistOnStack(TalkingHeadState.Instance));
+		RunUntil(() => GameStateManager.Instance.isStateActive(TalkingHeadState.Instance));
 
-		BalconyShotState.Instance.OnMessage(null, "ExitGame");
+		// the summary's Exit reaches the game through its state
+		TalkingHeadState.PopMe(null);
+		BalconyShotState.Instance.OnMessage(TalkingHeadState.Instance, "ExitGame");
 		RunUntil(() => UIBalconyShotHUD.Instance == null);
 		Assert.Equal(60f, Camera.main.fieldOfView);
-		Assert.All(EngineLoop.Exceptions, e => Assert.Contains("TalkingHeadState.OnAdd", e.StackTrace));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -521,7 +529,7 @@ public class BalconyShotTests : EngineTest
 		Assert.True(trashcan.m_Lid.collider.enabled);
 		Assert.Empty(EngineLoop.Exceptions);
 
-		BalconyShotState.Instance.OnMessage(null, "RetryGame");
+		BalconyShotState.Instance.OnMessage(PauseState.Instance, "RetryGame");
 		StartRound();
 		Assert.Equal(hung, clothes.transform.position);
 		Assert.Equal(car.transform.parent, clothes.transform.parent);
@@ -607,17 +615,19 @@ public class BalconyShotTests : EngineTest
 		Assert.True(Unlocked(BalconyShot.Achievements.SilverStandard));
 		Assert.False(Unlocked(BalconyShot.Achievements.RoomForImprovement));
 
-		// Retry from the summary; that round's misses would be room for improvement, but it is retried before its end
+		// the summary's Retry plays the level again; that round's misses would be room for improvement,
+		// but it is retried from the pause menu before its end
 		m_Tweak.m_GameLength = 60f;
-		BalconyShotState.Instance.OnMessage(null, "RetryGame");
+		TalkingHeadState.PopMe(null);
+		BalconyShotState.Instance.OnMessage(TalkingHeadState.Instance, "RetryGame");
 		StartRound();
 		Assert.Equal(0, m_Game.GetPoints());
 		Swipe(new Vector3(-12f, 14f, 20f));
-		BalconyShotState.Instance.OnMessage(null, "RetryGame");
+		BalconyShotState.Instance.OnMessage(PauseState.Instance, "RetryGame");
 		StartRound();
 		Assert.False(Unlocked(BalconyShot.Achievements.RoomForImprovement));
 		Assert.Equal(1, scores.HighScoresAsInt(BalconyShot.GameName + " " + BalconyShot.Levels[0] + "_Played"));
-		Assert.All(EngineLoop.Exceptions, e => Assert.Contains("TalkingHeadState.OnAdd", e.StackTrace));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
