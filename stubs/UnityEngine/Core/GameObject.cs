@@ -91,7 +91,7 @@ namespace UnityEngine
 			for (int i = 0; i < list.Count; i++) result.SetValue(list[i], i);
 			return result as Component[] ?? list.ToArray();
 		}
-		public T[] GetComponents<T>() { return ToArray<T>(GetComponents(typeof(Component)), false); }
+		public T[] GetComponents<T>() { return ToArray<T>(GetComponents(typeof(Component))); }
 
 		public Component GetComponentInChildren(Type type)
 		{
@@ -122,7 +122,7 @@ namespace UnityEngine
 		{
 			List<Component> list = new List<Component>();
 			CollectInChildren(typeof(T), includeInactive, list);
-			return ToArray<T>(list.ToArray(), true);
+			return ToArray<T>(list.ToArray());
 		}
 		internal void CollectInChildren(Type type, bool includeInactive, List<Component> list)
 		{
@@ -132,7 +132,7 @@ namespace UnityEngine
 			foreach (Transform child in transform.Children())
 				child.gameObject.CollectInChildren(type, includeInactive, list);
 		}
-		static T[] ToArray<T>(Component[] all, bool already)
+		static T[] ToArray<T>(Component[] all)
 		{
 			List<T> list = new List<T>();
 			foreach (Component c in all)
