@@ -177,7 +177,7 @@ public class MenuTests : EngineTest
 	}
 
 	// Level select: the list clones its item (title, info, flag, lock, level button) once a level.
-	static GameObject LvlSelectMenu()
+	internal static GameObject LvlSelectMenu()
 	{
 		GameObject menu = new GameObject("LvlSelectMenu");
 		menu.AddComponent<UILvlSelectScreen>();
@@ -308,6 +308,18 @@ public class MenuTests : EngineTest
 		return root;
 	}
 
+	// The in-game screens' scenes that a game's state loads with the game, as the other games' tests build them too.
+	internal static void InGameScenes(Dictionary<string, Func<GameObject>> scenes)
+	{
+		scenes["PopupMenu"] = PopupMenu;
+		scenes["LvlSelectMenu"] = LvlSelectMenu;
+		scenes["LvlCompleteMenu"] = LvlCompleteMenu;
+		scenes["TalkingHeadMenu"] = TalkingHeadMenu;
+		scenes["PauseMenu"] = PauseMenu;
+		scenes["HowToPlayMenu"] = HowToPlayMenu;
+		scenes["LeaderBoard"] = () => Subscreen<Board>("LeaderBoard");
+	}
+
 	MainMenuState Boot()
 	{
 		MainMenuScenes();
@@ -336,10 +348,7 @@ public class MenuTests : EngineTest
 		MainMenuScenes();
 		m_Scenes["balconyshot"] = () => Resources("balconyshot");
 		m_Scenes["BalconyShotGame"] = () => new GameObject("BalconyShotGame", typeof(Game));
-		m_Scenes["LvlCompleteMenu"] = LvlCompleteMenu;
-		m_Scenes["TalkingHeadMenu"] = TalkingHeadMenu;
-		m_Scenes["PauseMenu"] = PauseMenu;
-		m_Scenes["HowToPlayMenu"] = HowToPlayMenu;
+		InGameScenes(m_Scenes);
 		// what scene 0 holds
 		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
 		new GameObject("UI").AddComponent<UI>();

@@ -1,31 +1,31 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Street Style. The spline a curve gesture follows; then the game: the test builds what the level's, the game's,
-// the HUD's and the tutorial's scenes hold and the prefabs and track the game is given (MakeGame), and either hands
-// the game to its state to be played with touches, or keeps its round from running and puts gestures in play itself.
+// Street Style. The spline a curve gesture follows; then the game: the test builds what the level's, the game's, the
+// resources', the HUD's and the in-game screens' scenes hold, and either taps a level in the level select, whose game
+// state loads them, to play with touches (Choose), or keeps a game's round from running and puts gestures in play itself (MakeGame).
 public class StreetStyleTests : EngineTest
 {
 	StreetStyle m_Game;
 	StreetStyleVariables m_Tweak;
 	SSTrack m_Track;
-
-	// the summary's screens belong to the menus: here the summary only takes its place on the stack
-	class Summary : TalkingHeadState
-	{
-		public override YieldInstruction OnAdd() { return null; }
-	}
+	readonly Dictionary<string, System.Func<GameObject>> m_Scenes = new Dictionary<string, System.Func<GameObject>>();
 
 	public StreetStyleTests()
 	{
 		Random.seed = 7;
 		InputManager.isTouchEnabled = true;
 		LvlSelectState.gameType = PluginManager.eGameType.STREET_STYLE;
-		ValriTec.levelOverride = "Argentina";
+		MenuTests.InGameScenes(m_Scenes);
+		m_Scenes[UIStreetStyleHUD.UIName] = Hud;
+		m_Scenes["streetstyle"] = Resources;
+		m_Scenes["StreetStyleGame"] = () => Game().gameObject;
 		Application.SceneLoader = (name, index, additive) =>
 		{
-			if (name == UIStreetStyleHUD.UIName) Hud();
-			else if (name == "HowToPlayMenu") HowToPlayMenu();
+			System.Func<GameObject> build;
+			if (m_Scenes.TryGetValue(name, out build)) build();
+			else if (name.StartsWith("SS_")) Level(name);
 			else return false;
 			return true;
 		};
@@ -135,19 +135,6 @@ public class StreetStyleTests : EngineTest
 		return hud;
 	}
 
-	// the tutorial's scene: the screen with its two buttons' titles, the back button and the specials' text
-	static GameObject HowToPlayMenu()
-	{
-		GameObject menu = Node("HowToPlayMenu", null);
-		menu.AddComponent<UIHowToPlayScreen>();
-		GameObject root = Node("HowToPlayMenuRoot", menu);
-		Add<UITextGO>("Title", Node("Btn1", root));
-		Add<UITextGO>("Title", Node("Btn2", root));
-		Add<UIElementGO>("BackButton", menu);
-		Add<UIElementGO>("SpecialDesc", menu);
-		return menu;
-	}
-
 	static SSAnimation.AnimationInfo Info(string name, params float[] hits)
 	{
 		SSAnimation.AnimationInfo info = new SSAnimation.AnimationInfo { m_Name = name };
@@ -174,17 +161,20 @@ public class StreetStyleTests : EngineTest
 		return data;
 	}
 
-	// What the level's, the game's and the HUD's scenes hold, the prefabs the animation set names and a track:
-	// a launch along a curve, juggles on the idle's hits and one trick with a ring.
-	StreetStyle MakeGame(bool play)
+	// what scene 0 holds
+	static void SceneZero()
 	{
 		GameObject camera = Node("Main Camera", null, 0f, 1f, -10f);
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
 		new GameObject("UI").AddComponent<UI>();
 		new GameObject("FXManager").AddComponent<FXManager>();
+	}
 
-		GameObject level = Node("SS_Argentina", null);
+	// the level's scene: the cameras the game picks from, lights and a wall that takes the colours
+	static GameObject Level(string name)
+	{
+		GameObject level = Node(name, null);
 		Node("Locator_GameStartCamFrom", level, 0f, 3f, -14f);
 		Node("Locator_Guy1", level);
 		Node("SS_ShadowPlane", level);
@@ -200,7 +190,29 @@ public class StreetStyleTests : EngineTest
 		Node("b1_Lights", Node("Lights", level)).transform.parent.gameObject.AddComponent<ScoreEffectAssigner>();
 		Add<MeshRenderer>("Wall", level).sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "Wall", color = Color.red };
 		level.FindChildByName("Wall").AddComponent<StreetStyleColorControl>();
+		return level;
+	}
 
+	// the "streetstyle" resources' scene: its list holds the track, a launch along a curve, juggles on the idle's hits and one trick with a ring
+	GameObject Resources()
+	{
+		SSComboSequence.AnimationDetails launch = new SSComboSequence.AnimationDetails { Name = "Rt_Foot_Launch", StartTime = 0f };
+		launch.m_GestureTiming = new[] { new SSSubSequence.GestureTiming { m_Gesture = Line() } };
+		SSComboSequence.AnimationDetails trick = new SSComboSequence.AnimationDetails { Name = "Rt_Foot_Trick", StartTime = 0f };
+		trick.m_TapTiming = new[] { new SSSubSequence.TapTiming { m_StartTime = 0.8f } };
+		m_Track = ScriptableObject.CreateInstance<SSTrack>();
+		m_Track.name = "2HComboTestTrack";
+		m_Track.m_Length = 20;
+		m_Track.m_ComboSequences = new[] { Combo("Launch", SSTrack.Difficulty.Launch, launch), Combo("Trick", SSTrack.Difficulty.VeryEasy, trick) };
+		m_Track.m_ComboSequences[1].m_ComboLocationInclusion[SSTrackPlayer.GAME_SCENE_INDEX_TO_GESTURE_EDITOR_SCENE_INDEX[2]] = SSComboSequence.LocationComboInclusion.YesUnlockable;
+		GameObject resources = new GameObject("streetstyle");
+		resources.AddComponent<ResourceList>().m_Resources = new Object[] { m_Track };
+		return resources;
+	}
+
+	// the game's scene and the prefabs the animation set names
+	StreetStyle Game()
+	{
 		GameObject root = Node("StreetStyleGame", null);
 		GameObject guy = Node("fsguy", root);
 		Animation animation = guy.AddComponent<Animation>();
@@ -228,19 +240,6 @@ public class StreetStyleTests : EngineTest
 		set.m_HoldPrefab.AddComponent<SSHoldGesture>();
 		set.m_ThumbTargetPrefab = Prefab("ThumbTarget");
 
-		SSComboSequence.AnimationDetails launch = new SSComboSequence.AnimationDetails { Name = "Rt_Foot_Launch", StartTime = 0f };
-		launch.m_GestureTiming = new[] { new SSSubSequence.GestureTiming { m_Gesture = Line() } };
-		SSComboSequence.AnimationDetails trick = new SSComboSequence.AnimationDetails { Name = "Rt_Foot_Trick", StartTime = 0f };
-		trick.m_TapTiming = new[] { new SSSubSequence.TapTiming { m_StartTime = 0.8f } };
-		m_Track = ScriptableObject.CreateInstance<SSTrack>();
-		m_Track.name = "2HComboTestTrack";
-		m_Track.m_Length = 20;
-		m_Track.m_ComboSequences = new[] { Combo("Launch", SSTrack.Difficulty.Launch, launch), Combo("Trick", SSTrack.Difficulty.VeryEasy, trick) };
-		m_Track.m_ComboSequences[1].m_ComboLocationInclusion[SSTrackPlayer.GAME_SCENE_INDEX_TO_GESTURE_EDITOR_SCENE_INDEX[1]] = SSComboSequence.LocationComboInclusion.YesUnlockable;
-		GameObject resources = new GameObject("streetstyle");
-		resources.AddComponent<ResourceList>().m_Resources = new Object[] { m_Track };
-		resources.GetComponent<ResourceList>().Register();
-
 		m_Tweak = ScriptableObject.CreateInstance<StreetStyleVariables>();
 		m_Tweak.m_JugglePointCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
 		m_Tweak.m_trickMeterPointThresholds = new[] { 0, 500, 1000, 2000 };
@@ -250,21 +249,36 @@ public class StreetStyleTests : EngineTest
 		game.m_Animation = set;
 		game.m_Colors = ScriptableObject.CreateInstance<SSMasterColor>();
 		game.m_Colors.m_Default.m_Color[0].m_Array = new[] { Color.black, Color.white };
-		StreetStyleState.Instance.gameStateStatus = GameState.eGameStateStatus.STATE_ACTIVE;
-		if (play)
-		{
-			new GameObject("TalkingHeadState").AddComponent<Summary>();
-			StreetStyleState.Instance.OnLoadComplete(root);
-			return game;
-		}
+		return game;
+	}
 
-		// its round does not run: the gestures are put in play by the test
+	// The level chosen in the level select, opened for Street Style by the main menu's button: its item for the level is
+	// tapped, and the game's state loads the resources', the game's and the level's scenes (the loader above builds them).
+	StreetStyle Choose(string levelName)
+	{
+		SceneZero();
+		MenuTests.LvlSelectMenu();
+		MainMenuState.LaunchFreeStyle(null);
+		RunUntil(() => GameStateManager.Instance.isStateActive(LvlSelectState.Instance));
+		UILvlSelectItem.OnBtnClick(LvlSelectState.UIScreen.Level_list.items[System.Array.IndexOf(StreetStyle.Levels, levelName)].GetComponent<UILvlSelectItem>().LvlBtn.btn);
+		RunUntil(() => m_Game != null && m_Game.GetState() != RBStateBasedGame.State.Idle, 10f);
+		return m_Game;
+	}
+
+	// A game whose round does not run, in the level's scene: the gestures are put in play by the test.
+	StreetStyle MakeGame()
+	{
+		SceneZero();
+		ValriTec.levelOverride = "Argentina";
+		Level("SS_Argentina");
+		StreetStyle game = Game();
+		StreetStyleState.Instance.gameStateStatus = GameState.eGameStateStatus.STATE_ACTIVE;
 		game.enabled = false;
-		root.transform.parent = StreetStyleState.Instance.transform;
+		game.transform.parent = StreetStyleState.Instance.transform;
 		game.scoreManager.StartGame(game.GetGameName(), "Argentina");
 		game.SetupHUD();
 		Hud();
-		new GameObject("SSAnimationPlayer").AddComponent<SSAnimationPlayer>().Set(set);
+		new GameObject("SSAnimationPlayer").AddComponent<SSAnimationPlayer>().Set(game.m_Animation);
 		SSColorManager.Set(game.m_Colors, true);
 		return game;
 	}
@@ -323,7 +337,7 @@ public class StreetStyleTests : EngineTest
 	StreetStyle Play()
 	{
 		"YES".Save("TUTORIALS_ALREADY_SHOWN_SS");
-		StreetStyle game = MakeGame(true);
+		StreetStyle game = Choose("Argentina");
 		RunUntil(() => game.GetState() == RBStateBasedGame.State.Playing, 10f);
 		Trace(Launch());
 		return game;
@@ -340,7 +354,8 @@ public class StreetStyleTests : EngineTest
 	[Fact]
 	public void ARoundIsPlayedFromTheLaunchThroughItsRingsToTheSummaryThenRetriedAndLeft()
 	{
-		StreetStyle game = MakeGame(true);
+		StreetStyle game = Choose("USA");
+		Assert.Equal("SS_USA", StreetStyleState.Instance.environmentManager.GetCurrentEnvironment().name);
 		m_Tweak.m_BronzePointThresholds[0] = 1000;
 		RunUntil(() => game.GetState() == RBStateBasedGame.State.Intro, 10f);
 
@@ -359,7 +374,7 @@ public class StreetStyleTests : EngineTest
 		Assert.True(Time.time - clockStart >= m_Track.m_Length);
 		Assert.Equal(game.GetPoints(), LvlCompleteState.score);
 		Assert.Equal(ValriTec.MedalLevel.BRONZE, LvlCompleteState.medal);
-		Assert.Equal(ValriTec.MedalLevel.BRONZE, ScoreManager.Instance.GetMedalFor(PluginManager.eScoreMode.STREET_STYLE_1));
+		Assert.Equal(ValriTec.MedalLevel.BRONZE, ScoreManager.Instance.GetMedalFor(PluginManager.eScoreMode.STREET_STYLE_2));
 		RunUntil(() => GameStateManager.Instance.isStateActive(TalkingHeadState.Instance));
 
 		// the summary's retry starts a new round; leaving it stops the game and takes its gestures away
@@ -386,7 +401,7 @@ public class StreetStyleTests : EngineTest
 	[Fact]
 	public void ARingTouchedAtItsHitScoresPerfectAndOneTouchedTooEarlyIsAFalseHit()
 	{
-		StreetStyle game = MakeGame(false);
+		StreetStyle game = MakeGame();
 		SSGestureManager manager = SSGestureManager.Instance;
 
 		float hit = Time.time + 2f;
@@ -419,7 +434,7 @@ public class StreetStyleTests : EngineTest
 	[Fact]
 	public void AFingerHeldOnTheBallForTheHoldTimeScoresAndOneLiftedEarlyFails()
 	{
-		StreetStyle game = MakeGame(false);
+		StreetStyle game = MakeGame();
 		SSHoldGesture hold = Hold();
 		RunUntil(() => hold.state == SSHoldGesture.State.GO);
 		Input.TouchDown(0, OnScreen(hold.transform.position));
@@ -457,7 +472,7 @@ public class StreetStyleTests : EngineTest
 	[Fact]
 	public void AFingerThatFollowsTheTargetScoresByTheTimeItStaysOnIt()
 	{
-		StreetStyle game = MakeGame(false);
+		StreetStyle game = MakeGame();
 		Trace(Curve(false));
 		int whole = game.GetPoints();
 		Assert.InRange(whole, 95, 100);
@@ -477,7 +492,7 @@ public class StreetStyleTests : EngineTest
 	[Fact]
 	public void ALaunchCurveSlowsTimeUntilTouchedAndFlubsTheComboWhenItIsNot()
 	{
-		StreetStyle game = MakeGame(false);
+		StreetStyle game = MakeGame();
 		SplineRenderer curve = Curve(true);
 		RunUntil(() => Time.timeScale < 1f, 3f);
 		Assert.Equal(m_Tweak.m_BulletTimeRate, Time.timeScale);

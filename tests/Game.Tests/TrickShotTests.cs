@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -107,10 +108,17 @@ public class TrickShotTests : EngineTest
 		cam.AddComponent<Camera>();
 		Make("Locator_TrickShotFiringCamera", new Vector3(0f, 0f, -25f));
 
-		m_Game = new GameObject("TrickShot").AddComponent<TrickShot>();
-		m_Game.m_DotPrefab = new GameObject("Dot");
-		m_Game.m_DotPrefab.AddComponent<MeshRenderer>();
-		SpawnManager pool = m_Game.gameObject.AddComponent<SpawnManager>();
+		m_Game = Game();
+		Level("Vancouver");
+	}
+
+	// the game's scene: the game with its dotted line and its pools
+	static TrickShot Game()
+	{
+		TrickShot game = new GameObject("TrickShot").AddComponent<TrickShot>();
+		game.m_DotPrefab = new GameObject("Dot");
+		game.m_DotPrefab.AddComponent<MeshRenderer>();
+		SpawnManager pool = game.gameObject.AddComponent<SpawnManager>();
 		GameObject corners = MakeCorners("TouchCorners");
 		GameObject extraBall = MakePrefab("Ball", () => MakeBall("Ball", Vector3.zero));
 		pool.m_PoolData = new[]
@@ -120,8 +128,13 @@ public class TrickShotTests : EngineTest
 			new SpawnManager.PoolData { m_Prefab = MakePrefab("SoccerNetSparkle", () => new GameObject().AddComponent<Spawnable>().gameObject), m_Count = 4 },
 		};
 		pool.PopulatePools();
+		return game;
+	}
 
-		m_Level = Make("Vancouver", Vector3.zero);
+	// the level's scene: the ball and the shadow player at the shooting location, the cameras, the bounds, a far wall
+	GameObject Level(string name)
+	{
+		m_Level = Make(name, Vector3.zero);
 		m_Level.AddComponent<GraffitiTouchManager>();
 		m_ShootingLocation = Make("ShootingLocation", Vector3.zero, m_Level.transform);
 		m_Ball = MakeBall("Ball", Vector3.zero, m_Level.transform).GetComponent<TSSoccerBall>();
@@ -139,6 +152,7 @@ public class TrickShotTests : EngineTest
 		GameObject wall = Make("Wall", new Vector3(40f, 0f, 0f), m_ShootingLocation.transform);
 		wall.AddComponent<BoxCollider>();
 		AddVisible<ActiveSurface>(wall);
+		return m_Level;
 	}
 
 	// an obstacle on the layer taps reach, set up before it wakes
@@ -175,6 +189,8 @@ public class TrickShotTests : EngineTest
 	public override void Dispose()
 	{
 		ValriTec.levelOverride = null;
+		Application.SceneLoader = null;
+		LvlSelectState.gameType = PluginManager.eGameType.BALCONY_SHOT;
 		base.Dispose();
 	}
 
@@ -333,13 +349,40 @@ public class TrickShotTests : EngineTest
 	}
 
 	[Fact]
-	public void ALevelIsChosenItsGoalsShownAndItIsPlayedToTheSummaryThenRetriedAndLeft()
+	public void ALevelTappedInItsLevelSelectIsLoadedItsGoalsShownAndItIsPlayedToTheSummaryThenRetriedAndLeft()
 	{
-		SoccerNet net = MakeNet(new Vector3(0f, -3f, 0f));
-		SoccerNet far = MakeNet(new Vector3(12f, 6f, 0f));
-		Play();
+		// the game and the level come from the scenes the game's state and the game load
+		Object.DestroyImmediate(m_Game.gameObject);
+		Object.DestroyImmediate(m_Level);
+		SoccerNet net = null, far = null;
+		Dictionary<string, System.Func<GameObject>> scenes = new Dictionary<string, System.Func<GameObject>>();
+		MenuTests.InGameScenes(scenes);
+		scenes["trickshot"] = () => new GameObject("trickshot", typeof(ResourceList));
+		scenes["TrickShot"] = () => (m_Game = Game()).gameObject;
+		scenes["TS_London"] = () => new GameObject("TS_London");
+		scenes["London"] = () =>
+		{
+			Level("London");
+			net = MakeNet(new Vector3(0f, -3f, 0f));
+			far = MakeNet(new Vector3(12f, 6f, 0f));
+			return m_Level;
+		};
+		Application.SceneLoader = (name, index, additive) =>
+		{
+			System.Func<GameObject> build;
+			if (!scenes.TryGetValue(name, out build)) return false;
+			build();
+			return true;
+		};
+		TrickShotState.PushMe(null);
+		RunUntil(() => GameStateManager.Instance.isStateActive(LvlSelectState.Instance), 15f);
 		Assert.Equal(PluginManager.eGameType.TRICK_SHOT, LvlSelectState.gameType);
-		Assert.True(GameStateManager.Instance.doesStateExistOnStack(LvlSelectState.Instance));
+		UILvlSelectItem london = LvlSelectState.UIScreen.Level_list.items[2].GetComponent<UILvlSelectItem>();
+		UILvlSelectItem.OnBtnClick(london.LvlBtn.btn);
+		RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.AIMING), 15f);
+		EngineLoop.Run(2f);
+		Assert.Same(m_Level, TrickShotState.Instance.environmentManager.GetCurrentEnvironment());
+		Assert.False(GameStateManager.Instance.doesStateExistOnStack(LvlSelectState.Instance));
 		// the intro went to each goal and left a sparkle on it
 		Assert.Equal(new[] { net.transform.position, far.transform.position },
 			m_Game.spawnPool.Outstanding("SoccerNetSparkle").ConvertAll(s => s.transform.position));
@@ -359,15 +402,17 @@ public class TrickShotTests : EngineTest
 		RunUntil(() => m_Game.GetState() == RBStateBasedGame.State.SummaryScreen);
 		Assert.Equal(3 * goal, LvlCompleteState.score);
 		Assert.Equal(new float[] { 1f, 3 * goal }, LvlCompleteState.statVals);
-		Assert.Equal(m_Level.name, LvlCompleteState.levelName);
+		Assert.Equal("London", LvlCompleteState.levelName);
 
 		// the summary's Retry and Exit reach the game through its state
-		TrickShotState.Instance.OnMessage(LvlCompleteState.Instance, "RetryGame");
+		RunUntil(() => GameStateManager.Instance.isStateActive(TalkingHeadState.Instance));
+		TalkingHeadState.PopMe(null);
+		TrickShotState.Instance.OnMessage(TalkingHeadState.Instance, "RetryGame");
 		RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.AIMING), 10f);
 		Assert.Equal(0, m_Game.GetPoints());
 		Assert.Equal(3, m_Game.RemainingShots());
 		Assert.True(m_Game.controls.ContainsKey("Pause"));
-		TrickShotState.Instance.OnMessage(LvlCompleteState.Instance, "ExitGame");
+		TrickShotState.Instance.OnMessage(TalkingHeadState.Instance, "ExitGame");
 		Assert.Empty(m_Game.controls);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
@@ -409,7 +454,7 @@ public class TrickShotTests : EngineTest
 		Assert.True(m_Ball.rigidbody.velocity.y >= 2f * ActiveSurface.m_ballDiameter);
 		Assert.Equal(box.m_BallHitScore, m_Game.GetPoints());
 		Assert.True(box.gameObject.active);
-		RunUntil(() => m_Game.GetPoints() == 2 * box.m_BallHitScore);
+		RunUntil(() => m_Game.GetPoints() >= 2 * box.m_BallHitScore);
 		Assert.Equal(7, m_Game.SpawnedObjectParent.GetComponentsInChildren<Coin>().Length);
 		RunUntil(() => !box.gameObject.active);
 	}

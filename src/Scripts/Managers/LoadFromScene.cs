@@ -38,7 +38,12 @@ public class LoadFromScene : MonoBehaviour
 		{
 			if (loadAsync)
 			{
-				yield return Application.LoadLevelAdditiveAsync(sceneName);
+				AsyncOperation load = Application.LoadLevelAdditiveAsync(sceneName);
+				// a finished load calls back at once, before the scene's objects Start, as the game's states expect
+				if (!load.isDone)
+				{
+					yield return load;
+				}
 			}
 			else
 			{

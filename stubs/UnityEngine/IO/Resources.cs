@@ -94,23 +94,19 @@ namespace UnityEngine
 
 		static Object Placeholder(string path, Type type)
 		{
-			if (type.IsAbstract || type == typeof(Object) || type == typeof(TextAsset) || typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type))
+			// only art has a placeholder: a missing data asset (a ScriptableObject) loads as null, as in Unity
+			if (type.IsAbstract || type == typeof(Object) || type == typeof(TextAsset) || typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type))
 				return null;
 			string key = type.FullName + ":" + path.ToLowerInvariant();
 			Object o;
 			if (cache.TryGetValue(key, out o) && o != null)
 				return o;
-			if (typeof(ScriptableObject).IsAssignableFrom(type))
-				o = ScriptableObject.CreateInstance(type);
+			if (type.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null) != null)
+				o = (Object)Activator.CreateInstance(type, true);
+			else if (typeof(Texture2D).IsAssignableFrom(type) && type.GetConstructor(new[] { typeof(int), typeof(int) }) != null)
+				o = (Object)Activator.CreateInstance(type, 4, 4);
 			else
-			{
-				if (type.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null) != null)
-					o = (Object)Activator.CreateInstance(type, true);
-				else if (typeof(Texture2D).IsAssignableFrom(type) && type.GetConstructor(new[] { typeof(int), typeof(int) }) != null)
-					o = (Object)Activator.CreateInstance(type, 4, 4);
-				else
-					return null;
-			}
+				return null;
 			o.name = Path.GetFileName(path.Replace('\\', '/').TrimEnd('/'));
 			cache[key] = o;
 			return o;

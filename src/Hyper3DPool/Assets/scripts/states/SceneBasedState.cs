@@ -78,6 +78,7 @@ public class SceneBasedState : GameState {
     public void onResourceLoad(GameObject resourceObject)
     {
         m_ResourceObject = resourceObject;
+        m_ResourceObject.GetComponent<ResourceList>().Register();
     }
 
     #region GameState

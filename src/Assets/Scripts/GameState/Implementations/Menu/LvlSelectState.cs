@@ -237,6 +237,12 @@ public class LvlSelectState : GameState
 			break;
 			
 		case Source.MAIN_MENU:
+			if (game != null)
+			{
+				// the running game's own level select (Trick Shot's): the game loads the level, as from pause or level complete
+				game.StartLoadLevel(levelName);
+				break;
+			}
 			MainMenuState.Instance.hide();
 			UIScreen._IsInited = false;
 			LoadingView.Instance.tip = PluginManager.GetNextHint(gameType);
