@@ -76,7 +76,10 @@ static class Program
 				Input.SetMouse(new Vector3(Float(a[2]), Float(a[3]), 0f), a[4] == "down");
 				break;
 			case "key":
-				Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), a[2]), a[3] == "down");
+				KeyCode key;
+				if (!Enum.TryParse(a[2], out key))
+					goto default;
+				Input.SetKey(key, a[3] == "down");
 				break;
 			default:
 				Debug.LogWarning("Input script: unknown line '" + string.Join(" ", a) + "'");

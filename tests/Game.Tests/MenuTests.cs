@@ -150,7 +150,17 @@ public class MenuTests : EngineTest
 		};
 		m_Scenes["LvlSelectMenu"] = LvlSelectMenu;
 		m_Scenes["PopupMenu"] = PopupMenu;
-		m_Scenes["StorePurchaseMenu"] = () => new GameObject("StorePurchaseMenu");
+		m_Scenes["StorePurchaseMenu"] = StorePurchaseMenu;
+	}
+
+	// The level pack screen: its panel and the pack's title.
+	static GameObject StorePurchaseMenu()
+	{
+		GameObject menu = new GameObject("StorePurchaseMenu");
+		menu.AddComponent<UIStorePurchaseScreen>();
+		Texture(menu);
+		Add<UITextGO>(menu, "Title");
+		return menu;
 	}
 
 	// The popup: a title, a text box 400 by 100 pixels, two buttons with their titles.
@@ -504,17 +514,39 @@ public class MenuTests : EngineTest
 		Assert.Equal("Score: 1200\nPosition: 2 / 2", items[0].Info.uitextI.text);
 		Assert.Equal("Score: --\nPosition: -- / 0", items[1].Info.uitextI.text);
 
-		// Munich comes in a level pack the store has not sold
+		// Munich comes in a level pack the store has not sold: the store shows the pack
 		Press(items[2].LvlBtn);
-		EngineLoop.RunFrames(3);
-		Assert.True(GameStateManager.Instance.isStateActive(LvlSelectState.Instance));
+		Settle(StorePurchaseState.Instance);
+		Assert.Equal("Balcony Shot level pack", StorePurchaseState.StorePurchaseScreen.Title.text);
 		Assert.False(GameStateManager.Instance.doesStateExistOnStack(BalconyShotState.Instance));
+		StorePurchaseState.Instance.onTouchCancel(null);
+		Settle(LvlSelectState.Instance);
 
 		Press(items[0].LvlBtn);
 		RunUntil(() => m_Requested.Contains("balconyshot"));
 		Assert.Equal("Brazil", ValriTec.levelOverride);
 		Assert.Same(BalconyShotState.Instance, GameStateManager.Instance.getState(0));
 		Assert.Equal(1, GameStateManager.Instance.getCurrentStateTotal());
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void ATrickShotScoreShowsOnItsLevelInLevelSelectFromItsLeaderboard()
+	{
+		Boot();
+		ScoreManager scores = ScoreManager.Instance;
+		scores.StartGame(TrickShot.GameName, "NewYork");
+		scores.AddPoints(700);
+		scores.EndGame();
+		// as Trick Shot shows its level select
+		LvlSelectState.gameType = PluginManager.eGameType.TRICK_SHOT;
+		LvlSelectState.PushMe(null);
+		Settle(LvlSelectState.Instance);
+		UILvlSelectItem[] items = System.Array.ConvertAll(LvlSelectState.UIScreen.Level_list.items, item => item.GetComponent<UILvlSelectItem>());
+
+		Assert.Equal("New York", items[3].Title.uitextI.text);
+		Assert.Equal("Score: 700\nPosition: 1 / 1", items[3].Info.uitextI.text);
+		Assert.Equal("Score: --\nPosition: -- / 0", items[2].Info.uitextI.text);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

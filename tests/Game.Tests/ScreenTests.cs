@@ -600,6 +600,10 @@ public class ScreenTests : EngineTest
 		Text(terms, "SpecialEventTermsMenuRoot/Buttons/CancelBtn/Txt");
 		At(terms, "SpecialEventTermsMenuRoot").transform.position = new Vector3(300f, -300f, 0f);
 		At(terms, "SpecialEventTermsMenuRoot/Buttons").transform.position = new Vector3(700f, -300f, 0f);
+		GameObject purchase = At(null, "StorePurchaseMenu");
+		purchase.AddComponent<UIStorePurchaseScreen>();
+		purchase.AddComponent<UITextureGO>().filename = "panel.png";
+		UITextGO store = Text(purchase, "Title");
 		EngineLoop.Step();
 		SpecialEventTermsState.PushMe(null);
 		Settle(SpecialEventTermsState.Instance);
@@ -616,6 +620,10 @@ public class ScreenTests : EngineTest
 		Assert.Equal(25, ScoreManager.Instance.GetXP());
 		Assert.True(OnStack(SpecialEventTermsState.Instance));
 		Assert.Contains("needs the level pack BS_LEVEL_PACK_1", m_Log.ToString());
+		Settle(StorePurchaseState.Instance);
+		Assert.Equal("Balcony Shot level pack", store.text);
+		StorePurchaseState.Instance.onTouchCancel(null);
+		Settle(SpecialEventTermsState.Instance);
 		SpecialEventTermsState.OnCancelBtn(null);
 		RunUntil(() => !OnStack(SpecialEventTermsState.Instance));
 
@@ -748,6 +756,21 @@ public class ScreenTests : EngineTest
 			Assert.Equal("Cup Final", events.eventName);
 			Assert.True(events.SpecialEventUpcoming);
 			Assert.False(events.SpecialEventOnNow);
+		}
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void AnEmptyEventListLeavesTheManagerInitialisedWithNoEvent()
+	{
+		string root = FreeRoot();
+		using (Serve(root, ("/empty.xml", "text/xml", new byte[0])))
+		{
+			SpecialEventManager events = SpecialEventManager.Instance;
+			events.eventURL = root + "empty.xml";
+			events.Load();
+			RunUntilServed(() => events.isInited);
+			Assert.False(events.SpecialEventOnNow || events.SpecialEventUpcoming);
 		}
 		Assert.Empty(EngineLoop.Exceptions);
 	}

@@ -557,7 +557,7 @@ public class PluginManager : MonoBehaviour
 		return true;
 	}
 
-	// Tells the player the level needs a pack that is not bought; the level does not start.
+	// Shows the store purchase screen for the pack the level needs, which is not bought; the level does not start.
 	public void displayGameModeDLCPopup(string levelName, GameState state, string assetName, string sceneName)
 	{
 		string product = GetDLCProduct(ResourceManager.Instance.isDLCScene(assetName) ? assetName : sceneName);
@@ -566,6 +566,8 @@ public class PluginManager : MonoBehaviour
 		parameters.Add("Level", levelName);
 		parameters.Add("Product", product);
 		logEvent("DLC Needed", parameters);
+		StorePurchaseState.purchaseID = product;
+		StorePurchaseState.PushMe(null);
 	}
 
 	// The store product of a downloadable bundle: Balcony Shot's and Street Style's first level packs.

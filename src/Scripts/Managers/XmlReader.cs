@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Xml;
 
-// Fetches an XML document from a URL through WWW and calls back with it, or with null when the request fails.
+// Fetches an XML document from a URL through WWW and calls back with it, or with null when the request fails or the answer does not parse.
 public class XmlReader : MonoBehaviour
 {
 	public System.Action<XmlDocument> onLoadCallback;
@@ -21,7 +21,14 @@ public class XmlReader : MonoBehaviour
 		if (www.error == null)
 		{
 			xml = new XmlDocument();
-			xml.LoadXml(www.text);
+			try
+			{
+				xml.LoadXml(www.text);
+			}
+			catch (XmlException)
+			{
+				xml = null;
+			}
 		}
 		onLoadCallback(xml);
 	}
