@@ -30,6 +30,18 @@ public abstract class EngineTest : IDisposable
 		try { Directory.Delete(m_DataPath, true); } catch (IOException) { }
 	}
 
+	// The scenes the test builds in place of Unity's, each by its name; any other is not in the build.
+	protected static void LoadScenesFrom(System.Collections.Generic.Dictionary<string, Func<GameObject>> scenes)
+	{
+		Application.SceneLoader = (name, index, additive) =>
+		{
+			Func<GameObject> build;
+			if (!scenes.TryGetValue(name, out build)) return false;
+			build();
+			return true;
+		};
+	}
+
 	protected static void RunUntil(Func<bool> condition, float seconds = 5f)
 	{
 		Assert.True(EngineLoop.RunUntil(condition, seconds), "condition not met in " + seconds + " s");

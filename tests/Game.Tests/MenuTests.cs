@@ -154,7 +154,7 @@ public class MenuTests : EngineTest
 	}
 
 	// The level pack screen: its panel and the pack's title.
-	static GameObject StorePurchaseMenu()
+	internal static GameObject StorePurchaseMenu()
 	{
 		GameObject menu = new GameObject("StorePurchaseMenu");
 		menu.AddComponent<UIStorePurchaseScreen>();

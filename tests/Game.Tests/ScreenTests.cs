@@ -600,10 +600,7 @@ public class ScreenTests : EngineTest
 		Text(terms, "SpecialEventTermsMenuRoot/Buttons/CancelBtn/Txt");
 		At(terms, "SpecialEventTermsMenuRoot").transform.position = new Vector3(300f, -300f, 0f);
 		At(terms, "SpecialEventTermsMenuRoot/Buttons").transform.position = new Vector3(700f, -300f, 0f);
-		GameObject purchase = At(null, "StorePurchaseMenu");
-		purchase.AddComponent<UIStorePurchaseScreen>();
-		purchase.AddComponent<UITextureGO>().filename = "panel.png";
-		UITextGO store = Text(purchase, "Title");
+		MenuTests.StorePurchaseMenu();
 		EngineLoop.Step();
 		SpecialEventTermsState.PushMe(null);
 		Settle(SpecialEventTermsState.Instance);
@@ -621,7 +618,7 @@ public class ScreenTests : EngineTest
 		Assert.True(OnStack(SpecialEventTermsState.Instance));
 		Assert.Contains("needs the level pack BS_LEVEL_PACK_1", m_Log.ToString());
 		Settle(StorePurchaseState.Instance);
-		Assert.Equal("Balcony Shot level pack", store.text);
+		Assert.Equal("Balcony Shot level pack", StorePurchaseState.StorePurchaseScreen.Title.text);
 		StorePurchaseState.Instance.onTouchCancel(null);
 		Settle(SpecialEventTermsState.Instance);
 		SpecialEventTermsState.OnCancelBtn(null);

@@ -21,14 +21,12 @@ public class StreetStyleTests : EngineTest
 		m_Scenes[UIStreetStyleHUD.UIName] = Hud;
 		m_Scenes["streetstyle"] = Resources;
 		m_Scenes["StreetStyleGame"] = () => Game().gameObject;
-		Application.SceneLoader = (name, index, additive) =>
+		foreach (string level in StreetStyle.Levels)
 		{
-			System.Func<GameObject> build;
-			if (m_Scenes.TryGetValue(name, out build)) build();
-			else if (name.StartsWith("SS_")) Level(name);
-			else return false;
-			return true;
-		};
+			string scene = StreetStyle.AdjustAssetNameForGameAndDevice(level);
+			m_Scenes[scene] = () => Level(scene);
+		}
+		LoadScenesFrom(m_Scenes);
 	}
 
 	// the game goes before the camera it reads when it is destroyed

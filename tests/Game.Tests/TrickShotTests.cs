@@ -367,13 +367,7 @@ public class TrickShotTests : EngineTest
 			far = MakeNet(new Vector3(12f, 6f, 0f));
 			return m_Level;
 		};
-		Application.SceneLoader = (name, index, additive) =>
-		{
-			System.Func<GameObject> build;
-			if (!scenes.TryGetValue(name, out build)) return false;
-			build();
-			return true;
-		};
+		LoadScenesFrom(scenes);
 		TrickShotState.PushMe(null);
 		RunUntil(() => GameStateManager.Instance.isStateActive(LvlSelectState.Instance), 15f);
 		Assert.Equal(PluginManager.eGameType.TRICK_SHOT, LvlSelectState.gameType);
