@@ -365,6 +365,7 @@ public class TrickShotTests : EngineTest
 			Level("London");
 			net = MakeNet(new Vector3(0f, -3f, 0f));
 			far = MakeNet(new Vector3(12f, 6f, 0f));
+			far.MiddleGoalScore = net.MiddleGoalScore / 2;
 			return m_Level;
 		};
 		LoadScenesFrom(scenes);
@@ -381,22 +382,29 @@ public class TrickShotTests : EngineTest
 		Assert.Equal(new[] { net.transform.position, far.transform.position },
 			m_Game.spawnPool.Outstanding("SoccerNetSparkle").ConvertAll(s => s.transform.position));
 
+		// the first goal's corners tapped: a bonus ball, the multiplier raised and the level marked visited
 		int goal = net.m_BallHitScore + net.OutsideGoalScore;
+		Shoot(new Vector2(0f, -100f));
+		RunUntil(() => Object.FindObjectOfType<TouchCorner>() != null);
+		TapCorners();
 		for (int shot = 1; shot <= 3; shot++)
 		{
 			RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.AIMING));
+			Assert.Equal(net.m_BallHitScore + 2 * shot * goal, m_Game.GetPoints());
 			Shoot(new Vector2(0f, -100f));
 			RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.BALLSTOP));
-			Assert.Equal(shot * goal, m_Game.GetPoints());
 		}
+		Assert.Equal("T", StringExtensions.Load("TRICKSHOT_HIGHNETHIT_London"));
 		// the shots are used up: the game waits for a tap, then the outro and the summary with the score
 		EngineLoop.Run(5f);
 		Assert.True(m_Game.IsGamePlayState(TrickShot.TSGamePlayState.ENDOFSHOT));
 		Touch(new Vector2(100f, 100f));
 		RunUntil(() => m_Game.GetState() == RBStateBasedGame.State.SummaryScreen);
-		Assert.Equal(3 * goal, LvlCompleteState.score);
-		Assert.Equal(new float[] { 1f, 3 * goal }, LvlCompleteState.statVals);
+		int score = net.m_BallHitScore + 8 * goal;
+		Assert.Equal(score, LvlCompleteState.score);
+		Assert.Equal(new float[] { 2f, score }, LvlCompleteState.statVals);
 		Assert.Equal("London", LvlCompleteState.levelName);
+		Assert.Equal(score, ScoreManager.Instance.GetHighScore(PluginManager.eScoreMode.TRICK_SHOT_3));
 
 		// the summary's Retry and Exit reach the game through its state
 		RunUntil(() => GameStateManager.Instance.isStateActive(TalkingHeadState.Instance));
