@@ -26,6 +26,7 @@ public abstract class EngineTest : IDisposable
 
 	public virtual void Dispose()
 	{
+		Application.SceneLoader = null;
 		EngineLoop.Reset();
 		try { Directory.Delete(m_DataPath, true); } catch (IOException) { }
 	}

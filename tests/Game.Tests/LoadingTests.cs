@@ -33,12 +33,6 @@ public class LoadingTests : EngineTest
 		};
 	}
 
-	public override void Dispose()
-	{
-		Application.SceneLoader = null;
-		base.Dispose();
-	}
-
 	[Fact]
 	public void RequestLoadsTheSceneCallsBackWithItsRootAndHandsTheRegisteredRootToALaterRequest()
 	{

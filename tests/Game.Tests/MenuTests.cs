@@ -32,7 +32,6 @@ public class MenuTests : EngineTest
 
 	public override void Dispose()
 	{
-		Application.SceneLoader = null;
 		Environment.SetEnvironmentVariable("FEED_URL", null);
 		Leaderboard.Clear();
 		SocialNetwork.Reset();
