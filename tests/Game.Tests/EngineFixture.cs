@@ -31,11 +31,12 @@ public abstract class EngineTest : IDisposable
 		try { Directory.Delete(m_DataPath, true); } catch (IOException) { }
 	}
 
-	// The scenes the test builds in place of Unity's, each by its name; any other is not in the build.
-	protected static void LoadScenesFrom(System.Collections.Generic.Dictionary<string, Func<GameObject>> scenes)
+	// The scenes the test builds in place of Unity's, each by its name; any other is not in the build. Each name asked for goes in requested.
+	protected static void LoadScenesFrom(System.Collections.Generic.Dictionary<string, Func<GameObject>> scenes, System.Collections.Generic.List<string> requested = null)
 	{
 		Application.SceneLoader = (name, index, additive) =>
 		{
+			if (requested != null) requested.Add(name);
 			Func<GameObject> build;
 			if (!scenes.TryGetValue(name, out build)) return false;
 			build();

@@ -19,15 +19,7 @@ public class MenuTests : EngineTest
 		Environment.SetEnvironmentVariable("FEED_URL", "file://" + m_DataPath + "/feed?");
 		Leaderboard.Clear();
 		SocialNetwork.Reset();
-		Application.SceneLoader = (name, index, additive) =>
-		{
-			m_Requested.Add(name);
-			Func<GameObject> build;
-			if (!m_Scenes.TryGetValue(name, out build))
-				return false;
-			build();
-			return true;
-		};
+		LoadScenesFrom(m_Scenes, m_Requested);
 	}
 
 	public override void Dispose()
