@@ -455,6 +455,7 @@ public class TrickShotTests : EngineTest
 		Assert.True(m_Ball.rigidbody.velocity.y >= 2f * ActiveSurface.m_ballDiameter);
 		Assert.Equal(box.m_BallHitScore, m_Game.GetPoints());
 		Assert.True(box.gameObject.active);
+		// the second hit scores; the ball may take a coin of the hexagon that appears around it in the same frame
 		RunUntil(() => m_Game.GetPoints() >= 2 * box.m_BallHitScore);
 		Assert.Equal(7, m_Game.SpawnedObjectParent.GetComponentsInChildren<Coin>().Length);
 		RunUntil(() => !box.gameObject.active);
