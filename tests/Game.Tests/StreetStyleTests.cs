@@ -10,23 +10,23 @@ public class StreetStyleTests : EngineTest
 	StreetStyle m_Game;
 	StreetStyleVariables m_Tweak;
 	SSTrack m_Track;
-	readonly Dictionary<string, System.Func<GameObject>> m_Scenes = new Dictionary<string, System.Func<GameObject>>();
 
 	public StreetStyleTests()
 	{
 		Random.seed = 7;
 		InputManager.isTouchEnabled = true;
 		LvlSelectState.gameType = PluginManager.eGameType.STREET_STYLE;
-		MenuTests.InGameScenes(m_Scenes);
-		m_Scenes[UIStreetStyleHUD.UIName] = Hud;
-		m_Scenes["streetstyle"] = Resources;
-		m_Scenes["StreetStyleGame"] = () => Game().gameObject;
+		Dictionary<string, System.Func<GameObject>> scenes = new Dictionary<string, System.Func<GameObject>>();
+		MenuTests.InGameScenes(scenes);
+		scenes[UIStreetStyleHUD.UIName] = Hud;
+		scenes["streetstyle"] = Resources;
+		scenes["StreetStyleGame"] = () => Game().gameObject;
 		foreach (string level in StreetStyle.Levels)
 		{
 			string scene = StreetStyle.AdjustAssetNameForGameAndDevice(level);
-			m_Scenes[scene] = () => Level(scene);
+			scenes[scene] = () => Level(scene);
 		}
-		LoadScenesFrom(m_Scenes);
+		LoadScenesFrom(scenes);
 	}
 
 	// the game goes before the camera it reads when it is destroyed
