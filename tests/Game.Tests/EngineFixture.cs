@@ -27,6 +27,8 @@ public abstract class EngineTest : IDisposable
 	public virtual void Dispose()
 	{
 		Application.SceneLoader = null;
+		// the game type the level select was last opened for, as the main menu's buttons set it
+		LvlSelectState.gameType = PluginManager.eGameType.BALCONY_SHOT;
 		EngineLoop.Reset();
 		try { Directory.Delete(m_DataPath, true); } catch (IOException) { }
 	}

@@ -189,7 +189,6 @@ public class TrickShotTests : EngineTest
 	public override void Dispose()
 	{
 		ValriTec.levelOverride = null;
-		LvlSelectState.gameType = PluginManager.eGameType.BALCONY_SHOT;
 		base.Dispose();
 	}
 
