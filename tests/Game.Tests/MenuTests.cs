@@ -85,7 +85,7 @@ public class MenuTests : EngineTest
 		return button;
 	}
 
-	static GameObject Resources(string name)
+	internal static GameObject Resources(string name)
 	{
 		GameObject root = new GameObject(name);
 		root.AddComponent<ResourceList>();

@@ -355,7 +355,7 @@ public class TrickShotTests : EngineTest
 		SoccerNet net = null, far = null;
 		Dictionary<string, System.Func<GameObject>> scenes = new Dictionary<string, System.Func<GameObject>>();
 		MenuTests.InGameScenes(scenes);
-		scenes["trickshot"] = () => new GameObject("trickshot", typeof(ResourceList));
+		scenes["trickshot"] = () => MenuTests.Resources("trickshot");
 		scenes["TrickShot"] = () => (m_Game = Game()).gameObject;
 		scenes["TS_London"] = () => new GameObject("TS_London");
 		scenes["London"] = () =>
