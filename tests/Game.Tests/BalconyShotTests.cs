@@ -106,12 +106,6 @@ public class BalconyShotTests : EngineTest
 		BalconyShotState.Instance.OnLoadComplete(game);
 	}
 
-	public override void Dispose()
-	{
-		ValriTec.levelOverride = null;
-		base.Dispose();
-	}
-
 	static void Locator(string name, Vector3 position)
 	{
 		new GameObject(name).transform.position = position;

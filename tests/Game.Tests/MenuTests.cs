@@ -27,7 +27,6 @@ public class MenuTests : EngineTest
 		Environment.SetEnvironmentVariable("FEED_URL", null);
 		Leaderboard.Clear();
 		SocialNetwork.Reset();
-		ValriTec.levelOverride = null;
 		MainMenuState.m_forceLevelSelectOnLoad = MainMenuState.NO_LEVEL_SELECT_FORCE_ON_LOAD;
 		base.Dispose();
 	}

@@ -33,7 +33,6 @@ public class StreetStyleTests : EngineTest
 	public override void Dispose()
 	{
 		if (m_Game != null) Object.DestroyImmediate(m_Game.gameObject);
-		ValriTec.levelOverride = null;
 		base.Dispose();
 	}
 

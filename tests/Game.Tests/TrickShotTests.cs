@@ -186,12 +186,6 @@ public class TrickShotTests : EngineTest
 		return hole;
 	}
 
-	public override void Dispose()
-	{
-		ValriTec.levelOverride = null;
-		base.Dispose();
-	}
-
 	// the game handed to its state as the loaded scene is, the level chosen in the level select it asks for (which
 	// starts the level's load), then settings and the intro to the first aim
 	void Play()
