@@ -438,7 +438,8 @@ public class TrickShotTests : EngineTest
 	{
 		GameObject coin = new GameObject("Coin");
 		coin.AddComponent<SphereCollider>().isTrigger = true;
-		AddVisible<Coin>(coin);
+		// a coin the ball takes as the hexagon appears around it scores nothing here: the box's points stay its own
+		AddVisible<Coin>(coin).m_BallHitScore = 0;
 		m_Game.m_CoinPrefab = EngineLoop.KeepAsPrefab(coin);
 		GoodyBox box = Obstacle<GoodyBox>(new Vector3(0f, -3f, 0f), new Vector3(2f, 1f, 1f), false, b => b.RandomTargetObjects = new[] { coin });
 		Play();
@@ -448,8 +449,7 @@ public class TrickShotTests : EngineTest
 		Assert.True(m_Ball.rigidbody.velocity.y >= 2f * ActiveSurface.m_ballDiameter);
 		Assert.Equal(box.m_BallHitScore, m_Game.GetPoints());
 		Assert.True(box.gameObject.active);
-		// the second hit scores; the ball may take a coin of the hexagon that appears around it in the same frame
-		RunUntil(() => m_Game.GetPoints() >= 2 * box.m_BallHitScore);
+		RunUntil(() => m_Game.GetPoints() == 2 * box.m_BallHitScore);
 		Assert.Equal(7, m_Game.SpawnedObjectParent.GetComponentsInChildren<Coin>().Length);
 		RunUntil(() => !box.gameObject.active);
 	}
