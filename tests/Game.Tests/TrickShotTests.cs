@@ -374,7 +374,7 @@ public class TrickShotTests : EngineTest
 		Assert.Equal(new[] { net.transform.position, far.transform.position },
 			m_Game.spawnPool.Outstanding("SoccerNetSparkle").ConvertAll(s => s.transform.position));
 
-		// the first goal's corners tapped: a bonus ball, the multiplier raised and the level marked visited
+		// the first goal's corners tapped: a bonus ball, the multiplier raised and the level marked visited, the goal itself not counted
 		int goal = net.m_BallHitScore + net.OutsideGoalScore;
 		Shoot(new Vector2(0f, -100f));
 		RunUntil(() => Object.FindObjectOfType<TouchCorner>() != null);
@@ -382,7 +382,7 @@ public class TrickShotTests : EngineTest
 		for (int shot = 1; shot <= 3; shot++)
 		{
 			RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.AIMING));
-			Assert.Equal(net.m_BallHitScore + 2 * shot * goal, m_Game.GetPoints());
+			Assert.Equal(net.m_BallHitScore + 2 * (shot - 1) * goal, m_Game.GetPoints());
 			Shoot(new Vector2(0f, -100f));
 			RunUntil(() => m_Game.IsGamePlayState(TrickShot.TSGamePlayState.BALLSTOP));
 		}
@@ -392,7 +392,7 @@ public class TrickShotTests : EngineTest
 		Assert.True(m_Game.IsGamePlayState(TrickShot.TSGamePlayState.ENDOFSHOT));
 		Touch(new Vector2(100f, 100f));
 		RunUntil(() => m_Game.GetState() == RBStateBasedGame.State.SummaryScreen);
-		int score = net.m_BallHitScore + 8 * goal;
+		int score = net.m_BallHitScore + 6 * goal;
 		Assert.Equal(score, LvlCompleteState.score);
 		Assert.Equal(new float[] { 2f, score }, LvlCompleteState.statVals);
 		Assert.Equal("London", LvlCompleteState.levelName);
@@ -537,9 +537,9 @@ public class TrickShotTests : EngineTest
 		Assert.Equal(3, m_Game.RemainingShots());
 		Assert.True(Unlocked(TrickShot.Achievements.X2Multiplier));
 		Assert.True(Unlocked(TrickShot.Achievements.VisitAllCities));
-		// the goal still counts as the ball settles, at the raised multiplier
-		RunUntil(() => m_Game.GetPoints() > net.m_BallHitScore);
-		Assert.Equal(net.m_BallHitScore + 2 * (net.m_BallHitScore + net.OutsideGoalScore), m_Game.GetPoints());
+		// the tap took the goal: it isn't counted again as the ball settles
+		EngineLoop.Run(2f);
+		Assert.Equal(net.m_BallHitScore, m_Game.GetPoints());
 	}
 
 	[Fact]

@@ -70,6 +70,7 @@ public class SoccerNet : TSGraffitiObject
     public override void OnTouchCorners()
     {
         HideTouchCorners();
+        ballHitStartTime = -1;
         soccerBall.SetHoldingBall(true);
         if(splitterObj!=null)
         {
