@@ -441,7 +441,10 @@ public class TrickShotTests : EngineTest
 		// a coin the ball takes as the hexagon appears around it scores nothing here: the box's points stay its own
 		AddVisible<Coin>(coin).m_BallHitScore = 0;
 		m_Game.m_CoinPrefab = EngineLoop.KeepAsPrefab(coin);
-		GoodyBox box = Obstacle<GoodyBox>(new Vector3(0f, -3f, 0f), new Vector3(2f, 1f, 1f), false, b => b.RandomTargetObjects = new[] { coin });
+		// the coins are the last of the box's rewards, and the one drawn on this seed
+		GameObject star = EngineLoop.KeepAsPrefab(new GameObject("Star"));
+		GoodyBox box = Obstacle<GoodyBox>(new Vector3(0f, -3f, 0f), new Vector3(2f, 1f, 1f), false, b => b.RandomTargetObjects = new[] { star, coin });
+		Random.seed = 0;
 		Play();
 
 		Shoot(new Vector2(0f, -100f));

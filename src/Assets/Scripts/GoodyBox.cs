@@ -78,7 +78,7 @@ public class GoodyBox : ActiveSurface
         if (RandomTargetObjects != null)
         {
 			int length = RandomTargetObjects.Length;
-            GameObject randomObj = RandomTargetObjects[UnityEngine.Random.Range(0, length-1)];
+            GameObject randomObj = RandomTargetObjects[UnityEngine.Random.Range(0, length)];
             if (randomObj.name.ToUpper() == "COIN")
                 CreateCoinHexagon();
 			else
