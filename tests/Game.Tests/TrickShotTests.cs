@@ -411,15 +411,20 @@ public class TrickShotTests : EngineTest
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact]
-	public void ABigBopBumperBouncesTheBallAsAnActiveSurfaceOnlyOnceATapLightsIt()
+	// with its blinking button or without one, and a bounce's own look that fades back to the lit or unlit one
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void ABigBopBumperBouncesTheBallAsAnActiveSurfaceOnlyOnceATapLightsIt(bool button)
 	{
 		BigBopBumper bumper = Obstacle<BigBopBumper>(new Vector3(0f, -3f, 0f), new Vector3(4f, 1f, 1f), false, b =>
 		{
 			b.m_ActiveMat = new Material();
 			b.m_DeactiveMat = new Material();
 			b.m_ChildButtonMat = new Material();
-			Make("Button", b.transform.position, b.transform).AddComponent<MeshRenderer>();
+			b.reactMaterial = new Material();
+			if (button)
+				Make("Button", b.transform.position, b.transform).AddComponent<MeshRenderer>();
 		});
 		Play();
 		Shoot(new Vector2(0f, -100f));
@@ -431,6 +436,7 @@ public class TrickShotTests : EngineTest
 		RunUntil(() => m_Ball.rigidbody.velocity.y > 0f);
 		Assert.Equal(bumper.m_BallHitScore, m_Game.GetPoints());
 		Assert.True(m_Ball.rigidbody.velocity.y >= 2f * ActiveSurface.m_ballDiameter - 1e-3f);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]

@@ -57,7 +57,10 @@ public class BigBopBumper : ActiveSurface
 	void ActivateBigBumper()
 	{
 		renderer.sharedMaterial = m_ActiveMat;
-		m_Button.renderer.enabled = false;
+		if (m_Button)
+		{
+			m_Button.renderer.enabled = false;
+		}
 	}
 
 
@@ -77,7 +80,7 @@ public class BigBopBumper : ActiveSurface
 	
 	protected override void SetRegMat()
 	{
-		if (m_Button.renderer.enabled) 
+		if (m_Button ? m_Button.renderer.enabled : !m_Touched) 
 			renderer.material = m_DeactiveMat;
 		else
 			renderer.material = m_ActiveMat;
@@ -87,7 +90,7 @@ public class BigBopBumper : ActiveSurface
 	{
 		base.OnUpdate();
 		
-		if (!m_Touched)
+		if (!m_Touched && m_Button)
 			UpdateButtonMatAnim();
 	}
 	
