@@ -340,18 +340,34 @@ public class TrickShotTests : EngineTest
 		Assert.Equal(2, m_Game.RemainingShots());
 	}
 
-	[Fact]
-	public void ALevelTappedInItsLevelSelectIsLoadedItsGoalsShownAndItIsPlayedToTheSummaryThenRetriedAndLeft()
+	// the game and the level come from the scenes the game's state and the game load
+	Dictionary<string, System.Func<GameObject>> StateScenes()
 	{
-		// the game and the level come from the scenes the game's state and the game load
 		Object.DestroyImmediate(m_Game.gameObject);
 		Object.DestroyImmediate(m_Level);
-		SoccerNet net = null, far = null;
 		Dictionary<string, System.Func<GameObject>> scenes = new Dictionary<string, System.Func<GameObject>>();
 		MenuTests.InGameScenes(scenes);
 		scenes["trickshot"] = () => MenuTests.Resources("trickshot");
 		scenes["TrickShot"] = () => (m_Game = Game()).gameObject;
 		scenes["TS_London"] = () => new GameObject("TS_London");
+		return scenes;
+	}
+
+	[Fact]
+	public void TheGamesStateMakesTheMainCameraItSetsWhereTheSceneHasNone()
+	{
+		Object.DestroyImmediate(Camera.main.gameObject);
+		LoadScenesFrom(StateScenes());
+		TrickShotState.PushMe(null);
+		RunUntil(() => GameStateManager.Instance.isStateActive(LvlSelectState.Instance), 15f);
+		Assert.Equal(60f, Camera.main.fov);
+	}
+
+	[Fact]
+	public void ALevelTappedInItsLevelSelectIsLoadedItsGoalsShownAndItIsPlayedToTheSummaryThenRetriedAndLeft()
+	{
+		SoccerNet net = null, far = null;
+		Dictionary<string, System.Func<GameObject>> scenes = StateScenes();
 		scenes["London"] = () =>
 		{
 			Level("London");

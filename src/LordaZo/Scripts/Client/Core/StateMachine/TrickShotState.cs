@@ -81,14 +81,16 @@ public class TrickShotState : SceneBasedState
 	
 	public override YieldInstruction OnAdd()
 	{
+		YieldInstruction add = base.OnAdd();
 		Camera.main.fov = 60f;
-		return base.OnAdd();
+		return add;
 	}
 
 	public IEnumerator OnAddRoutine()
 	{
+		YieldInstruction add = base.OnAdd();
 		Camera.main.fov = 60f;
-		yield return base.OnAdd();
+		yield return add;
 	}
 
 	public override YieldInstruction OnRemove()
