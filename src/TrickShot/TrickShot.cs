@@ -508,6 +508,7 @@ public class TrickShot : RBStateBasedGame
 		base.OnIntroUpdate();
 		
 		if(_SkipIntro){
+			_SkipIntro = false;
 			_waitingAnim = false;
 			_iSoccerNetLocator = -1;
 			HideStartHUD();
@@ -2077,7 +2078,7 @@ public class TrickShot : RBStateBasedGame
 	
 	void ScoreAnimation(int dScore)
 	{
-		ScoreAnimation(dScore, new Vector2(UnityEngine.Random.Range(-Screen.width*.4f, Screen.width*.4f), UnityEngine.Random.Range(-Screen.height*.4f, Screen.height*.3f)));
+		ScoreAnimation(dScore, new Vector2(UnityEngine.Random.Range(.1f, .9f), UnityEngine.Random.Range(.1f, .8f)));
 	}
 	
 	void ScoreAnimation(int dScore, Vector3 worldPos)

@@ -98,7 +98,7 @@ public class ActiveSurface : TSGraffitiObject
 	{
 		if (reactMaterial != null)
 		{
-			renderer.material = new Material(reactMaterial);
+			renderer.material = reactMaterial;
 			reactAlpha = 0.2f;
 		}
 	}

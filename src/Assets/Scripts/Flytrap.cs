@@ -121,7 +121,7 @@ public class Flytrap : TSGraffitiObject
                 m_LeftArm.transform.localEulerAngles = euler;
                 euler = m_RightArm.localEulerAngles;
                 euler.z = Mathf.LerpAngle(m_RightClosedRotation, rightRotation, time);
-                m_RightArm.transform.eulerAngles = euler;
+                m_RightArm.transform.localEulerAngles = euler;
                 yield return new WaitForFixedUpdate();
             }
             euler = m_LeftArm.localEulerAngles;
@@ -129,7 +129,7 @@ public class Flytrap : TSGraffitiObject
             m_LeftArm.localEulerAngles = euler;
             euler = m_RightArm.localEulerAngles;
             euler.z = rightRotation;
-            m_RightArm.eulerAngles = euler;
+            m_RightArm.localEulerAngles = euler;
         }
     }
 
@@ -149,7 +149,7 @@ public class Flytrap : TSGraffitiObject
                 m_LeftArm.transform.localEulerAngles = euler;
                 euler = m_RightArm.localEulerAngles;
                 euler.z = Mathf.LerpAngle(m_RightOpenEasyRotation, m_RightClosedRotation, time);
-                m_RightArm.transform.eulerAngles = euler;
+                m_RightArm.transform.localEulerAngles = euler;
                 yield return new WaitForFixedUpdate();
             }
             euler = m_LeftArm.localEulerAngles;
@@ -157,7 +157,7 @@ public class Flytrap : TSGraffitiObject
             m_LeftArm.localEulerAngles = euler;
             euler = m_RightArm.localEulerAngles;
             euler.z = m_RightClosedRotation;
-            m_RightArm.eulerAngles = euler;
+            m_RightArm.localEulerAngles = euler;
         }
         if (m_Open)
         {

@@ -68,15 +68,16 @@ public class StickyBox : TSGraffitiObject {
 		case State.READY:
 			renderer.sharedMaterial = m_ReadyMat;
 			collider.enabled = false;
-			m_TouchCorners.gameObject.active = true;
 			if (m_TouchCorners != null) {
+				m_TouchCorners.gameObject.active = true;
 				m_TouchCorners.SetBlinking (-1);
 			}
 			break;
 		case State.STICKY:
 			renderer.sharedMaterial = m_StickyMat;
 			collider.enabled = true;
-			m_TouchCorners.gameObject.active = false;
+			if (m_TouchCorners != null)
+				m_TouchCorners.gameObject.active = false;
 			break;
 		case State.TIRED:
 			renderer.sharedMaterial = m_TiredMat;
