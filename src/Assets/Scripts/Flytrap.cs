@@ -39,8 +39,8 @@ public class Flytrap : TSGraffitiObject
         {
             //ugh these were originally hard coded this way and then we made a few templates that had different angles...
             //lets just make the angles consist across the board
-            m_LeftOpenEasyRotation = m_LeftArm.transform.rotation.eulerAngles.z;
-            m_RightOpenEasyRotation = m_RightArm.transform.rotation.eulerAngles.z;
+            m_LeftOpenEasyRotation = m_LeftArm.transform.localEulerAngles.z;
+            m_RightOpenEasyRotation = m_RightArm.transform.localEulerAngles.z;
 
             m_LeftOpenHardRotation = m_LeftOpenEasyRotation - 7;
             m_RightOpenHardRotation = m_RightOpenEasyRotation - 7;
