@@ -19,9 +19,9 @@ public class Trashcan : MonoBehaviour, IResetable {
 
 	void Update()
 	{
-		if(rigidbody.isKinematic)
+		if(m_Falling && rigidbody.isKinematic)
 			rigidbody.isKinematic=false;
-		if(m_Lid!=null && m_Lid.rigidbody.isKinematic)
+		if(m_Falling && m_Lid!=null && m_Lid.rigidbody.isKinematic)
 			m_Lid.rigidbody.isKinematic=false;
 	}
 

@@ -527,6 +527,9 @@ public class BalconyShotTests : EngineTest
 		StartRound();
 		Assert.Equal(hung, clothes.transform.position);
 		Assert.Equal(car.transform.parent, clothes.transform.parent);
+		// the trashcan and its lid are held in place until the next hit
+		Assert.True(trashcan.rigidbody.isKinematic);
+		Assert.Equal(trashcan.transform.position + Vector3.up, trashcan.m_Lid.transform.position);
 	}
 
 	[Fact]
@@ -550,6 +553,30 @@ public class BalconyShotTests : EngineTest
 			Assert.Equal(speed * slowing, ball.rigidbody.velocity.z, 3);
 			Assert.NotEqual(0f, wire.m_RendererObject.transform.localRotation.eulerAngles.z);
 		}
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void AClothesLineHalvesTheSpeedOfTheBallThatCrossesItBetweenItsSwingsAndSwings()
+	{
+		StartRound();
+		Swipe(m_Low.transform.position);
+		SoccerBall ball = LastShot();
+		float speed = ball.rigidbody.velocity.z;
+		RunUntil(() => ball.transform.position.z > 6f, 2f);
+
+		// the line, hung in the ball's way, is waiting for its next swing
+		GameObject line = new GameObject("ClothesLine");
+		GameObject span = new GameObject("Clothes");
+		span.transform.parent = line.transform;
+		span.transform.position = new Vector3(0f, 5f, 8f);
+		BoxCollider trigger = span.AddComponent<BoxCollider>();
+		trigger.size = new Vector3(40f, 20f, 0.2f);
+		trigger.isTrigger = true;
+		span.AddComponent<ClothesLine>();
+		RunUntil(() => ball.transform.position.z > 9f, 1f);
+		Assert.Equal(speed * 0.5f, ball.rigidbody.velocity.z, 3);
+		Assert.NotEqual(Quaternion.identity, line.transform.localRotation);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

@@ -52,7 +52,7 @@ public class ClothesLine : MonoBehaviour
 
     void OnTriggerEnter(Collider other)
     {
-        if (m_AnimationStartTime < 0.0f)
+        if (m_AnimationStartTime > Time.time)
         {
             m_AnimationStartTime = Time.time;
 
