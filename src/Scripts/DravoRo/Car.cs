@@ -113,7 +113,7 @@ public class Car : MonoBehaviour {
 		float deltaTime = Time.time - m_StartTime;
 		
 		//Rotate the wheels
-		float vel = rigidbody.velocity.magnitude;
+		float vel = m_Velocity.magnitude;
 		float distance = Time.deltaTime * vel;
 		
 		foreach(GameObject wheel in m_Tires)
@@ -121,8 +121,8 @@ public class Car : MonoBehaviour {
 			Renderer r = wheel.renderer;
 			if(r != null)
 			{
-				float tireCircumference = r.bounds.size.z;
-				float degrees = distance / tireCircumference * -Mathf.Rad2Deg;
+				float tireCircumference = r.bounds.size.z * Mathf.PI;
+				float degrees = distance / tireCircumference * -360.0f;
 				wheel.transform.localRotation = wheel.transform.localRotation * Quaternion.Euler(degrees, 0.0f, 0.0f);
 			}
 		}

@@ -121,7 +121,7 @@ public class BallFlapControl : MonoBehaviour
 		AnimationCurve animationhCurve = m_Data.m_ActionDetails[(int)m_CurrentAction].m_HorzontalMovement;
 		float percent = Mathf.Clamp01( m_CurrentActionTime / animationTime );
 		float currentVal = animationCurve.Evaluate( percent );
-		float targetAngle = m_Data.MAX + (m_Data.MIN - m_Data.MAX * currentVal);
+		float targetAngle = m_Data.MAX + (m_Data.MIN - m_Data.MAX) * currentVal;
 		float targetAngle2 = targetAngle + (1-currentVal) * m_Data.WING2_NORMAL_OFFSET;
 		leftwing.transform.localRotation = Quaternion.Euler( 0, 0, targetAngle );
 		leftwing2.transform.localRotation = Quaternion.Euler( 0, 0, targetAngle2 );

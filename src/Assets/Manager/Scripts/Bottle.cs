@@ -56,7 +56,7 @@ public class Bottle : Targetable {
 		if( !gameObject.active ) { return; } 
 		bool isAFire = ball != null && ball.m_ShotType == BallLauncher.ShotType.Fire;
 		
-		m_DespawnFX = true;
+		m_DespawnFX = ball != null || !rigidbody.isKinematic;
 		
 		if (rigidbody.isKinematic && !isAFire) {
 			// passthrough

@@ -658,7 +658,7 @@ public class BalconyShot : RBStateBasedGame
 			case SpecialType.FlowerPot: case SpecialType.Cactus: case SpecialType.RealFlowerPot: OnVaseHit(); break;
 			case SpecialType.Bottle: OnBottleHit(); break;
 			case SpecialType.Car: OnCarHit(); break;
-			case SpecialType.Balloon: OnBalloonHit(ball.m_BallID); break;
+			case SpecialType.Balloon: OnBalloonHit(ball != null ? ball.m_BallID : 0); break;
 		}
 		
 	}

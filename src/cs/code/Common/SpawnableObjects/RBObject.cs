@@ -28,7 +28,7 @@ public class RBObject : Spawnable
 
     DelayedMessage[] m_DelayedMessages = new DelayedMessage[5]; // you should only have maybe 2-3
 
-    // returns the time window of the weapon operation in milliseconds
+    // returns the time window of the weapon operation in frames
     // should be overridden by derivatives if the logic owner needs more time
     // to batch touches that you want as one
     protected virtual int TouchCompensation { get { return 0; } }
@@ -480,6 +480,7 @@ public class RBObject : Spawnable
                 Touch sTouch = InputManager.getTouch( 0 );
                 touchStarted = true;
                 touchPos = sTouch.position;
+                _touchCompensationCount = TouchCompensation;
             }
 
             if ( !touchStarted && m_LastTouchValid && _touchCompensationCount >= 0 )

@@ -47,6 +47,8 @@ public class BalconyShotSounds : ScriptableObject
 		{
 			AudioManager.UnloadSFX(fx);
 		}
+		m_CurrentlyLoopedFX.Clear();
+		m_CurrentlyOwnedFX.Clear();
 	}
 
 	public void Play(string name, float volume = 1.0f, float pitch = 1.0f)
