@@ -469,25 +469,29 @@ public class Utility : MonoBehaviour
 	
 	
 	IEnumerator CountUpTextRoutine(UITextGO uiText, string textTemplate, CountUpParams[] countUps){
+		float startTime = Time.time;
 		latestCountupText = uiText;
-		latestCountupStartTime = countUps[0].start;
+		latestCountupStartTime = startTime;
 		
 		float t = 0;
+		float[] progress = new float[countUps.Length];
 		float[] incs = new float[countUps.Length];
 		for(int i = 0; i<countUps.Length; i++){
 			incs[i] = Time.fixedDeltaTime/countUps[i].duration;
 		}
 		string[] values = new string[countUps.Length];
-		while(t < 1 && latestCountupText != uiText || latestCountupStartTime <= countUps[0].start){
+		while(t < 1 && (latestCountupText != uiText || latestCountupStartTime <= startTime)){
+			t = 1;
 			for(int i = 0; i<countUps.Length; i++){
-				values[i] = (countUps[i].start + (countUps[i].end-countUps[i].start) * countUps[i].easing(t)).ToString(countUps[i].format);
-				t += incs[i];
+				values[i] = (countUps[i].start + (countUps[i].end-countUps[i].start) * countUps[i].easing(Mathf.Min(progress[i], 1))).ToString(countUps[i].format);
+				progress[i] += incs[i];
+				t = Mathf.Min(t, progress[i]);
 			}
 			uiText.text = string.Format(textTemplate, values);
 			uiText.resetText();
 			yield return new WaitForFixedUpdate();
 		}
-		if(latestCountupText != uiText || latestCountupStartTime <= countUps[0].start){
+		if(latestCountupText != uiText || latestCountupStartTime <= startTime){
 			for(int i = 0; i<countUps.Length; i++){
 				values[i] = countUps[i].end.ToString(countUps[i].format);
 			}

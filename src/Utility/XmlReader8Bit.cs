@@ -24,7 +24,7 @@ public class XmlReader8Bit
 		if(found < 0){
 			return false;
 		}
-		m_Index = found;
+		m_Index = found + ("<" + name + ">").Length;
 		m_Current = name;
 		return true;
 	}
@@ -33,8 +33,7 @@ public class XmlReader8Bit
 	{
 		int found = m_Data.IndexOf("</" + m_Current + ">", m_Index);
 		if(found >= 0){
-			int start = m_Index + ("<" + m_Current + ">").Length;
-			return m_Data.Substring(start, found-start);
+			return m_Data.Substring(m_Index, found-m_Index);
 		}
 		return string.Empty;
 	}

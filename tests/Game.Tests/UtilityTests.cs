@@ -32,6 +32,30 @@ public class UtilityTests : EngineTest
 		Assert.True(reader.ReadToFollowing("title"));
 		Assert.Equal("Ünïcode &amp; more", reader.ReadInnerXml());
 		Assert.False(reader.ReadToFollowing("link"));
+
+		// each call moves on to the next element of the name, as a loop over a list's items does
+		XmlReader8Bit items = new XmlReader8Bit("<item>1</item><item>2</item>");
+		Assert.True(items.ReadToFollowing("item"));
+		Assert.True(items.ReadToFollowing("item"));
+		Assert.Equal("2", items.ReadElementContentAsString());
+		Assert.False(items.ReadToFollowing("item"));
+	}
+
+	[Fact]
+	public void CountUpTextCountsEachValueAtItsOwnPaceAndStopsAtItsEnd()
+	{
+		new GameObject("UI").AddComponent<UI>();
+		UITextGO points = new GameObject("PointsTxt").AddComponent<UITextGO>();
+		EngineLoop.Step();
+		Utility.CountUpText(points, "{0} / {1}", null, new Utility.CountUpParams(0f, 100f, 1f, "F0", Easing.Linear.easeIn), new Utility.CountUpParams(0f, 100f, 2f, "F0", Easing.Linear.easeIn));
+
+		EngineLoop.Run(1f);
+		int[] shown = Array.ConvertAll(points.uitextI.text.Split(" / "), int.Parse);
+		Assert.InRange(shown[0], 95, 100);
+		Assert.InRange(shown[1], 45, 50);
+		EngineLoop.Run(2f);
+		Assert.Equal("100 / 100", points.uitextI.text);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
