@@ -712,6 +712,30 @@ public class ScreenTests : EngineTest
 	}
 
 	[Fact]
+	public void TheTickerOpensItsPageBeforeTheFeedIsThereAndGoesOnOverAFeedWithNoTitle()
+	{
+		string root = FreeRoot();
+		string rss = "<rss><channel><item><title> </title><description><![CDATA[<p>Three more cities.</p>]]></description><link>http://www.example.com/news/2</link></item></channel></rss>";
+		Environment.SetEnvironmentVariable("FEED_URL", root + "feed.xml?");
+		using (Serve(root, ("/feed.xml", "text/xml", Encoding.UTF8.GetBytes(rss))))
+		{
+			Environment.SetEnvironmentVariable("GAME_NETWORK_OFFLINE", "1");
+			RSSNewsFeed feed = NewsFeedBar();
+			feed.OnClickScrollingTxt(null);
+			Settle(NewsFeedState.Instance);
+			Assert.Equal(1, ScoreManager.Instance.GetXP());
+			feed.OnClickBack(null);
+			RunUntil(() => !OnStack(NewsFeedState.Instance));
+
+			Environment.SetEnvironmentVariable("GAME_NETWORK_OFFLINE", null);
+			RunUntilServed(() => RSSNewsFeed.m_RSS != null && RSSNewsFeed.m_RSS.isLoaded());
+			EngineLoop.Run(1f);
+			Assert.Null(RSSNewsFeed.m_RSS.GetTitle());
+		}
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void TheLeaderboardTellsWhenTheNetworkIsDownAndRefreshesWhenItIsBack()
 	{
 		Leaderboard.Submit(0, "ann", 900);

@@ -255,7 +255,7 @@ public class RSS
 			{
 				item.title = xml.ReadElementContentAsString().Sanitize();
 			}
-			else
+			if (string.IsNullOrEmpty(item.title))
 				continue;
 
 			

@@ -349,7 +349,7 @@ public class RSSNewsFeed : UIAccessors {
 			NewsFeedState.PushMe(sender);
 			fire_event = true;
 		}
-		else if (NewsFeedState.Instance.NewsFeedTitle.text != m_RSS.GetTitle()) // new Feed item
+		else if (m_RSS != null && NewsFeedState.Instance.NewsFeedTitle.text != m_RSS.GetTitle()) // new Feed item
 		{
 			// go to the feed item
 			NewsFeedState.Instance.reload();
@@ -359,7 +359,7 @@ public class RSSNewsFeed : UIAccessors {
 		if (fire_event)
 		{
 			Dictionary<string,string> data = new Dictionary<string,string>();
-		    data.Add("ArticleTitle", m_RSS.GetTitle());
+		    data.Add("ArticleTitle", m_RSS != null ? m_RSS.GetTitle() : null);
 		    data.Add("Timestamp", DateTime.Now.ToString());
 		    data.Add("Language", StringManager.currentLanguage.ToString());
 		    PluginManager.logEvent("News Feed Clicked", data);
@@ -385,6 +385,7 @@ public class RSSNewsFeed : UIAccessors {
 		}
 		
 		m_URL = null;
+		PluginManager.networkConnectionIsOnline -= LoadRSSLater;
 		
 		_NewsFeedRoot = null;
 		_NewsFeedIcon = null;
