@@ -735,6 +735,18 @@ public class MenuTests : EngineTest
 		Press(screen.Btn2);
 		EngineLoop.RunFrames(5);
 		Assert.False(GameStateManager.Instance.doesStateExistOnStack(PopupState.Instance));
+
+		// a first page with no line break in the text's first half ends at the half
+		PopupState.CreateAndPushNotification("[No Network]", "Juggle the ball to score\nOne\nTwo\nSix");
+		Settle(PopupState.Instance);
+		Assert.Equal("Juggle the ball to", screen.PopupText.uitextI.text);
+		Press(screen.Btn2);
+		Assert.Equal(" score", screen.PopupText.uitextI.text);
+		Press(screen.Btn2);
+		Assert.Equal("One\nTwo\nSix", screen.PopupText.uitextI.text);
+		Press(screen.Btn2);
+		EngineLoop.RunFrames(5);
+		Assert.False(GameStateManager.Instance.doesStateExistOnStack(PopupState.Instance));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

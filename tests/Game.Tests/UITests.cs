@@ -256,9 +256,25 @@ public class UITests : EngineTest
 	{
 		UITextGO label = Widget<UITextGO>(new GameObject("Hud"), "ScoreLbl", 100f, 100f, null);
 		label.text = "[SCORE]: 120 [_Points]";
+		UITextGO open = Widget<UITextGO>(new GameObject("Hud"), "InfoLbl", 100f, 200f, null);
+		open.text = "Lives [3";
 		EngineLoop.Step();
 
 		Assert.Equal("Score: 120 Points", label.uitextI.text);
+		Assert.Equal("Lives [3", open.uitextI.text);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void TextTwiceAsFarFromThe3DCameraAsTheScreenIsScaledTwiceAsLarge()
+	{
+		UITextGO near = Widget<UITextGO>(new GameObject("Hud"), "NearLbl", 100f, 100f, null);
+		UITextGO far = Widget<UITextGO>(new GameObject("Hud"), "FarLbl", 100f, 200f, null);
+		Camera cam = UI.instance.UICamera3d;
+		far.transform.parent.position += new Vector3(0f, 0f, -cam.transform.position.z);
+		EngineLoop.RunFrames(2);
+
+		Assert.Equal(2f * near.textScale, far.textScale, 3);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

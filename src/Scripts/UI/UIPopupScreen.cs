@@ -35,14 +35,18 @@ public class UIPopupScreen : UIIngameSubscreen
 
         UIResizer resizer = PopupText.GetComponent<UIResizer>();
 		string next = string.Empty;
-		while(PopupText.uitextI.height > resizer.height*1.1f)
+		while(PopupText.uitextI.height > resizer.height*1.1f && PopupText.text.Length > 1)
 		{
 			int charsToKeep = (int)(PopupText.text.Length/2);
 			next = PopupText.text.Substring(charsToKeep) + next;
 			string temp = PopupText.text.Substring(0, charsToKeep);
 			int newlinePos = temp.LastIndexOf('\n');
-			next = temp.Substring(newlinePos+1) + next;
-			PopupText.text = temp.Substring(0, newlinePos);
+			if (newlinePos >= 0)
+			{
+				next = temp.Substring(newlinePos+1) + next;
+				temp = temp.Substring(0, newlinePos);
+			}
+			PopupText.text = temp;
 			PopupText.resetText();
 		}
         

@@ -106,6 +106,7 @@ public class UITextGO : MonoBehaviour, IUI
         var newPosition = transform.position;
         if (m_Position != newPosition)
         {
+            m_Position = newPosition;
             float oldScale = textScale;
 
             CalculateScale();
@@ -232,7 +233,7 @@ public class UITextGO : MonoBehaviour, IUI
         string textAfterScale = string.Empty;
         while (text != null && text.Length > 0)
         {
-            if (text[0] == '[') //find the key inside the string "level [5]"
+            if (text[0] == '[' && text.IndexOf(']') > 0) //find the key inside the string "level [5]"
             {
                 //read out the key
                 int indexClosingBracket = text.IndexOf(']');
