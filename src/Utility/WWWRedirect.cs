@@ -90,7 +90,8 @@ public class WWWRedirect : MonoBehaviour
             
             if (request.responseHeaders.ContainsKey("LOCATION"))
             {
-                string location = request.responseHeaders["LOCATION"];
+                string location = new Uri(new Uri(request.url), request.responseHeaders["LOCATION"]).AbsoluteUri;
+                request.Dispose();
                 request = new WWW( location);
             }else{
                 while (requestList[url].callbackList.Count > 0)

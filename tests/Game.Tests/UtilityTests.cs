@@ -141,6 +141,11 @@ public class UtilityTests : EngineTest
 
 			Assert.Equal("final page", answers[0].text);
 			Assert.Same(answers[0], answers[1]);
+
+			// a location given as a path is taken against the address that gave it
+			WWWRedirect.requestURL(root + "made", answers.Add);
+			RunUntilServed(() => answers.Count == 3);
+			Assert.Equal("final page", answers[2].text);
 		}
 	}
 
@@ -151,9 +156,9 @@ public class UtilityTests : EngineTest
 		try { context = server.EndGetContext(result); }
 		catch (Exception) { return; }
 		server.BeginGetContext(Serve, server);
-		if (context.Request.Url.AbsolutePath == "/start")
+		if (context.Request.Url.AbsolutePath == "/start" || context.Request.Url.AbsolutePath == "/made")
 		{
-			context.Response.StatusCode = 302;
+			context.Response.StatusCode = context.Request.Url.AbsolutePath == "/made" ? 201 : 302;
 			context.Response.RedirectLocation = "/final";
 			context.Response.Close();
 			return;
