@@ -24,17 +24,19 @@ public class ResourceList : MonoBehaviour
 	{
 		foreach (Object resource in m_Resources)
 		{
-			s_Registered[resource.name] = resource;
+			s_Registered[resource.name + "/" + resource.GetType()] = resource;
 		}
 	}
 
 	// A registered asset of the type, or null: what ResourceManager.load finds before looking in Resources.
 	public static Object Find(string name, System.Type type)
 	{
-		Object resource;
-		if (s_Registered.TryGetValue(name, out resource) && resource != null && type.IsInstanceOfType(resource))
+		foreach (Object resource in s_Registered.Values)
 		{
-			return resource;
+			if (resource != null && resource.name == name && type.IsInstanceOfType(resource))
+			{
+				return resource;
+			}
 		}
 		return null;
 	}

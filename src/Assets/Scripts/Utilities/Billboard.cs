@@ -68,6 +68,7 @@ public class Billboard : MonoBehaviour
 	protected void OnDestroy()
 	{
 		referenceCamera = null;
+		if (emptyParent != null) Destroy(emptyParent.gameObject);
 		emptyParent = null;
 	}
 }

@@ -196,6 +196,8 @@ public class RemoteTextureManager : MonoBehaviour
                 UI.instance.removeToolkit(remote.Toolkit);
             }
             UnityEngine.Object.Destroy(remote.ToolkitGameObject);
+            UnityEngine.Object.Destroy(remote.Toolkit.material);
+            UnityEngine.Object.Destroy(remote.texture);
             remote.State = RemoteTextureState.Closed;
         }
 
