@@ -32,6 +32,30 @@ public class UtilityTests : EngineTest
 		Assert.True(reader.ReadToFollowing("title"));
 		Assert.Equal("Ünïcode &amp; more", reader.ReadInnerXml());
 		Assert.False(reader.ReadToFollowing("link"));
+
+		// each call moves on to the next element of the name, as a loop over a list's items does
+		XmlReader8Bit items = new XmlReader8Bit("<item>1</item><item>2</item>");
+		Assert.True(items.ReadToFollowing("item"));
+		Assert.True(items.ReadToFollowing("item"));
+		Assert.Equal("2", items.ReadElementContentAsString());
+		Assert.False(items.ReadToFollowing("item"));
+	}
+
+	[Fact]
+	public void CountUpTextCountsEachValueAtItsOwnPaceAndStopsAtItsEnd()
+	{
+		new GameObject("UI").AddComponent<UI>();
+		UITextGO points = new GameObject("PointsTxt").AddComponent<UITextGO>();
+		EngineLoop.Step();
+		Utility.CountUpText(points, "{0} / {1}", null, new Utility.CountUpParams(0f, 100f, 1f, "F0", Easing.Linear.easeIn), new Utility.CountUpParams(0f, 100f, 2f, "F0", Easing.Linear.easeIn));
+
+		EngineLoop.Run(1f);
+		int[] shown = Array.ConvertAll(points.uitextI.text.Split(" / "), int.Parse);
+		Assert.InRange(shown[0], 95, 100);
+		Assert.InRange(shown[1], 45, 50);
+		EngineLoop.Run(2f);
+		Assert.Equal("100 / 100", points.uitextI.text);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -117,6 +141,11 @@ public class UtilityTests : EngineTest
 
 			Assert.Equal("final page", answers[0].text);
 			Assert.Same(answers[0], answers[1]);
+
+			// a location given as a path is taken against the address that gave it
+			WWWRedirect.requestURL(root + "made", answers.Add);
+			RunUntilServed(() => answers.Count == 3);
+			Assert.Equal("final page", answers[2].text);
 		}
 	}
 
@@ -127,9 +156,9 @@ public class UtilityTests : EngineTest
 		try { context = server.EndGetContext(result); }
 		catch (Exception) { return; }
 		server.BeginGetContext(Serve, server);
-		if (context.Request.Url.AbsolutePath == "/start")
+		if (context.Request.Url.AbsolutePath == "/start" || context.Request.Url.AbsolutePath == "/made")
 		{
-			context.Response.StatusCode = 302;
+			context.Response.StatusCode = context.Request.Url.AbsolutePath == "/made" ? 201 : 302;
 			context.Response.RedirectLocation = "/final";
 			context.Response.Close();
 			return;
