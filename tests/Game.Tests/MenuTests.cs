@@ -500,6 +500,24 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
+	public void UserPageWaitsForItsScreenWhoseSceneIsStillLoadingThenShowsThePlayerSigningIn()
+	{
+		MainMenuScenes();
+		new GameObject("UI").AddComponent<UI>();
+		// as an asynchronous load on a device: the scene's root is in place some frames after the load is asked for
+		Func<GameObject> account = m_Scenes["UserAccount"];
+		m_Scenes["UserAccount"] = () => null;
+		UserPageState.PushMe(null);
+		EngineLoop.RunFrames(3);
+		account();
+		Settle(UserPageState.Instance);
+
+		PluginManager.loginSN(PluginManager.eSNType.FACEBOOK, null);
+		Assert.Equal(SocialNetwork.LocalUserName, UserPageState.Instance.UserScreen.UserName.uitextI.text);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void LevelSelectShowsEachLevelsScoreAndRankAndStartsAFreeLevelButNotALevelPackOne()
 	{
 		Leaderboard.Submit((int)PluginManager.eScoreMode.BALCONY_SHOT_0, "ann", 1500);

@@ -44,9 +44,7 @@ public class UserPageState : GameState
 	
 	public override YieldInstruction OnAdd()
 	{
-		StartCoroutine(LoadUserPage());
-		PluginManager.userInfoUpdated += UserScreen.RefreshInfo;
-		return null;
+		return StartCoroutine(LoadUserPage());
 	}
 	
 	private IEnumerator LoadUserPage()
@@ -64,6 +62,7 @@ public class UserPageState : GameState
 				yield return null;
 			}
 		}
+		PluginManager.userInfoUpdated += UserScreen.RefreshInfo;
 	}
 	
 	public void ShowMoreGamesPopup (UISubscreen popupSubscreen)
