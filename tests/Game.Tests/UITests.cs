@@ -144,17 +144,22 @@ public class UITests : EngineTest
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact]
-	public void RadioPanelSelectsTheTouchedToggleAloneAndReportsItsIndex()
+	// The panel added to the toggles' parent once they are up, as a leaderboard filter adds it, or held by the scene with them and awake before they start.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void RadioPanelSelectsTheTouchedToggleAloneAndReportsItsIndex(bool inScene)
 	{
 		GameObject filters = new GameObject("Filters");
 		UIToggleButtonGO[] toggles = new UIToggleButtonGO[3];
 		for (int i = 0; i < 3; i++)
 			toggles[i] = Toggle(filters, "Filter" + i, 200f + 200f * i, 400f);
 		toggles[0].selected = true;
+		UIRadioPanel panel = inScene ? filters.AddComponent<UIRadioPanel>() : null;
 		EngineLoop.Step();
 		Utility.RestoreHiddenNDisabledUIElementInChildren(filters);
-		UIRadioPanel panel = filters.AddComponent<UIRadioPanel>();
+		if (!inScene)
+			panel = filters.AddComponent<UIRadioPanel>();
 		List<int> reported = new List<int>();
 		panel.onRadioToggle += (sender, index) => reported.Add(index);
 

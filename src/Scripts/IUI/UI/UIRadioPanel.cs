@@ -54,6 +54,8 @@ public class UIRadioPanel : MonoBehaviour, IUI
                 radioBtns[count] = obj;
                 ++count;
 
+                if (!obj.IsCreated)
+                    obj.Create();
                 obj.btn.onToggle += OnToggleRadioButton;
 
                 if (!string.IsNullOrEmpty(m_ToggleSFX))

@@ -24,7 +24,8 @@ public class UIToggleButtonGO : MonoBehaviour, IUI
 
     protected void Start()
     {
-        Create();
+        if (!IsCreated)
+            Create();
         Utility.transformZeroing(transform);
     }
 
