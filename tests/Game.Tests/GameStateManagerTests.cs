@@ -82,6 +82,13 @@ public class GameStateManagerTests : EngineTest
 		Assert.Equal(new[] { "C.OnSuspend", "C.OnRemove", "B.OnRemove", "A.OnResume" }, s_Log);
 		Assert.Same(a, GameStateManager.Instance.getState(0));
 		Assert.Equal(1, GameStateManager.Instance.getCurrentStateTotal());
+
+		// a state still waiting to be pushed is not on the stack: nothing is popped till it
+		GameStateManager.Instance.pushState(b);
+		GameStateManager.Instance.popTillState(b);
+		Settle(b);
+		Assert.Same(a, GameStateManager.Instance.getState(1));
+		Assert.Equal(2, GameStateManager.Instance.getCurrentStateTotal());
 	}
 
 	[Fact]

@@ -224,7 +224,7 @@ public sealed class GameStateManager : MonoBehaviour
     public void popTillState(GameState g)
     {
         // validate g
-        if (g != null)
+        if (g != null && gameStateList.Contains(g))
         {
             popCount = gameStateList.Count - gameStateList.IndexOf(g) - 1;
         }
