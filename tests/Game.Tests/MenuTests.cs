@@ -694,6 +694,7 @@ public class MenuTests : EngineTest
 
 		game.ShowPauseScreen();
 		Settle(PauseState.Instance);
+		"YES".Save("TUTORIALS_ALREADY_SHOWN");	// a player who has seen the tutorials
 		Press(PauseState.PauseScreen, "HowToPlayBtn");
 		Settle(HowToPlayState.Instance);
 		Press(HowToPlayState.HowToPlayScreen, "Btn1");	// back, as the tutorial has been seen
@@ -717,8 +718,6 @@ public class MenuTests : EngineTest
 		Settle(HowToPlayState.Instance);
 		UIHowToPlayScreen screen = HowToPlayState.HowToPlayScreen;
 		Assert.Equal(0f, Time.timeScale);
-		Assert.Equal("YES", "TUTORIALS_ALREADY_SHOWN".Load());
-		Assert.Null("TUTORIALS_ALREADY_SHOWN_SS".Load());
 		Assert.Equal(new[] { "1/5", "Game rules", "Skip", "Next" }, new[] { screen.PageCount.uitextI.text, screen.Title.uitextI.text, screen.Btn1Title.uitextI.text, screen.Btn2Title.uitextI.text });
 		Assert.Equal(StringManager.Get("BALCONYSHOT_HOWTOPLAY_DESC").Split('\n')[0], screen.Desc.uitextI.text);
 		Assert.True(screen.SpecialDesc.hidden);
@@ -730,6 +729,30 @@ public class MenuTests : EngineTest
 
 		Press(screen, "Btn2");
 		Settle(BalconyShotState.Instance);
+		Assert.Equal("YES", "TUTORIALS_ALREADY_SHOWN".Load());
+		Assert.Null("TUTORIALS_ALREADY_SHOWN_SS".Load());
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void HowToPlaysFirstButtonAsksAFirstTimePlayerWhetherToSkipThePagesFromNowOn()
+	{
+		InGame();
+		HowToPlayState.PushMe(null);
+		Settle(HowToPlayState.Instance);
+		Press(HowToPlayState.HowToPlayScreen, "Btn1");
+		Settle(PopupState.Instance);
+		Assert.Equal("Skip tutorials", PopupState.Instance.PopupScreen.PopupTitle.uitextI.text);
+		Press(PopupState.Instance.PopupScreen.Btn1);	// no
+		Settle(HowToPlayState.Instance);
+		Assert.Null("TUTORIALS_ALREADY_SHOWN".Load());
+
+		Press(HowToPlayState.HowToPlayScreen, "Btn1");
+		Settle(PopupState.Instance);
+		Press(PopupState.Instance.PopupScreen.Btn2);	// yes
+		Settle(BalconyShotState.Instance);
+		Assert.Equal("YES", "TUTORIALS_ALREADY_SHOWN".Load());
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Empty(EngineLoop.Exceptions);
 	}

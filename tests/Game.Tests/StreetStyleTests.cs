@@ -358,7 +358,9 @@ public class StreetStyleTests : EngineTest
 		RunUntil(() => game.GetState() == RBStateBasedGame.State.Tutorial, 10f);
 		RunUntil(() => GameStateManager.Instance.isStateActive(HowToPlayState.Instance));
 		Assert.Equal(0f, Time.timeScale);
-		HowToPlayState.Instance.onTouchButton1(null);
+		HowToPlayState.Instance.onTouchButton1(null);	// skip, and yes, from now on
+		RunUntil(() => GameStateManager.Instance.isStateActive(PopupState.Instance));
+		PopupState.Instance.onTouchButton2(null);
 		RunUntil(() => game.GetState() == RBStateBasedGame.State.Playing);
 
 		// the clock starts once the launch is traced; every ring is then tapped at its hit until the clock runs out

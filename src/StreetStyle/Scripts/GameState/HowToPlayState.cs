@@ -88,10 +88,6 @@ public  class HowToPlayState : GameState
     {
         oldTimeScale = Time.timeScale;
         Time.timeScale = 0;
-        if (!HasTutorialsBeenShown())
-        {
-            TutorialHasBeenShown();
-        }
 
         return StartCoroutine(LoadHowToPlayMenu());
     }
@@ -185,6 +181,10 @@ public  class HowToPlayState : GameState
 	public override YieldInstruction OnRemove()
 	{
 		Time.timeScale = oldTimeScale;
+        if (!HasTutorialsBeenShown())
+        {
+            TutorialHasBeenShown();
+        }
 		
         return StartCoroutine(OnRemoveRoutine());
 	}
