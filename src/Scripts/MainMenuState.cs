@@ -948,10 +948,6 @@ public class MainMenuState : GameState
 			{
 				MusicPlayer.Instance.Play();
 			}
-			else
-			{
-				MusicPlayer.Instance.Pause();
-			}
 		}
 	}
 

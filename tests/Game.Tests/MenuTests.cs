@@ -449,6 +449,21 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
+	public void MainMenuMusicPlaysOnWhenTheGameComesBackFromTheBackgroundAndStoppedMusicStartsAgain()
+	{
+		MainMenuState menu = Boot();
+		Assert.True(MusicPlayer.Instance.IsCurrent("MainMenu"));
+		Assert.True(MusicPlayer.Instance.isPlaying());
+		menu.OnApplicationPause(true);
+		menu.OnApplicationPause(false);
+		Assert.True(MusicPlayer.Instance.isPlaying());
+
+		MusicPlayer.Instance.Stop();
+		menu.OnApplicationPause(false);
+		Assert.True(MusicPlayer.Instance.isPlaying());
+	}
+
+	[Fact]
 	public void SpecialEventButtonFollowsTheEventManager()
 	{
 		MainMenuState menu = Boot();
