@@ -628,7 +628,7 @@ public class ScoreManager : MonoBehaviour {
 	{
 		int xp = GetXP();
 		
-		for( int i = m_Ranks.Length-1; i > 0; i -- )
+		for( int i = m_Ranks.Length; i > 0; i -- )
 		{
 			if( m_Ranks[i-1].XP <= xp )
 			{

@@ -99,6 +99,9 @@ public class UIButtonGO : MonoBehaviour, IUI
 
     void Update()
     {
+        if (btn == null)
+            return;
+
         if (highlighted != btn.highlighted)
         {
             highlighted = btn.highlighted;

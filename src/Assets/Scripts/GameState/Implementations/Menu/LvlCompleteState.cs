@@ -119,7 +119,7 @@ public class LvlCompleteState : GameState
 	public static bool IsStateActive()
 	{
 		if ( instance == null )
-			return true;
+			return false;
 			
 		return instance.IsThisStateActive();
 	}	
