@@ -384,6 +384,23 @@ public class StreetStyleTests : EngineTest
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
+	[Fact]
+	public void AnEmptySlotInTheTracksCombosIsPassedOverAndTheRoundPlays()
+	{
+		System.Func<string, int, bool, bool> load = Application.SceneLoader;
+		Application.SceneLoader = (name, index, additive) =>
+		{
+			bool loaded = load(name, index, additive);
+			if (name == "streetstyle") m_Track.m_ComboSequences = new[] { null, m_Track.m_ComboSequences[0], m_Track.m_ComboSequences[1] };
+			return loaded;
+		};
+		StreetStyle game = Play();
+
+		Assert.True(game.GetPoints() > 0);
+		Assert.Equal(200, Juggle(game));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
 	// the ring's hit comes JuggleTimeToShowHint after it starts; the finger lands on the ring meter
 	static SSRingGesture RingHitAt(float hitTime)
 	{

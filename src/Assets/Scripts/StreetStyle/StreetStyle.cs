@@ -552,6 +552,8 @@ public class StreetStyle : RBStateBasedGame
 		
 		for (int i=0; i < allCombos.Length; ++i)
 		{
+			if (allCombos[i] == null)
+				continue;
 			string comboName = allCombos[i].name;
 			if (combosThatCanBeUnlocked.Contains(comboName))
 				continue;
@@ -636,7 +638,7 @@ public class StreetStyle : RBStateBasedGame
             bool isUnlockableCombo = false;
             for (int i = 0; i < comboSequences.Length && (false == isUnlockableCombo); ++i)
             {
-                if (comboSequences[i].name != comboName)
+                if (comboSequences[i] == null || comboSequences[i].name != comboName)
                     continue;
 
                 for (int j = 0; j < Levels.Length && (false == isUnlockableCombo); ++j)

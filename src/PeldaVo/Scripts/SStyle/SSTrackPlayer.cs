@@ -135,11 +135,11 @@ public class SSTrackPlayer
 
         foreach( SSComboSequence thisReader in m_Instance.m_ComboSequences )
         {
-			string seqName = thisReader.name;
             int sceneI = GAME_SCENE_INDEX_TO_GESTURE_EDITOR_SCENE_INDEX[ currentLevelI ];
 
             if ( thisReader != null && thisReader.m_Difficulty == difficultyToAssign ) // new type of sequence list format (scene-based), just filter our combos that don't qualify for this location
             {
+                string seqName = thisReader.name;
                 if ( postureToReplenish == -1 || postureToReplenish == ( int )thisReader.m_Posture ) // -1 is the initial generation, so we include everything
                 {
                     if(   thisReader.m_ComboLocationInclusion[ sceneI ] == SSComboSequence.LocationComboInclusion.YesIncludedFromStart || 
