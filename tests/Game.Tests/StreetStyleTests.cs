@@ -470,6 +470,27 @@ public class StreetStyleTests : EngineTest
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
+	[Fact]
+	public void AComboAbortedWhileItsGesturesAreQueuedTakesThemOutOfTheScene()
+	{
+		MakeGame();
+		// the guy juggles on his foot, as between combos
+		SSAnimationPlayer.Instance.Play("Rt_Foot_Idle");
+		EngineLoop.Step();
+		SSComboSequence.AnimationDetails trick = new SSComboSequence.AnimationDetails { Name = "Rt_Foot_Trick", StartTime = 0f };
+		trick.m_HoldTiming = new[] { new SSSubSequence.HoldTiming() };
+		SSComboSequencePlayer player = new SSComboSequencePlayer();
+		player.Set(Combo("Trick", SSTrack.Difficulty.VeryEasy, trick));
+		EngineLoop.Step();
+		Assert.NotNull(GameObject.Find("HoldBall(Clone)"));
+
+		SSGestureManager.Instance.Abort();
+		player.Update();
+		EngineLoop.Step();
+		Assert.Null(GameObject.Find("HoldBall(Clone)"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
 	// a curve put in play as a combo's gesture timing puts it: its target waits at the start, then moves along it
 	static SplineRenderer Curve(bool launch)
 	{

@@ -354,7 +354,7 @@ public class SSComboSequencePlayer
 		{
 			if (m_CurrentGestures[i] != null)
 			{
-				GameObject.Destroy(m_CurrentGestures[i]);
+				GameObject.Destroy(m_CurrentGestures[i].gameObject);
 			}
 		}
         m_CurrentGestures.Clear();
