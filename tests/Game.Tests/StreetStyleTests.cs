@@ -77,6 +77,18 @@ public class StreetStyleTests : EngineTest
 		Assert.Equal(new Vector3(3f, 4f, 0f), data.closestPointOnSpline(new Vector3(5f, 6f, 0f)));
 	}
 
+	[Fact]
+	public void AClonedAnimationsTapsAndHoldsKeepTheirDotSettings()
+	{
+		SSComboSequence.AnimationDetails details = new SSComboSequence.AnimationDetails { Name = "Rt_Foot_Trick" };
+		details.m_TapTiming = new[] { new SSSubSequence.TapTiming { m_TargetSize = 2f, m_BallSize = 0.75f, m_TransparentTime = 0.5f, m_PrepTime = 0.4f, m_FailDuration = 0.2f } };
+		details.m_HoldTiming = new[] { new SSSubSequence.HoldTiming { m_TargetSize = 2f, m_BallSize = 0.75f, m_TransparentTime = 0.5f, m_PrepTime = 0.4f, m_FailDuration = 0.2f } };
+
+		SSComboSequence.AnimationDetails clone = details.Clone();
+		foreach (SSSubSequence.DotTiming dot in new SSSubSequence.DotTiming[] { clone.m_TapTiming[0], clone.m_HoldTiming[0] })
+			Assert.Equal(new[] { 2f, 0.75f, 0.5f, 0.4f, 0.2f }, new[] { dot.m_TargetSize, dot.m_BallSize, dot.m_TransparentTime, dot.m_PrepTime, dot.m_FailDuration });
+	}
+
 	static GameObject Node(string name, GameObject parent, float x = 0f, float y = 0f, float z = 0f)
 	{
 		GameObject go = new GameObject(name);

@@ -43,7 +43,7 @@ public class SSSubSequence : ScriptableObject
 			DeepCopy( tTiming );
 			
 			tTiming.m_Speed = this.m_Speed;
-			tTiming.m_Gesture = this.m_Gesture.Clone();
+			tTiming.m_Gesture = this.m_Gesture != null ? this.m_Gesture.Clone() : null;
 			
 			return tTiming;
 		}
@@ -65,6 +65,16 @@ public class SSSubSequence : ScriptableObject
 		public override float GetSetupTime()
 		{
 			return m_PrepTime + m_TransparentTime;
+		}
+		
+		protected void DeepCopy( DotTiming other )
+		{
+			base.DeepCopy( other );
+			other.m_TargetSize = this.m_TargetSize;
+			other.m_BallSize = this.m_BallSize;
+			other.m_TransparentTime = this.m_TransparentTime;
+			other.m_PrepTime = this.m_PrepTime;
+			other.m_FailDuration = this.m_FailDuration;
 		}
 	};
 	
