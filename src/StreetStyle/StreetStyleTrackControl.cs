@@ -113,7 +113,8 @@ public class StreetStyleTrackControl : MonoBehaviour
 		m_Animation								= null;
 		m_Colors								= null;
 		
-		m_Player.m_ComboSequencePlayer.destroyQueuedGestures();
+		if ( m_Player != null )
+			m_Player.m_ComboSequencePlayer.destroyQueuedGestures();
 		m_Player								= null;
 	}
 }

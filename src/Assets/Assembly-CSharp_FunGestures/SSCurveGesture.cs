@@ -120,6 +120,7 @@ public class SSCurveGesture : SSGesturePlayer
       if (m_SplineStuff == null)
       {
         GameObject.Destroy(gameObject);
+        return;
       }
 
       if (m_SplineRenderer.isDone())
@@ -172,7 +173,7 @@ public class SSCurveGesture : SSGesturePlayer
 
   public override float GetBeginTime()
   {
-    return m_InitTime - (m_Instance.m_PrepareDuration + m_Instance.m_ShowDuration + m_Instance.m_TransparentDuration) / m_Speed;
+    return m_InitTime + m_StartTime;
   }
 
   public override float GetStartTime()

@@ -270,7 +270,7 @@ public class SSHoldGesture : SSGesturePlayer
       state = State.FAIL;
       Color newColor = SSColorManager.Master.m_TapFail;
       newColor.a = SSColorManager.Master.m_HoldMeter.a;
-      m_TimerRenderer.material.color = SSColorManager.Master.m_TapFail;
+      m_TimerRenderer.material.color = newColor;
       float scale = m_TimerRenderer.transform.localScale.x;
       while (Time.time - stateStartTime < m_FailDuration)
       {

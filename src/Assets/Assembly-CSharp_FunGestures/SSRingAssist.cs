@@ -407,11 +407,15 @@ public class SSRingAssist : MonoBehaviour
     m_Rings = null;
     m_ActiveRingList = null;
     _transform = null;
+    if (_renderer != null)
+      Destroy(_renderer.sharedMaterial);
     _renderer = null;
     if (_ringRenderer != null)
     {
     	for (int i = _ringRenderer.Length - 1; i >= 0; i--)
       {
+        if (_ringRenderer[i] != null)
+          Destroy(_ringRenderer[i].sharedMaterial);
         _ringRenderer[i] = null;
       }
     }

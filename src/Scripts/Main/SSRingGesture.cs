@@ -350,6 +350,8 @@ public class SSRingGesture : SSGesturePlayer
 		_gestureCamera = null;
 		_ball = null;
 		m_BallTransform = null;
+		if ( m_BallRenderer != null )
+			Destroy( m_BallRenderer.sharedMaterial );
 		m_BallRenderer = null;
 		base.OnDestroy();
 	}

@@ -715,7 +715,7 @@ public class StreetStyle : RBStateBasedGame
             {
                 Award(Achievements.SkilledJuggler);
             }
-            if (jugglesHit == jugglesShown)
+            if (jugglesShown > 0 && jugglesHit == jugglesShown)
             {
                 Award(Achievements.MasterJuggler);
             }

@@ -57,6 +57,7 @@ public abstract class SSGesturePlayer : MonoBehaviour
             return;
 
         SSGestureManager.Instance.Register( this );
+        m_IsRegistered = true;
     }
 
     public bool IsPlaying()

@@ -447,6 +447,7 @@ public class SSGestureManager : MonoBehaviour
 				GameObject.Destroy( list );
 			}
 		}
+		m_GestureList.Clear();
 		
 		m_currentComboAnimationDetails = null;
 		m_currentComboLowestGestureSuccessRatio = 1;

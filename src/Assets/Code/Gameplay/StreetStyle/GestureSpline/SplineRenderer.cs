@@ -447,6 +447,7 @@ public class SplineRenderer : MonoBehaviour
 			else
 			{
 				m_TargetScale = 1.0f;
+				stateTime = Time.time;
 			}
 		}
 		if (m_TraceState != TraceState.FAIL)
@@ -568,6 +569,10 @@ public class SplineRenderer : MonoBehaviour
 	
 	protected void OnDestroy ()
 	{
+		if (m_MeshRenderer != null)
+			Destroy(m_MeshRenderer.sharedMaterial);
+		if (m_HeadMeshRenderer != null)
+			Destroy(m_HeadMeshRenderer.sharedMaterial);
 		m_MeshRenderer = m_TargetMeshRenderer = m_HeadMeshRenderer = null;
 		_lagTouchPoint = null;
 		m_Data = null;

@@ -230,9 +230,9 @@ public class UIStreetStyleHUD : UIAccessors
 	void OnProgressionBarChanged(UIProgressBarGO sender, float fillValue)
 	{
 		if(!runningEasyFX)
-			GetEasyThresholdMarker().texture.color = fillValue >= (easyThreshold/hardThreshold) ? easyStarColor : easyStarColor*0.5f;
+			GetEasyThresholdMarker().texture.color = fillValue >= meterFillThresholdRatios[1] ? easyStarColor : easyStarColor*0.5f;
 		if(!runningMedFX)
-			GetMediumThresholdMarker().texture.color = fillValue >= (medThreshold/hardThreshold) ? medStarColor : medStarColor*0.5f;
+			GetMediumThresholdMarker().texture.color = fillValue >= meterFillThresholdRatios[2] ? medStarColor : medStarColor*0.5f;
 		if(!runningHardFX)
 			GetHardThresholdMarker().texture.color = fillValue >= 1 ? hardStarColor : hardStarColor*0.5f;
 		
