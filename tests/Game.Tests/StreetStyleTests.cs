@@ -77,6 +77,18 @@ public class StreetStyleTests : EngineTest
 		Assert.Equal(new Vector3(3f, 4f, 0f), data.closestPointOnSpline(new Vector3(5f, 6f, 0f)));
 	}
 
+	[Fact]
+	public void AClonedAnimationsTapsAndHoldsKeepTheirDotSettings()
+	{
+		SSComboSequence.AnimationDetails details = new SSComboSequence.AnimationDetails { Name = "Rt_Foot_Trick" };
+		details.m_TapTiming = new[] { new SSSubSequence.TapTiming { m_TargetSize = 2f, m_BallSize = 0.75f, m_TransparentTime = 0.5f, m_PrepTime = 0.4f, m_FailDuration = 0.2f } };
+		details.m_HoldTiming = new[] { new SSSubSequence.HoldTiming { m_TargetSize = 2f, m_BallSize = 0.75f, m_TransparentTime = 0.5f, m_PrepTime = 0.4f, m_FailDuration = 0.2f } };
+
+		SSComboSequence.AnimationDetails clone = details.Clone();
+		foreach (SSSubSequence.DotTiming dot in new SSSubSequence.DotTiming[] { clone.m_TapTiming[0], clone.m_HoldTiming[0] })
+			Assert.Equal(new[] { 2f, 0.75f, 0.5f, 0.4f, 0.2f }, new[] { dot.m_TargetSize, dot.m_BallSize, dot.m_TransparentTime, dot.m_PrepTime, dot.m_FailDuration });
+	}
+
 	static GameObject Node(string name, GameObject parent, float x = 0f, float y = 0f, float z = 0f)
 	{
 		GameObject go = new GameObject(name);
@@ -386,6 +398,23 @@ public class StreetStyleTests : EngineTest
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
+	[Fact]
+	public void AnEmptySlotInTheTracksCombosIsPassedOverAndTheRoundPlays()
+	{
+		System.Func<string, int, bool, bool> load = Application.SceneLoader;
+		Application.SceneLoader = (name, index, additive) =>
+		{
+			bool loaded = load(name, index, additive);
+			if (name == "streetstyle") m_Track.m_ComboSequences = new[] { null, m_Track.m_ComboSequences[0], m_Track.m_ComboSequences[1] };
+			return loaded;
+		};
+		StreetStyle game = Play();
+
+		Assert.True(game.GetPoints() > 0);
+		Assert.Equal(200, Juggle(game));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
 	// the ring's hit comes JuggleTimeToShowHint after it starts; the finger lands on the ring meter
 	static SSRingGesture RingHitAt(float hitTime)
 	{
@@ -452,6 +481,27 @@ public class StreetStyleTests : EngineTest
 		Assert.Equal(SSHoldGesture.State.FAIL, hold.state);
 		Assert.Equal(100, game.GetPoints());
 		Assert.Equal(0, SSGestureManager.Instance.GetTapStreak());
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void AComboAbortedWhileItsGesturesAreQueuedTakesThemOutOfTheScene()
+	{
+		MakeGame();
+		// the guy juggles on his foot, as between combos
+		SSAnimationPlayer.Instance.Play("Rt_Foot_Idle");
+		EngineLoop.Step();
+		SSComboSequence.AnimationDetails trick = new SSComboSequence.AnimationDetails { Name = "Rt_Foot_Trick", StartTime = 0f };
+		trick.m_HoldTiming = new[] { new SSSubSequence.HoldTiming() };
+		SSComboSequencePlayer player = new SSComboSequencePlayer();
+		player.Set(Combo("Trick", SSTrack.Difficulty.VeryEasy, trick));
+		EngineLoop.Step();
+		Assert.NotNull(GameObject.Find("HoldBall(Clone)"));
+
+		SSGestureManager.Instance.Abort();
+		player.Update();
+		EngineLoop.Step();
+		Assert.Null(GameObject.Find("HoldBall(Clone)"));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
