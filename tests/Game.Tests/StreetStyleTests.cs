@@ -223,7 +223,7 @@ public class StreetStyleTests : EngineTest
 
 		SSAnimation set = ScriptableObject.CreateInstance<SSAnimation>();
 		set.m_GuyPrefab = guy;
-		set.m_Info = new[] { Info("Rt_Foot_Idle", 0.5f), Info("Rt_Foot_2_Floor"), Info("Floor_2_Foot"), Info("Floor_End_Good"), Info("Rt_Foot_Flubbin"), Info("Rt_Foot_Trick") };
+		set.m_Info = new[] { Info("Rt_Foot_Idle", 0.5f), Info("Rt_Foot_2_Floor"), Info("Floor_2_Foot"), Info("Floor_End_Good"), Info("Rt_Foot_Flubbin"), Info("Rt_Foot_Trick"), Info("Foot_2_Knee"), Info("Knee_2_Foot") };
 		foreach (SSAnimation.AnimationInfo info in set.m_Info)
 			animation.AddClip(new AnimationClip(), info.m_Name);
 		set.m_RingPrefab = Prefab("Ring");
@@ -528,6 +528,29 @@ public class StreetStyleTests : EngineTest
 		RunUntil(() => { TapPerfectRings(); return PlayerPrefs.HasKey("SS_Combo_Unlocked_Trick"); });
 		Assert.Equal(1, PlayerPrefs.GetInt("SS_Num_Combos_Unlocked"));
 		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void AJuggleOnTheFootTransfersToAnotherAllowedPlaceEvenWhenTheFootIsListedLast()
+	{
+		StreetStyle game = Play();
+		m_Tweak.m_AllowedJuggleLocations = new[] { SSAnimation.BodyLocation.Knee, SSAnimation.BodyLocation.Foot };
+		m_Tweak.m_JuggleTransfer = 1;
+		RunUntil(() => SSAnimationPlayer.Instance.isPlaying("Foot_2_Knee"));
+		RunUntil(() => SSAnimationPlayer.Instance.isPlaying("Knee_2_Foot"));
+		EngineLoop.Run(3f);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void TheTimeLeftInTheAnimationIsNoneUntilTheFirstQueuedOneStarts()
+	{
+		MakeGame();
+		SSAnimationPlayer player = SSAnimationPlayer.Instance;
+		player.PlayNow("Rt_Foot_Idle");
+		Assert.Equal(0f, player.GetRemainingTimeInAnimation());
+		EngineLoop.Step();
+		Assert.InRange(player.GetRemainingTimeInAnimation(), 0.9f, 1f);
 	}
 
 	[Fact]

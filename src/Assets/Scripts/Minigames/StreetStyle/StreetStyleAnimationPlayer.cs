@@ -326,7 +326,7 @@ public class SSAnimationPlayer : MonoBehaviour
 			{
 				int index = UnityEngine.Random.Range(0, vars.m_AllowedJuggleLocations.Length);
 				if(vars.m_AllowedJuggleLocations[index] == SSAnimation.BodyLocation.Foot)
-					index++;
+					index = (index + 1) % vars.m_AllowedJuggleLocations.Length;
 				PlayTransitionTo(vars.m_AllowedJuggleLocations[index], speed);
 			}
 			else if(!PlayIdle(speed))
@@ -463,7 +463,7 @@ public class SSAnimationPlayer : MonoBehaviour
 	
 	public float GetRemainingTimeInAnimation()
 	{
-		if(isFinished(0))
+		if(isFinished(0) || m_CurrentState == null)
 			return 0.0f;
 		return m_CurrentState.length / m_CurrentState.speed - m_CurrentState.time;
 	}
@@ -581,7 +581,7 @@ public class SSAnimationPlayer : MonoBehaviour
 		SSAnimation.BodyLocation end = GetQueuedEndPosition();
 		SSAnimation anim = Instance.GetCore();
 		string key = anim.GetTransition(end, loc);
-		Play(key);
+		Play(key, BLEND_TIME, speed);
 	}
 	
 	public bool PlayIdle(float speed = 1)
