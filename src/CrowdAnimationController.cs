@@ -51,7 +51,7 @@
                 float idleSum = animation[currentIdleAnim].length;
 
                 animation.CrossFade(currentIdleAnim, blendTime);
-                while (idleSum < idleDuration)
+                while (idleSum < idleDuration && animation[currentIdleAnim].length > 0f)
                 {
                     if (UnityEngine.Random.value < chanceToSwitchIdles)
                     {
@@ -90,7 +90,7 @@
         float RefillIdle()
         {
             if (effects.Length == 0)
-                return 10000000f;
+                return 5f;
 
             if(currentEffectIndex == -1)
                 return 5f;

@@ -531,6 +531,34 @@ public class StreetStyleTests : EngineTest
 	}
 
 	[Fact]
+	public void ACameraChangeAfterTheLevelIsReplacedPicksFromTheNewLevelsCameras()
+	{
+		MakeGame();
+		Object.DestroyImmediate(GameObject.Find("SS_Argentina"));
+		Level("SS_USA");
+		SSAnimationPlayer.Instance.ForceCameraChange(true);
+		Assert.Same(GameObject.Find("SS_USA"), SSAnimationPlayer.camera.CurrentCamera.transform.parent.gameObject);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	// a crowd in the level with no effects to play idles on and on, its idle a clip of a second
+	[Fact]
+	public void ACrowdWithNoEffectsIdlesWithoutHoldingUpTheFrame()
+	{
+		MakeGame();
+		GameObject crowd = Node("Crowd", GameObject.Find("SS_Argentina"));
+		crowd.AddComponent<Animation>().AddClip(new AnimationClip(), "Idle");
+		crowd.active = false;
+		crowd.AddComponent<CrowdAnimationController>().effects = new CrowdAnimationController.EffectInfo[0];
+		System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+		crowd.active = true;
+		Assert.True(watch.ElapsedMilliseconds < 500, watch.ElapsedMilliseconds + " ms");
+		EngineLoop.Run(6f);
+		Assert.True(crowd.animation.isPlaying);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void AJuggleOnTheFootTransfersToAnotherAllowedPlaceEvenWhenTheFootIsListedLast()
 	{
 		StreetStyle game = Play();

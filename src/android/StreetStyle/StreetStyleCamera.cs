@@ -53,6 +53,7 @@ public class StreetStyleCamera: MonoBehaviour
 		int choiceIndex = -1;
 		for(int i=0; i<m_ActiveCameras.Count-1; i++) {
 			if(m_ActiveCameras[i] == null) {
+				m_ActiveCameras = null;
 				Start();
 				PickCamera(camOverride);
 				return;
