@@ -94,6 +94,8 @@ public class SSAnimation : ScriptableObject
 		
 		private BodyLocation GuessTransition(string la)
 		{
+			if (la.Contains(BodyLocation.Left_Foot.ToString()))
+				return BodyLocation.Left_Foot;
 			for (int i=0; i< 7; ++i)
 			{
 				BodyLocation l = (BodyLocation)i;
@@ -162,7 +164,7 @@ public class SSAnimation : ScriptableObject
 					return true;
 			}
 		}
-		return false;
+		return allowedLoc == null;
 	}
 	
 	public string GetRandomAnimation(BodyLocation loc, Type type, BodyLocation[] allowedLoc = null)

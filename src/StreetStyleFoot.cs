@@ -76,6 +76,7 @@
             }
 
             m_NextFire = Time.time + COOLDOWN;
+            DropFloorSplat(info.contacts[0].point);
         }
 
         private void DropFloorSplat(Vector3 point)
@@ -86,13 +87,14 @@
                 idx++;
             }
             Spawnable s = spawn.Fetch("FloorSplat" + idx, point);
-            for (int old = idx; s == null && idx != old; s = spawn.Fetch("FloorSplat" + idx, point))
+            for (int old = idx; s == null; s = spawn.Fetch("FloorSplat" + idx, point))
             {
                 idx++;
                 if (idx > NUM_SPLATS)
                 {
                     idx = 1;
                 }
+                if (idx == old) { break; }
             }
 
             lastSplat = idx;

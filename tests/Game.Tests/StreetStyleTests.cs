@@ -541,6 +541,83 @@ public class StreetStyleTests : EngineTest
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
+	// a paint splat's scale and alpha: two keys, three seconds apart
+	static TweakableAnimationCurve ThreeSeconds()
+	{
+		TweakableAnimationCurve curve = ScriptableObject.CreateInstance<TweakableAnimationCurve>();
+		curve.m_Curve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(3f, 1f));
+		return curve;
+	}
+
+	// the spawn manager's pools, one object of each prefab, each prefab a painted splat
+	static SpawnManager Pools<T>(params string[] names) where T : Component
+	{
+		SpawnManager pools = new GameObject("SpawnManager").AddComponent<SpawnManager>();
+		pools.m_PoolData = System.Array.ConvertAll(names, name =>
+		{
+			GameObject splat = Prefab(name);
+			splat.renderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
+			T paint = splat.AddComponent<T>();
+			typeof(T).GetField("m_Scale").SetValue(paint, ThreeSeconds());
+			typeof(T).GetField("m_Alpha").SetValue(paint, ThreeSeconds());
+			return new SpawnManager.PoolData { m_Prefab = splat, m_Count = 1 };
+		});
+		pools.PopulatePools();
+		return pools;
+	}
+
+	// a foot that comes down on the floor well below the hips leaves a footprint, which lasts as long as its curves
+	[Fact]
+	public void AFootLandingOnTheFloorLeavesAFootprintForAsLongAsItsCurvesRun()
+	{
+		Pools<FloorPaintSplat>("FloorSplat1", "FloorSplat2", "FloorSplat3");
+		Node("spine_1", null, 0f, 1.5f, 0f);
+		Node("Floor", null, 0f, -0.5f, 0f).AddComponent<BoxCollider>();
+		GameObject bone = Node("rt_foot", null, 0f, 0.5f, 0f);
+		GameObject foot = Node("Shoe", bone);
+		foot.AddComponent<SphereCollider>().radius = 0.1f;
+		foot.AddComponent<Rigidbody>().useGravity = false;
+		foot.AddComponent<StreetStyleFoot>();
+
+		FloorPaintSplat print = null;
+		RunUntil(() => { bone.transform.position += Vector3.down * 0.05f; return (print = Object.FindObjectOfType(typeof(FloorPaintSplat)) as FloorPaintSplat) != null; }, 1f);
+		EngineLoop.Run(2.8f);
+		Assert.True(print.gameObject.active);
+		RunUntil(() => !print.gameObject.active, 0.5f);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void APaintSplatInTheAirLastsAsLongAsItsCurvesRun()
+	{
+		Spawnable splat = Pools<AirPaintSplat>("AirSplat").Fetch("AirSplat", Vector3.zero);
+		EngineLoop.Run(2.8f);
+		Assert.True(splat.gameObject.active);
+		RunUntil(() => !splat.gameObject.active, 0.5f);
+	}
+
+	[Fact]
+	public void ARandomAnimationAskedForWithNoListOfPlacesMayEndAnywhere()
+	{
+		SSAnimation set = ScriptableObject.CreateInstance<SSAnimation>();
+		set.m_Info = new[] { Info("Rt_Foot_2_Floor") };
+		Assert.Equal("Rt_Foot_2_Floor", set.GetRandomAnimation(SSAnimation.BodyLocation.Foot, SSAnimation.Type.Normal));
+	}
+
+	// two colour sets that both still carry the placeholder name: the second one's own material takes its colours
+	[Fact]
+	public void ColourSetsThatShareANameStillColourTheirOtherMaterials()
+	{
+		StreetStyle game = MakeGame();
+		SSMasterColor.MaterialSet wall = new SSMasterColor.MaterialSet();
+		wall.m_Names = new[] { wall.m_Names[0], "Wall" };
+		wall.m_Data.m_Color[0].m_Array = new[] { Color.green, Color.blue };
+		game.m_Colors.m_Materials = new[] { new SSMasterColor.MaterialSet(), wall };
+		EngineLoop.Run(0.1f);
+		Assert.Equal(wall.m_Data.m_Color[0].m_CachedColor, GameObject.Find("Wall").renderer.sharedMaterial.color);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
 	// a crowd in the level with no effects to play idles on and on, its idle a clip of a second
 	[Fact]
 	public void ACrowdWithNoEffectsIdlesWithoutHoldingUpTheFrame()

@@ -100,7 +100,8 @@ public class SSMasterColor : ScriptableObject {
 			foreach(MaterialSet mats in m_Materials) 
 			{
 				foreach(string str in mats.m_Names)
-					m_MaterialDictionary.Add(str, mats.m_Data);
+					if(!m_MaterialDictionary.ContainsKey(str))
+						m_MaterialDictionary.Add(str, mats.m_Data);
 			}
 		}
 		
