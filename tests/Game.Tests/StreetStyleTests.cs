@@ -530,6 +530,44 @@ public class StreetStyleTests : EngineTest
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
+	// a camera of the level that turns about the guy's spot, 10 in front of it and facing it, played by its constant player
+	static T Orbit<T>(string name) where T : SSCameraBase
+	{
+		T orbit = Add<T>("Locator_" + name, Node(name, GameObject.Find("SS_Argentina")));
+		orbit.transform.position = new Vector3(0f, 0f, -10f);
+		Add<ConstantCameraPlayer>("Player", orbit.gameObject);
+		return orbit;
+	}
+
+	[Fact]
+	public void OrbitingCamerasTurnAboutTheGuyAndEndTheirSpinAtTheLimit()
+	{
+		MakeGame();
+		// a second's spin of 20 a second, to the right, from a start of 80 to the right: it starts at 60 to end at the limit
+		SSCameraPoint round = Orbit<SSCameraPoint>("Round");
+		round.m_LeftCameraLimit = round.m_RightCameraLimit = 80f;
+		round.m_TopCameraLimit = round.m_BottomCameraLimit = 0f;
+		round.m_CloseCameraLimit = round.m_FarCameraLimit = 1f;
+		round.m_MinSpinSpeed = round.m_MaxSpinSpeed = 20f;
+		round.m_CounterClockwiseSpin = false;
+		// a second's spin of 20 a second, up, from the top limit of 0: it starts 20 below
+		SSCameraVert up = Orbit<SSCameraVert>("Up");
+		up.m_LeftCameraLimit = up.m_RightCameraLimit = up.m_TopCameraLimit = up.m_BottomCameraLimit = 0f;
+		up.m_CloseCameraLimit = up.m_FarCameraLimit = 1f;
+		up.m_MinSpinSpeed = up.m_MaxSpinSpeed = 20f;
+		up.m_UpClockwiseSpin = false;
+		EngineLoop.Step();
+
+		Vector3 position;
+		Quaternion rotation;
+		round.EvaluateCamera(out position, out rotation);
+		Assert.True((rotation * Vector3.forward - Quaternion.Euler(0f, -60f, 0f) * Vector3.forward).magnitude < 0.02f, rotation.eulerAngles.ToString());
+		Assert.True((rotation * Vector3.forward - (-position).normalized).magnitude < 1e-3f, position.ToString());
+		up.EvaluateCamera(out position, out rotation);
+		Assert.True((position - Vector3.up - Quaternion.AngleAxis(-20f, Vector3.right) * new Vector3(0f, 0f, -10f)).magnitude < 0.2f, position.ToString());
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
 	[Fact]
 	public void ACameraChangeAfterTheLevelIsReplacedPicksFromTheNewLevelsCameras()
 	{

@@ -48,7 +48,7 @@ public class SSCameraPoint : SSCameraBase {
 		m_CurrentAngle  = UnityEngine.Random.Range( -m_LeftCameraLimit,  -m_RightCameraLimit);
 		float remaining = RemainingDuration();
 		if( m_AutoRotate < 0.0f ) {
-			if( m_CurrentAngle - m_AutoRotate*RemainingDuration() < -m_RightCameraLimit )
+			if( m_CurrentAngle + m_AutoRotate*RemainingDuration() < -m_RightCameraLimit )
 				m_CurrentAngle = -m_RightCameraLimit + -m_AutoRotate*remaining;
 		}
 		else {
@@ -69,7 +69,7 @@ public class SSCameraPoint : SSCameraBase {
 	public override void EvaluateCamera(out Vector3 position, out Quaternion rotation) {
 		Quaternion x = Quaternion.Euler( 0, m_CurrentAngle, 0);
 		
-		position = this.Parent().transform.position + (transform.rotation) * m_StartDisplacement;
+		position = this.Parent().transform.position + x * m_StartDisplacement;
 		rotation = x * m_StartRotation;
 	}
 }

@@ -49,7 +49,7 @@ public class SSCameraVert : SSCameraBase {
 		m_CurrentAngle = UnityEngine.Random.Range(m_BottomCameraLimit, m_TopCameraLimit);
 		float remaining = RemainingDuration();
 		if( m_AutoRotate < 0.0f ) {
-			if( m_CurrentAngle - m_AutoRotate*RemainingDuration() < m_BottomCameraLimit )
+			if( m_CurrentAngle + m_AutoRotate*RemainingDuration() < m_BottomCameraLimit )
 				m_CurrentAngle = m_BottomCameraLimit + -m_AutoRotate*remaining;
 		}
 		else {
@@ -70,7 +70,7 @@ public class SSCameraVert : SSCameraBase {
 	public override void EvaluateCamera(out Vector3 position, out Quaternion rotation) {
 		Quaternion x = Quaternion.AngleAxis(m_CurrentAngle, Vector3.right);
 		
-		position = this.Parent().transform.position + (Quaternion.Inverse( transform.rotation )) * m_StartDisplacement + Vector3.up;
+		position = this.Parent().transform.position + x * (Quaternion.Inverse( transform.rotation )) * m_StartDisplacement + Vector3.up;
 		rotation = Quaternion.identity;
 
 		if( guy != null ) {
