@@ -10,6 +10,7 @@
         private Vector3[] m_OldScales = new Vector3[HISTORY];
         private Color[] m_OldColors = new Color[HISTORY];
         private Transform m_ParentTransform;
+        private Material m_Material;
 
         void Init()
         {
@@ -23,7 +24,7 @@
                 return;
             }
             
-            renderer.sharedMaterial = new Material(m_Follow.renderer.sharedMaterial);
+            renderer.sharedMaterial = m_Material = new Material(m_Follow.renderer.sharedMaterial);
             m_OldPositions[0] = m_Follow.transform.position;
             m_OldScales[0] = m_Follow.transform.lossyScale;
             m_OldColors[0] = Color.clear;
@@ -101,5 +102,7 @@
             m_OldScales = null;
             m_OldColors = null;
             m_ParentTransform = null;
+            if (m_Material != null)
+                Destroy(m_Material);
         }
     }

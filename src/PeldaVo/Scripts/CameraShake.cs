@@ -31,6 +31,11 @@ public class CameraShake : MonoBehaviour
                 startRot.w + UnityEngine.Random.Range( -intensity, intensity ) * 0.1f);
 
             intensity -= decay * Time.deltaTime;
+            if ( intensity <= 0 )
+            {
+                transform.position = startPos;
+                transform.rotation = startRot;
+            }
         }
     }
 

@@ -15,6 +15,7 @@ public class PlaneShadows : MonoBehaviour
 	
 	public void SetUp()
 	{
+		OnDestroy();
 		m_Shadow = new GameObject(name + " shadow");
 		MeshFilter meshFilter = GetComponentInChildren<MeshFilter>();
 		m_Shadow.AddComponent<MeshFilter>().sharedMesh = (meshFilter != null) ? meshFilter.sharedMesh : null;
@@ -36,5 +37,13 @@ public class PlaneShadows : MonoBehaviour
 		m_Shadow.transform.rotation = plane.rotation * Quaternion.Euler(0.0f, transform.eulerAngles.y, 0.0f);
 		Vector3 scale = transform.lossyScale;
 		m_Shadow.transform.localScale = new Vector3(scale.x, FLAT_SCALE, scale.z);
+	}
+	
+	void OnDestroy()
+	{
+		if (m_Shadow == null)
+			return;
+		Destroy(m_Shadow.renderer.sharedMaterial);
+		Destroy(m_Shadow);
 	}
 }

@@ -51,7 +51,7 @@ public class AnimatedTextureUV : MonoBehaviour {
 		// Calculate UV coords
 		int index = (int)((Time.time - timeStart) * fps);
 		// Repeat when exhausting all cells
-        index = index % totalCells;
+        index = (index % totalCells + totalCells) % totalCells;
 		
 		// Size of every cell
         float cellSizeU = 1.0f / colCount;
