@@ -576,6 +576,11 @@ public class StreetStyleTests : EngineTest
 		Level("SS_USA");
 		SSAnimationPlayer.Instance.ForceCameraChange(true);
 		Assert.Same(GameObject.Find("SS_USA"), SSAnimationPlayer.camera.CurrentCamera.transform.parent.gameObject);
+		// the last one listed goes while the first is on: the change goes to the one left, weightless as it is
+		if (SSAnimationPlayer.camera.CurrentCamera.name != "Locator_Cam1") SSAnimationPlayer.Instance.ForceCameraChange(true);
+		Object.DestroyImmediate(GameObject.Find("Locator_Cam3"));
+		SSAnimationPlayer.Instance.ForceCameraChange(true);
+		Assert.Equal("Locator_Cam2", SSAnimationPlayer.camera.CurrentCamera.name);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

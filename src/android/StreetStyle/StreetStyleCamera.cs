@@ -51,7 +51,7 @@ public class StreetStyleCamera: MonoBehaviour
 		// roll dice
 		float roll = UnityEngine.Random.Range(0f, maxValue);
 		int choiceIndex = -1;
-		for(int i=0; i<m_ActiveCameras.Count-1; i++) {
+		for(int i=0; i<m_ActiveCameras.Count; i++) {
 			if(m_ActiveCameras[i] == null) {
 				m_ActiveCameras = null;
 				Start();
