@@ -681,7 +681,8 @@ public class StreetStyleTests : EngineTest
 	[Fact]
 	public void AJuggleOnTheFootTransfersToAnotherAllowedPlaceEvenWhenTheFootIsListedLast()
 	{
-		StreetStyle game = Play();
+		Play();
+		// every idle on the foot transfers, to a place drawn from the list
 		m_Tweak.m_AllowedJuggleLocations = new[] { SSAnimation.BodyLocation.Knee, SSAnimation.BodyLocation.Foot };
 		m_Tweak.m_JuggleTransfer = 1;
 		RunUntil(() => SSAnimationPlayer.Instance.isPlaying("Foot_2_Knee"));
