@@ -235,7 +235,7 @@ public class StreetStyleTests : EngineTest
 
 		SSAnimation set = ScriptableObject.CreateInstance<SSAnimation>();
 		set.m_GuyPrefab = guy;
-		set.m_Info = new[] { Info("Rt_Foot_Idle", 0.5f), Info("Rt_Foot_2_Floor"), Info("Floor_2_Foot"), Info("Floor_End_Good"), Info("Rt_Foot_Flubbin"), Info("Rt_Foot_Trick") };
+		set.m_Info = new[] { Info("Rt_Foot_Idle", 0.5f), Info("Rt_Foot_2_Floor"), Info("Floor_2_Foot"), Info("Floor_End_Good"), Info("Rt_Foot_Flubbin"), Info("Rt_Foot_Trick"), Info("Foot_2_Knee"), Info("Knee_2_Foot") };
 		foreach (SSAnimation.AnimationInfo info in set.m_Info)
 			animation.AddClip(new AnimationClip(), info.m_Name);
 		set.m_RingPrefab = Prefab("Ring");
@@ -580,6 +580,178 @@ public class StreetStyleTests : EngineTest
 		RunUntil(() => { TapPerfectRings(); return PlayerPrefs.HasKey("SS_Combo_Unlocked_Trick"); });
 		Assert.Equal(1, PlayerPrefs.GetInt("SS_Num_Combos_Unlocked"));
 		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	// a camera of the level that turns about the guy's spot, 10 in front of it and facing it, played by its constant player
+	static T Orbit<T>(string name) where T : SSCameraBase
+	{
+		T orbit = Add<T>("Locator_" + name, Node(name, GameObject.Find("SS_Argentina")));
+		orbit.transform.position = new Vector3(0f, 0f, -10f);
+		Add<ConstantCameraPlayer>("Player", orbit.gameObject);
+		return orbit;
+	}
+
+	[Fact]
+	public void OrbitingCamerasTurnAboutTheGuyAndEndTheirSpinAtTheLimit()
+	{
+		MakeGame();
+		// a second's spin of 20 a second, to the right, from a start of 80 to the right: it starts at 60 to end at the limit
+		SSCameraPoint round = Orbit<SSCameraPoint>("Round");
+		round.m_LeftCameraLimit = round.m_RightCameraLimit = 80f;
+		round.m_TopCameraLimit = round.m_BottomCameraLimit = 0f;
+		round.m_CloseCameraLimit = round.m_FarCameraLimit = 1f;
+		round.m_MinSpinSpeed = round.m_MaxSpinSpeed = 20f;
+		round.m_CounterClockwiseSpin = false;
+		// a second's spin of 20 a second, up, from the top limit of 0: it starts 20 below
+		SSCameraVert up = Orbit<SSCameraVert>("Up");
+		up.m_LeftCameraLimit = up.m_RightCameraLimit = up.m_TopCameraLimit = up.m_BottomCameraLimit = 0f;
+		up.m_CloseCameraLimit = up.m_FarCameraLimit = 1f;
+		up.m_MinSpinSpeed = up.m_MaxSpinSpeed = 20f;
+		up.m_UpClockwiseSpin = false;
+		EngineLoop.Step();
+
+		Vector3 position;
+		Quaternion rotation;
+		round.EvaluateCamera(out position, out rotation);
+		Assert.True((rotation * Vector3.forward - Quaternion.Euler(0f, -60f, 0f) * Vector3.forward).magnitude < 0.02f, rotation.eulerAngles.ToString());
+		Assert.True((rotation * Vector3.forward - (-position).normalized).magnitude < 1e-3f, position.ToString());
+		up.EvaluateCamera(out position, out rotation);
+		Assert.True((position - Vector3.up - Quaternion.AngleAxis(-20f, Vector3.right) * new Vector3(0f, 0f, -10f)).magnitude < 0.2f, position.ToString());
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void ACameraChangeAfterTheLevelIsReplacedPicksFromTheNewLevelsCameras()
+	{
+		MakeGame();
+		Object.DestroyImmediate(GameObject.Find("SS_Argentina"));
+		Level("SS_USA");
+		SSAnimationPlayer.Instance.ForceCameraChange(true);
+		Assert.Same(GameObject.Find("SS_USA"), SSAnimationPlayer.camera.CurrentCamera.transform.parent.gameObject);
+		// the last one listed goes while the first is on: the change goes to the one left, weightless as it is
+		if (SSAnimationPlayer.camera.CurrentCamera.name != "Locator_Cam1") SSAnimationPlayer.Instance.ForceCameraChange(true);
+		Object.DestroyImmediate(GameObject.Find("Locator_Cam3"));
+		SSAnimationPlayer.Instance.ForceCameraChange(true);
+		Assert.Equal("Locator_Cam2", SSAnimationPlayer.camera.CurrentCamera.name);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	// a paint splat's scale and alpha: two keys, three seconds apart
+	static TweakableAnimationCurve ThreeSeconds()
+	{
+		TweakableAnimationCurve curve = ScriptableObject.CreateInstance<TweakableAnimationCurve>();
+		curve.m_Curve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(3f, 1f));
+		return curve;
+	}
+
+	// the spawn manager's pools, one object of each prefab, each prefab a painted splat
+	static SpawnManager Pools<T>(params string[] names) where T : Component
+	{
+		SpawnManager pools = new GameObject("SpawnManager").AddComponent<SpawnManager>();
+		pools.m_PoolData = System.Array.ConvertAll(names, name =>
+		{
+			GameObject splat = Prefab(name);
+			splat.renderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
+			T paint = splat.AddComponent<T>();
+			typeof(T).GetField("m_Scale").SetValue(paint, ThreeSeconds());
+			typeof(T).GetField("m_Alpha").SetValue(paint, ThreeSeconds());
+			return new SpawnManager.PoolData { m_Prefab = splat, m_Count = 1 };
+		});
+		pools.PopulatePools();
+		return pools;
+	}
+
+	// a foot that comes down on the floor well below the hips leaves a footprint, which lasts as long as its curves
+	[Fact]
+	public void AFootLandingOnTheFloorLeavesAFootprintForAsLongAsItsCurvesRun()
+	{
+		Pools<FloorPaintSplat>("FloorSplat1", "FloorSplat2", "FloorSplat3");
+		Node("spine_1", null, 0f, 1.5f, 0f);
+		Node("Floor", null, 0f, -0.5f, 0f).AddComponent<BoxCollider>();
+		GameObject bone = Node("rt_foot", null, 0f, 0.5f, 0f);
+		GameObject foot = Node("Shoe", bone);
+		foot.AddComponent<SphereCollider>().radius = 0.1f;
+		foot.AddComponent<Rigidbody>().useGravity = false;
+		foot.AddComponent<StreetStyleFoot>();
+
+		FloorPaintSplat print = null;
+		RunUntil(() => { bone.transform.position += Vector3.down * 0.05f; return (print = Object.FindObjectOfType(typeof(FloorPaintSplat)) as FloorPaintSplat) != null; }, 1f);
+		EngineLoop.Run(2.8f);
+		Assert.True(print.gameObject.active);
+		RunUntil(() => !print.gameObject.active, 0.5f);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void APaintSplatInTheAirLastsAsLongAsItsCurvesRun()
+	{
+		Spawnable splat = Pools<AirPaintSplat>("AirSplat").Fetch("AirSplat", Vector3.zero);
+		EngineLoop.Run(2.8f);
+		Assert.True(splat.gameObject.active);
+		RunUntil(() => !splat.gameObject.active, 0.5f);
+	}
+
+	[Fact]
+	public void ARandomAnimationAskedForWithNoListOfPlacesMayEndAnywhere()
+	{
+		SSAnimation set = ScriptableObject.CreateInstance<SSAnimation>();
+		set.m_Info = new[] { Info("Rt_Foot_2_Floor") };
+		Assert.Equal("Rt_Foot_2_Floor", set.GetRandomAnimation(SSAnimation.BodyLocation.Foot, SSAnimation.Type.Normal));
+	}
+
+	// two colour sets that both still carry the placeholder name: the second one's own material takes its colours
+	[Fact]
+	public void ColourSetsThatShareANameStillColourTheirOtherMaterials()
+	{
+		StreetStyle game = MakeGame();
+		SSMasterColor.MaterialSet wall = new SSMasterColor.MaterialSet();
+		wall.m_Names = new[] { wall.m_Names[0], "Wall" };
+		wall.m_Data.m_Color[0].m_Array = new[] { Color.green, Color.blue };
+		game.m_Colors.m_Materials = new[] { new SSMasterColor.MaterialSet(), wall };
+		EngineLoop.Run(0.1f);
+		Assert.Equal(wall.m_Data.m_Color[0].m_CachedColor, GameObject.Find("Wall").renderer.sharedMaterial.color);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	// a crowd in the level with no effects to play idles on and on, its idle a clip of a second
+	[Fact]
+	public void ACrowdWithNoEffectsIdlesWithoutHoldingUpTheFrame()
+	{
+		MakeGame();
+		GameObject crowd = Node("Crowd", GameObject.Find("SS_Argentina"));
+		crowd.AddComponent<Animation>().AddClip(new AnimationClip(), "Idle");
+		crowd.active = false;
+		crowd.AddComponent<CrowdAnimationController>().effects = new CrowdAnimationController.EffectInfo[0];
+		System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+		crowd.active = true;
+		Assert.True(watch.ElapsedMilliseconds < 500, watch.ElapsedMilliseconds + " ms");
+		EngineLoop.Run(6f);
+		Assert.True(crowd.animation.isPlaying);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void AJuggleOnTheFootTransfersToAnotherAllowedPlaceEvenWhenTheFootIsListedLast()
+	{
+		Play();
+		// every idle on the foot transfers, to a place drawn from the list
+		m_Tweak.m_AllowedJuggleLocations = new[] { SSAnimation.BodyLocation.Knee, SSAnimation.BodyLocation.Foot };
+		m_Tweak.m_JuggleTransfer = 1;
+		RunUntil(() => SSAnimationPlayer.Instance.isPlaying("Foot_2_Knee"));
+		RunUntil(() => SSAnimationPlayer.Instance.isPlaying("Knee_2_Foot"));
+		EngineLoop.Run(3f);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void TheTimeLeftInTheAnimationIsNoneUntilTheFirstQueuedOneStarts()
+	{
+		MakeGame();
+		SSAnimationPlayer player = SSAnimationPlayer.Instance;
+		player.PlayNow("Rt_Foot_Idle");
+		Assert.Equal(0f, player.GetRemainingTimeInAnimation());
+		EngineLoop.Step();
+		Assert.InRange(player.GetRemainingTimeInAnimation(), 0.9f, 1f);
 	}
 
 	[Fact]
