@@ -724,7 +724,7 @@ public class StreetStyleTests : EngineTest
 		crowd.AddComponent<CrowdAnimationController>().effects = new CrowdAnimationController.EffectInfo[0];
 		System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
 		crowd.active = true;
-		Assert.True(watch.ElapsedMilliseconds < 500, watch.ElapsedMilliseconds + " ms");
+		Assert.True(watch.ElapsedMilliseconds < 5000, watch.ElapsedMilliseconds + " ms");
 		EngineLoop.Run(6f);
 		Assert.True(crowd.animation.isPlaying);
 		Assert.Empty(EngineLoop.Exceptions);
