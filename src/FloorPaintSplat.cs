@@ -65,7 +65,7 @@
             float alpha = m_Alpha.m_Curve.Evaluate(fAge);
 
             // Despawn?
-            if (m_Scale.m_Curve.length == 0 || m_Scale.m_Curve[m_Scale.m_Curve.length - 1].time < fAge || m_Alpha.m_Curve.length == 0 || m_Alpha.m_Curve[m_Alpha.m_Curve.length - 1].time < fAge)
+            if (m_Scale.HasEnded(fAge) || m_Alpha.HasEnded(fAge))
                 Despawn();
             else
             {

@@ -52,7 +52,7 @@ public class AirPaintSplat : Spawnable
 		
 	    float alpha = m_Alpha.m_Curve.Evaluate( deltaTime ) ;
 
-        if ( m_Scale.m_Curve.length == 0 || m_Scale.m_Curve[m_Scale.m_Curve.length - 1].time < deltaTime || m_Alpha.m_Curve.length == 0 || m_Alpha.m_Curve[m_Alpha.m_Curve.length - 1].time < deltaTime)
+        if ( m_Scale.HasEnded(deltaTime) || m_Alpha.HasEnded(deltaTime))
         {
             Despawn();
         }

@@ -4,4 +4,10 @@ using UnityEngine;
 public class TweakableAnimationCurve : ScriptableObject
 {
 	public AnimationCurve m_Curve = new AnimationCurve();
+
+	// true once the time is past the curve's last key, or at once for a curve with no keys
+	public bool HasEnded(float time)
+	{
+		return m_Curve.length == 0 || m_Curve[m_Curve.length - 1].time < time;
+	}
 }
