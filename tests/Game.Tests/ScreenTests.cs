@@ -711,15 +711,22 @@ public class ScreenTests : EngineTest
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
+	// a feed of one item with this title, served on a free port, while the device is offline
+	static HttpListener ServeOneItemFeedOffline(string title)
+	{
+		string root = FreeRoot();
+		string rss = "<rss><channel><item><title>" + title + "</title><description><![CDATA[<p>Three more cities.</p>]]></description><link>http://www.example.com/news/2</link></item></channel></rss>";
+		Environment.SetEnvironmentVariable("FEED_URL", root + "feed.xml?");
+		HttpListener server = Serve(root, ("/feed.xml", "text/xml", Encoding.UTF8.GetBytes(rss)));
+		Environment.SetEnvironmentVariable("GAME_NETWORK_OFFLINE", "1");
+		return server;
+	}
+
 	[Fact]
 	public void TheTickerOpensItsPageBeforeTheFeedIsThereAndGoesOnOverAFeedWithNoTitle()
 	{
-		string root = FreeRoot();
-		string rss = "<rss><channel><item><title> </title><description><![CDATA[<p>Three more cities.</p>]]></description><link>http://www.example.com/news/2</link></item></channel></rss>";
-		Environment.SetEnvironmentVariable("FEED_URL", root + "feed.xml?");
-		using (Serve(root, ("/feed.xml", "text/xml", Encoding.UTF8.GetBytes(rss))))
+		using (ServeOneItemFeedOffline(" "))
 		{
-			Environment.SetEnvironmentVariable("GAME_NETWORK_OFFLINE", "1");
 			RSSNewsFeed feed = NewsFeedBar();
 			feed.OnClickScrollingTxt(null);
 			Settle(NewsFeedState.Instance);
@@ -799,12 +806,8 @@ public class ScreenTests : EngineTest
 	[Fact]
 	public void TheNewsFeedLoadsOnceTheNetworkComesBack()
 	{
-		string root = FreeRoot();
-		string rss = "<rss><channel><item><title>New levels</title><description><![CDATA[<p>Three more cities.</p>]]></description><link>http://www.example.com/news/2</link></item></channel></rss>";
-		Environment.SetEnvironmentVariable("FEED_URL", root + "feed.xml?");
-		using (Serve(root, ("/feed.xml", "text/xml", Encoding.UTF8.GetBytes(rss))))
+		using (ServeOneItemFeedOffline("New levels"))
 		{
-			Environment.SetEnvironmentVariable("GAME_NETWORK_OFFLINE", "1");
 			NewsFeedBar();
 			EngineLoop.Run(1f);
 			Assert.Null(RSSNewsFeed.m_RSS);
