@@ -554,6 +554,7 @@ public class TrickShot : RBStateBasedGame
 		
 		Vector3 pos2 = Camera.mainCamera.transform.position;
 		pos2.z = camZoomCur;
+		Camera.mainCamera.transform.position = pos2;
 	}
 	
 	protected override void OnIntroEnd()
