@@ -54,8 +54,7 @@ public class UIRadioPanel : MonoBehaviour, IUI
                 radioBtns[count] = obj;
                 ++count;
 
-                if (!obj.IsCreated)
-                    obj.Create();
+                obj.Create();
                 obj.btn.onToggle += OnToggleRadioButton;
 
                 if (!string.IsNullOrEmpty(m_ToggleSFX))

@@ -24,14 +24,13 @@ public class UIToggleButtonGO : MonoBehaviour, IUI
 
     protected void Start()
     {
-        if (!IsCreated)
-            Create();
+        Create();
         Utility.transformZeroing(transform);
     }
 
     public void Create()
     {
-        if (UI.instance == null)
+        if (UI.instance == null || IsCreated)
         {
             return;
         }
