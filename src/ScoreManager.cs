@@ -378,22 +378,22 @@ public class ScoreManager : MonoBehaviour {
 	{
 	}
 
-	public void AwardMedal( ValriTec.MedalLevel medal )
+	public void AwardMedal( GameBase.MedalLevel medal )
 	{
 		switch( medal )
 		{
-		case ValriTec.MedalLevel.BRONZE:
+		case GameBase.MedalLevel.BRONZE:
 			GrantXP(2, "got Bronze Medal");
 			break;
-		case ValriTec.MedalLevel.SILVER:
+		case GameBase.MedalLevel.SILVER:
 			GrantXP(3, "got Silver Medal");
 			break;
-		case ValriTec.MedalLevel.GOLD:
+		case GameBase.MedalLevel.GOLD:
 			GrantXP(5, "got Gold Medal");
 			break;
 		}
 
-		if( medal == ValriTec.MedalLevel.NONE )
+		if( medal == GameBase.MedalLevel.NONE )
 			return;
 
 		string gameKey = m_CurrentGame.AsString( "GameType" ) + " " + m_CurrentGame.AsString( "Level" );
@@ -411,7 +411,7 @@ public class ScoreManager : MonoBehaviour {
 		}
 	}
 
-	public ValriTec.MedalLevel GetMedalFor( PluginManager.eScoreMode mode )
+	public GameBase.MedalLevel GetMedalFor( PluginManager.eScoreMode mode )
 	{
 		string medalKey = string.Empty;
 		string gameType = string.Empty;
@@ -453,19 +453,19 @@ public class ScoreManager : MonoBehaviour {
 
 		medalKey = gameType + " " + levelName + " ";
 
-		if( HighScoresAsString( medalKey + ValriTec.MedalLevel.GOLD.ToString() ) == "Got" )
-			return ValriTec.MedalLevel.GOLD;
+		if( HighScoresAsString( medalKey + GameBase.MedalLevel.GOLD.ToString() ) == "Got" )
+			return GameBase.MedalLevel.GOLD;
 
-		if( HighScoresAsString( medalKey + ValriTec.MedalLevel.SILVER.ToString() ) == "Got" )
-			return ValriTec.MedalLevel.SILVER;
+		if( HighScoresAsString( medalKey + GameBase.MedalLevel.SILVER.ToString() ) == "Got" )
+			return GameBase.MedalLevel.SILVER;
 
-		if( HighScoresAsString( medalKey + ValriTec.MedalLevel.BRONZE.ToString() ) == "Got" )
-			return ValriTec.MedalLevel.BRONZE;
+		if( HighScoresAsString( medalKey + GameBase.MedalLevel.BRONZE.ToString() ) == "Got" )
+			return GameBase.MedalLevel.BRONZE;
 
-		return ValriTec.MedalLevel.NONE;
+		return GameBase.MedalLevel.NONE;
 	}
 
-	public int GetMedalCount( string gameName, ValriTec.MedalLevel medal )
+	public int GetMedalCount( string gameName, GameBase.MedalLevel medal )
 	{
 		int num = HighScoresAsInt( gameName + " " + medal.ToString() );
 
@@ -508,7 +508,7 @@ public class ScoreManager : MonoBehaviour {
 		if (gameID >= 0) {
 			PluginManager.Instance.submitScore (GetPoints(), gameID, PluginManager.eScoreNameType.FACEBOOK_ID);
 			m_ModesNeedingNewRanks.Add ((PluginManager.eScoreMode)gameID);
-			if (SpecialEventManager.Instance.SpecialEventOnNow == true && SpecialEventManager.Instance.UserAccepted == true && ValriTec.specialEventMode == true) {
+			if (SpecialEventManager.Instance.SpecialEventOnNow == true && SpecialEventManager.Instance.UserAccepted == true && GameBase.specialEventMode == true) {
 				StringExtensions.Save (GetPoints().ToString(), "SE-LastEntry-" + SpecialEventManager.Instance.eventName);
 				string temp = StringExtensions.Load ("SE-BestEntry-" + SpecialEventManager.Instance.eventName);
 				if (temp == null || float.Parse (temp) < GetPoints ()) {

@@ -810,7 +810,7 @@ public class MainMenuState : GameState
 		SpecialEventManager.Instance.callback = UpdateSpecialEvent;			
 		SpecialEventManager.Instance.Load();
 		
-		if ( !ValriTec.specialEventMode && m_forceLevelSelectOnLoad == NO_LEVEL_SELECT_FORCE_ON_LOAD )
+		if ( !GameBase.specialEventMode && m_forceLevelSelectOnLoad == NO_LEVEL_SELECT_FORCE_ON_LOAD )
 		{
 			yield return LoadingView.Instance.hideView();
 		}

@@ -56,7 +56,7 @@ public class StreetStyleState : SceneBasedState
 		
 		MainMenuState.PushMe( null );
 
-		if ( ValriTec.specialEventMode )
+		if ( GameBase.specialEventMode )
 		{
 		    SpecialEventStatusState.PushMe( null );
 		}

@@ -69,7 +69,7 @@ public class BSPopUp
     
         This pop-up is tied to a specific gameworld location.
     
-        \param game The current ValriTec we're making a pop-up to.  This is an artifact of making it at first
+        \param game The current GameBase we're making a pop-up to.  This is an artifact of making it at first
               be only for BalconyShot, but later generalized
         \param points The points to display at the beginning of this pop-up.  Will say "+<points>"
                followed by the points suffix, which is localized
@@ -82,7 +82,7 @@ public class BSPopUp
         \param textColor The color of the text of the pop-up
         \param bkgndColor The color of the underlying sprite
     */
-    public BSPopUp(ValriTec game, int points, int time, string comment, Vector3 position,
+    public BSPopUp(GameBase game, int points, int time, string comment, Vector3 position,
                     Color textColor, Color bkgndColor)
     {
         m_Points = points;
@@ -116,13 +116,13 @@ public class BSPopUp
         This has pop-up properties specifically for the streak pop-up, which is not tied to
         the gameworld but shown at a fixed screen location.
     
-        \param game The current ValriTec we're making the pop-up in.
+        \param game The current GameBase we're making the pop-up in.
         \param points How many points the pop-up is for.  Used for the "+<points>"
         \param streak This is how many in a row the streak that's associated with this is.
         \param textColor The color of the text of the pop-up.
         \param bkgndColor The color of the underlying sprite.
     */
-    public BSPopUp(ValriTec game, int points, int streak, Color textColor, Color bkgndColor)
+    public BSPopUp(GameBase game, int points, int streak, Color textColor, Color bkgndColor)
     {
         m_Points = points;
         m_Comment = string.Format(StringExtensions.Translate("StreakX"), streak);
@@ -144,12 +144,12 @@ public class BSPopUp
         This pop-up won't fade out or ever be
         deleted, unless something calls hide on it externally.
     
-        \param game The current ValriTec we're making the pop-up in.
+        \param game The current GameBase we're making the pop-up in.
         \param multiplier The multiplier currently being shown
         \param textColor The color of the text of the pop-up.
         \param bkgndColor The color of the underlying sprite.
     */
-    public BSPopUp(ValriTec game, int multiplier, Color textColor, Color bkgndColor)
+    public BSPopUp(GameBase game, int multiplier, Color textColor, Color bkgndColor)
     {
         m_Comment = string.Format(StringExtensions.Translate("MultiX"), multiplier);
         m_Color = bkgndColor;

@@ -23,7 +23,7 @@ public class BalconyShotTests : EngineTest
 		TargetUtility.UnregisterAll();
 		Random.seed = 0;
 		InputManager.isTouchEnabled = true;
-		ValriTec.levelOverride = "Brazil";
+		GameBase.levelOverride = "Brazil";
 		new GameObject("UI").AddComponent<UI>();
 
 		GameObject camera = new GameObject("Main Camera");
@@ -245,7 +245,7 @@ public class BalconyShotTests : EngineTest
 		Assert.InRange(Time.time - start, 59.9f, 60.2f);
 		RunUntil(() => m_Game.GetState() == RBStateBasedGame.State.SummaryScreen);
 		Assert.Equal(20, LvlCompleteState.score);
-		Assert.Equal(ValriTec.MedalLevel.SILVER, LvlCompleteState.medal);
+		Assert.Equal(GameBase.MedalLevel.SILVER, LvlCompleteState.medal);
 		Assert.Equal(new float[] { 1, 1, 20 }, LvlCompleteState.statVals);
 		// a new achievement: the talking head comes on before the level complete screen
 		RunUntil(() => GameStateManager.Instance.isStateActive(TalkingHeadState.Instance));
@@ -625,12 +625,12 @@ public class BalconyShotTests : EngineTest
 		m_Stats.m_BronzePointThreshold = 10;
 		m_Stats.m_SilverPointThreshold = 20;
 		ScoreManager scores = ScoreManager.Instance;
-		scores.HighScoresSmartAdd(BalconyShot.GameName + " " + ValriTec.MedalLevel.SILVER, 4);	// silver on the four other levels
+		scores.HighScoresSmartAdd(BalconyShot.GameName + " " + GameBase.MedalLevel.SILVER, 4);	// silver on the four other levels
 
 		StartRound();
 		Swipe(m_High.transform.position);
 		RunUntil(() => m_Game.GetState() == RBStateBasedGame.State.SummaryScreen, 10f);
-		Assert.Equal(ValriTec.MedalLevel.SILVER, scores.GetMedalFor(PluginManager.eScoreMode.BALCONY_SHOT_STAGE_1));
+		Assert.Equal(GameBase.MedalLevel.SILVER, scores.GetMedalFor(PluginManager.eScoreMode.BALCONY_SHOT_STAGE_1));
 		Assert.Equal(20, scores.GetHighScore(PluginManager.eScoreMode.BALCONY_SHOT_STAGE_1));
 		Assert.True(Unlocked(BalconyShot.Achievements.SkilledShooter));
 		Assert.True(Unlocked(BalconyShot.Achievements.SilverStandard));

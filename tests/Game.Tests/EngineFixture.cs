@@ -30,7 +30,7 @@ public abstract class EngineTest : IDisposable
 		// the game type the level select was last opened for, as the main menu's buttons set it
 		LvlSelectState.gameType = PluginManager.eGameType.BALCONY_SHOT;
 		// the level a game was told to load
-		ValriTec.levelOverride = null;
+		GameBase.levelOverride = null;
 		EngineLoop.Reset();
 		try { Directory.Delete(m_DataPath, true); } catch (IOException) { }
 	}

@@ -85,13 +85,13 @@ public class LoadingTests : EngineTest
 	{
 		ScoreManager scores = ScoreManager.Instance;
 		scores.StartGame("Balcony Shot", BalconyShot.Levels[1]);
-		scores.AwardMedal(ValriTec.MedalLevel.SILVER);
-		scores.AwardMedal(ValriTec.MedalLevel.SILVER);
+		scores.AwardMedal(GameBase.MedalLevel.SILVER);
+		scores.AwardMedal(GameBase.MedalLevel.SILVER);
 		scores.StartGame("Balcony Shot", BalconyShot.Levels[2]);
-		scores.AwardMedal(ValriTec.MedalLevel.SILVER);
+		scores.AwardMedal(GameBase.MedalLevel.SILVER);
 
-		Assert.Equal(ValriTec.MedalLevel.SILVER, scores.GetMedalFor(PluginManager.eScoreMode.BALCONY_SHOT_STAGE_2));
-		Assert.Equal(ValriTec.MedalLevel.NONE, scores.GetMedalFor(PluginManager.eScoreMode.BALCONY_SHOT_STAGE_1));
-		Assert.Equal(2, scores.GetMedalCount("Balcony Shot", ValriTec.MedalLevel.SILVER));
+		Assert.Equal(GameBase.MedalLevel.SILVER, scores.GetMedalFor(PluginManager.eScoreMode.BALCONY_SHOT_STAGE_2));
+		Assert.Equal(GameBase.MedalLevel.NONE, scores.GetMedalFor(PluginManager.eScoreMode.BALCONY_SHOT_STAGE_1));
+		Assert.Equal(2, scores.GetMedalCount("Balcony Shot", GameBase.MedalLevel.SILVER));
 	}
 }

@@ -352,7 +352,7 @@ public class MenuTests : EngineTest
 		// what scene 0 holds
 		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
 		new GameObject("UI").AddComponent<UI>();
-		ValriTec.levelOverride = "Brazil";
+		GameBase.levelOverride = "Brazil";
 		BalconyShotState.PushMe(null);
 		Settle(BalconyShotState.Instance);
 		return (Game)BalconyShotState.Instance.GetGameInstance();
@@ -556,7 +556,7 @@ public class MenuTests : EngineTest
 
 		Press(items[0].LvlBtn);
 		RunUntil(() => m_Requested.Contains("balconyshot"));
-		Assert.Equal("Brazil", ValriTec.levelOverride);
+		Assert.Equal("Brazil", GameBase.levelOverride);
 		Assert.Same(BalconyShotState.Instance, GameStateManager.Instance.getState(0));
 		Assert.Equal(1, GameStateManager.Instance.getCurrentStateTotal());
 		Assert.Empty(EngineLoop.Exceptions);

@@ -29,7 +29,7 @@ public class ScreenTests : EngineTest
 	public override void Dispose()
 	{
 		Console.SetOut(m_Console);
-		ValriTec.specialEventMode = false;
+		GameBase.specialEventMode = false;
 		Environment.SetEnvironmentVariable("FEED_URL", null);
 		Environment.SetEnvironmentVariable("EVENT_URL", null);
 		Environment.SetEnvironmentVariable("GAME_NETWORK_OFFLINE", null);
@@ -301,7 +301,7 @@ public class ScreenTests : EngineTest
 		PlayBalconyShot(scores, "Amsterdam", 120);
 		scores.AwardAchievement(PluginManager.eAchievement.SkilledShooter);
 		scores.AwardAchievement(PluginManager.eAchievement.MasterShooter);
-		scores.AwardMedal(ValriTec.MedalLevel.GOLD);
+		scores.AwardMedal(GameBase.MedalLevel.GOLD);
 		scores.EndGame();
 		Assert.Equal(new[] { "SkilledShooter", "MasterShooter" }, scores.ConsumeNewAchievements());
 		Assert.Equal("RANK_STRETCHING", scores.GetNewRank());
@@ -316,8 +316,8 @@ public class ScreenTests : EngineTest
 		Assert.Equal(1 + 5 + 15 + 5, again.GetXP());
 		Assert.Equal("RANK_STRETCHING", again.GetRankTitle());
 		Assert.Equal(75, again.GetNextXPThreshold());
-		Assert.Equal(ValriTec.MedalLevel.GOLD, again.GetMedalFor(PluginManager.eScoreMode.BALCONY_SHOT_STAGE_2));
-		Assert.Equal(1, again.GetMedalCount(BalconyShot.GameName, ValriTec.MedalLevel.GOLD));
+		Assert.Equal(GameBase.MedalLevel.GOLD, again.GetMedalFor(PluginManager.eScoreMode.BALCONY_SHOT_STAGE_2));
+		Assert.Equal(1, again.GetMedalCount(BalconyShot.GameName, GameBase.MedalLevel.GOLD));
 		Assert.Equal(120, again.GetHighScore(PluginManager.eScoreMode.BALCONY_SHOT_STAGE_2));
 		Assert.Equal(-1, again.GetHighScore(PluginManager.eScoreMode.BALCONY_SHOT_STAGE_1));
 		Assert.Equal(new[] { true, true, false }, again.GetAchievements(ScoreManager.GameType.BalconyShot).Take(3).Select(a => a.achieved));
@@ -625,7 +625,7 @@ public class ScreenTests : EngineTest
 		RunUntil(() => !OnStack(SpecialEventTermsState.Instance));
 
 		// a game played in the event: its score is the best and the last attempt
-		ValriTec.specialEventMode = true;
+		GameBase.specialEventMode = true;
 		PlayBalconyShot(ScoreManager.Instance, "Munich", 300);
 		ScoreManager.Instance.EndGame();
 		GameObject status = At(null, "SpecialEventStatusMenu");

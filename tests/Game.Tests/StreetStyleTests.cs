@@ -276,7 +276,7 @@ public class StreetStyleTests : EngineTest
 	StreetStyle MakeGame()
 	{
 		SceneZero();
-		ValriTec.levelOverride = "Argentina";
+		GameBase.levelOverride = "Argentina";
 		Level("SS_Argentina");
 		StreetStyle game = Game();
 		StreetStyleState.Instance.gameStateStatus = GameState.eGameStateStatus.STATE_ACTIVE;
@@ -382,8 +382,8 @@ public class StreetStyleTests : EngineTest
 		RunUntil(() => { TapPerfectRings(); return game.GetState() == RBStateBasedGame.State.SummaryScreen; }, 60f);
 		Assert.True(Time.time - clockStart >= m_Track.m_Length);
 		Assert.Equal(game.GetPoints(), LvlCompleteState.score);
-		Assert.Equal(ValriTec.MedalLevel.BRONZE, LvlCompleteState.medal);
-		Assert.Equal(ValriTec.MedalLevel.BRONZE, ScoreManager.Instance.GetMedalFor(PluginManager.eScoreMode.STREET_STYLE_2));
+		Assert.Equal(GameBase.MedalLevel.BRONZE, LvlCompleteState.medal);
+		Assert.Equal(GameBase.MedalLevel.BRONZE, ScoreManager.Instance.GetMedalFor(PluginManager.eScoreMode.STREET_STYLE_2));
 		RunUntil(() => GameStateManager.Instance.isStateActive(TalkingHeadState.Instance));
 
 		// the summary's retry starts a new round; leaving it stops the game and takes its gestures away

@@ -20,7 +20,7 @@ public class UITests : EngineTest
 		void OnBadge(ITouchable sender) { m_Calls.Add("Badge"); }
 	}
 
-	class PopUpGame : ValriTec
+	class PopUpGame : GameBase
 	{
 		public override string GetGameName() { return "Test"; }
 		public override string GetLevelName() { return "Test"; }

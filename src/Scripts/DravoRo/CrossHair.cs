@@ -18,7 +18,7 @@ public class CrossHair
     private const float PULSE_CYCLE = 2.0f;
 
     // Constructor
-    public CrossHair(ValriTec game) 
+    public CrossHair(GameBase game) 
     {
         m_Location = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, 30.0f));
         m_Color = Color.white;

@@ -5,7 +5,7 @@ public class SSPopUp : BSPopUp
 {
 	private const float POINTS_ANIM_DELAY_TIME = 0.45f;
 	Vector3 m_PointsDest = Vector3.one;
-	public SSPopUp( ValriTec game, int points, int time, string comment, Vector3 position, Vector3 pointsDest, Color textColor, Color bkgndColor ) : base( game, points, time, comment, position, textColor, bkgndColor )
+	public SSPopUp( GameBase game, int points, int time, string comment, Vector3 position, Vector3 pointsDest, Color textColor, Color bkgndColor ) : base( game, points, time, comment, position, textColor, bkgndColor )
 	{
 		FADE_IN_TIME = 0.1f;
 		FADE_OUT_TIME = 0.2f;

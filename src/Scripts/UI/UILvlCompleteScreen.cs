@@ -46,7 +46,7 @@ public class UILvlCompleteScreen : UIIngameSubscreen
         return Scores.items[index].GetComponent<UILvlCompleteScore>();
     }
     
-    public void SetUpInfo(string gameName, string levelID, int score, ValriTec.MedalLevel medal)
+    public void SetUpInfo(string gameName, string levelID, int score, GameBase.MedalLevel medal)
     {
         GameName.text = "["+gameName+"]";
         GameName.resetUIText();
@@ -62,7 +62,7 @@ public class UILvlCompleteScreen : UIIngameSubscreen
         ShouldPlaySwoosh = false;
         ShouldPlayMedalImpact = false;
         ShouldPlayTaDahHorn = false;
-        if (medal == ValriTec.MedalLevel.NONE)
+        if (medal == GameBase.MedalLevel.NONE)
         {
             if (LvlCompleteState.Instance.isActive)
                 Utility.HideUIElementInChildren(MedalTex.gameObject, true, true);
@@ -79,12 +79,12 @@ public class UILvlCompleteScreen : UIIngameSubscreen
             ShouldPlaySwoosh = true;
             ShouldPlayMedalImpact = true;
 
-            if (medal == ValriTec.MedalLevel.GOLD)
+            if (medal == GameBase.MedalLevel.GOLD)
             {
                 MedalTex.texture.setSpriteImage("GoldMedal.png");
                 ShouldPlayTaDahHorn = true;
             }
-            else if (medal == ValriTec.MedalLevel.SILVER)
+            else if (medal == GameBase.MedalLevel.SILVER)
                 MedalTex.texture.setSpriteImage("SilverMedal.png");
             else
                 MedalTex.texture.setSpriteImage("BronzeMedal.png");
@@ -125,7 +125,7 @@ public class UILvlCompleteScreen : UIIngameSubscreen
         SetUpInfo();
 
         GameObject LvlSelectBtn = this.LevelSelectBtn.gameObject;
-        if (ValriTec.specialEventMode)
+        if (GameBase.specialEventMode)
         {
             Utility.WasHideUIElementInChildren(LvlSelectBtn, true);
             Utility.WasDisableUIElementInChildren(LvlSelectBtn, true);

@@ -12,7 +12,7 @@ public class UIPauseScreen : UIIngameSubscreen
 
     public override void Init()
     {
-        if (ValriTec.specialEventMode)
+        if (GameBase.specialEventMode)
         {
             if (PauseState.Instance.isActive)
             {

@@ -209,13 +209,13 @@ public class StreetStyle : RBStateBasedGame
 		SSGestureManager ssgm = SSGestureManager.Instance;
 		ssgm.resetProgression();  //important to know what state the gesturemanager is in at beginning of the game
 
-        if (!string.IsNullOrEmpty(ValriTec.levelOverride))
+        if (!string.IsNullOrEmpty(GameBase.levelOverride))
         {
 			m_CurrentLevel = 0;
 			
             while (m_CurrentLevel < Levels.Length)
             {
-                if (ValriTec.levelOverride.Contains(Levels[m_CurrentLevel]))
+                if (GameBase.levelOverride.Contains(Levels[m_CurrentLevel]))
 				{
                     break;
                 }
@@ -378,7 +378,7 @@ public class StreetStyle : RBStateBasedGame
         {
             gameObject.active = true;
         }
-        StartCoroutine(loadLevelRoutine(ValriTec.levelOverride));
+        StartCoroutine(loadLevelRoutine(GameBase.levelOverride));
     }
 	
     IEnumerator loadLevelRoutine(string levelName)
@@ -733,11 +733,11 @@ public class StreetStyle : RBStateBasedGame
             scoreManager.SetStat("Time in Overflow", timeInTiers[4].ToString("F1"));
             scoreManager.EndGame();
             
-            if (scoreManager.GetMedalCount("Street Style", ValriTec.MedalLevel.SILVER) >= 5)
+            if (scoreManager.GetMedalCount("Street Style", GameBase.MedalLevel.SILVER) >= 5)
             {
                 Award(StreetStyle.Achievements.SilverStyle);
             }
-            if (scoreManager.GetMedalCount("Street Style", ValriTec.MedalLevel.GOLD) >= 5)
+            if (scoreManager.GetMedalCount("Street Style", GameBase.MedalLevel.GOLD) >= 5)
             {
                 Award(StreetStyle.Achievements.GoldStyle);
             }
@@ -1056,7 +1056,7 @@ public class StreetStyle : RBStateBasedGame
 		
         SSGestureManager.Instance.m_progression = 0;
 
-        if ( lvl == ValriTec.levelOverride )
+        if ( lvl == GameBase.levelOverride )
         {
             GameObject guy = SSAnimationPlayer.Instance.GetGuy();
             if (guy != null)
@@ -1081,7 +1081,7 @@ public class StreetStyle : RBStateBasedGame
         HideHUD();
 
         Camera.main.fieldOfView = m_OldFOV;
-        ValriTec.levelOverride = lvl;
+        GameBase.levelOverride = lvl;
 
 		SetState(RBStateBasedGame.State.Loading);
     }
@@ -1177,7 +1177,7 @@ public class StreetStyle : RBStateBasedGame
     {
         HideMsgPopUps();
         HidePointPopUps();
-        StartLoadLevel(ValriTec.levelOverride);
+        StartLoadLevel(GameBase.levelOverride);
     }
     public override void GoToLevelSelect()
     {

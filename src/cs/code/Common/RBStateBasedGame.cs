@@ -25,7 +25,7 @@ public class StateCallbacks
 
 /** A game run as a list of states: SetState ends the current one and begins the next, and
  * every frame the current state's update runs. */
-public abstract class RBStateBasedGame : ValriTec
+public abstract class RBStateBasedGame : GameBase
 {
 	public enum State
 	{

@@ -86,7 +86,7 @@ public class SpecialEventStatusState : GameState
 		LoadingView.Instance.tip = StringManager.Get("Special Event Tip");
 		
 		PopMe(null);
-		ValriTec.specialEventMode = true;
+		GameBase.specialEventMode = true;
 		LvlSelectState.source = LvlSelectState.Source.MAIN_MENU;
 		
 		string levelName = SpecialEventManager.Instance.levelName;

@@ -152,7 +152,7 @@ public class SpecialEventTermsState : GameState
 
 		// Start the game
 		PopMe(null);
-		ValriTec.specialEventMode = true;
+		GameBase.specialEventMode = true;
 		LvlSelectState.source = LvlSelectState.Source.MAIN_MENU;
 		LvlSelectState.Instance.startGame(sceneBasedState, levelName);
 	}

@@ -329,7 +329,7 @@ public class UILvlSelectItem : UIAccessors
 			return;
 		}
 		
-		ValriTec.specialEventMode = false;
+		GameBase.specialEventMode = false;
 			
 		var pm = PluginManager.Instance;
 		var rm = ResourceManager.Instance;

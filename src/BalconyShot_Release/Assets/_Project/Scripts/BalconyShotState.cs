@@ -57,7 +57,7 @@ public class BalconyShotState : SceneBasedState
 		HowToPlayState.Instance.OnRemove();
 		TalkingHeadState.Instance.OnRemove();
 		MainMenuState.PushMe(null);
-		if (ValriTec.specialEventMode) SpecialEventStatusState.PushMe(null);
+		if (GameBase.specialEventMode) SpecialEventStatusState.PushMe(null);
 
 		return StartCoroutine(OnRemoveRoutine());
 	}

@@ -64,11 +64,11 @@ public class SceneBasedState : GameState {
     {
         m_GameInstance = obj;
         m_GameInstance.transform.parent = transform;
-        ValriTec game = m_GameInstance.GetComponent<ValriTec>();
+        GameBase game = m_GameInstance.GetComponent<GameBase>();
 
         if (game == null)
         {
-            game = FindObjectOfType(typeof(ValriTec)) as ValriTec;
+            game = FindObjectOfType(typeof(GameBase)) as GameBase;
         }
 
         game.gamestate = this;
@@ -120,11 +120,11 @@ public class SceneBasedState : GameState {
             
             if (this is BalconyShotState)
             {
-                levelName = BalconyShot.AdjustAssetNameForGameAndDevice(ValriTec.levelOverride);
+                levelName = BalconyShot.AdjustAssetNameForGameAndDevice(GameBase.levelOverride);
             }
             else if (this is StreetStyleState)
             {
-                levelName = StreetStyle.AdjustAssetNameForGameAndDevice(ValriTec.levelOverride);
+                levelName = StreetStyle.AdjustAssetNameForGameAndDevice(GameBase.levelOverride);
             }
             
             if (levelName != null)
@@ -234,7 +234,7 @@ public class SceneBasedState : GameState {
     {
         if (m_GameInstance != null)
         {
-            ValriTec game = m_GameInstance.GetComponent<ValriTec>();
+            GameBase game = m_GameInstance.GetComponent<GameBase>();
             if (game != null)
             {
                 game.Pause();
@@ -250,7 +250,7 @@ public class SceneBasedState : GameState {
         if (m_GameInstance != null)
         {
             m_GameInstance.active = true;
-            ValriTec game = m_GameInstance.GetComponent<ValriTec>();
+            GameBase game = m_GameInstance.GetComponent<GameBase>();
 			if (game != null)
 			{
 				game.Unpause();
@@ -264,7 +264,7 @@ public class SceneBasedState : GameState {
     {
         if (message == "RetryGame")
         {
-            ValriTec game = m_GameInstance.GetComponent<ValriTec>();
+            GameBase game = m_GameInstance.GetComponent<GameBase>();
             if (game != null)
             {
                 game.ResetGame();
@@ -273,7 +273,7 @@ public class SceneBasedState : GameState {
         }
         else if (message == "ExitGame")
         {
-            ValriTec game = m_GameInstance.GetComponent<ValriTec>();
+            GameBase game = m_GameInstance.GetComponent<GameBase>();
             if (game != null)
             {
                 game.ExitGame();
@@ -281,7 +281,7 @@ public class SceneBasedState : GameState {
         }
         else if (message == "GoToLevelSelect")
         {
-            ValriTec game = m_GameInstance.GetComponent<ValriTec>();
+            GameBase game = m_GameInstance.GetComponent<GameBase>();
             if (game != null)
             {
                 game.GoToLevelSelect();

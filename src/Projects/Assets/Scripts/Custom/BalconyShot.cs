@@ -348,7 +348,7 @@ public class BalconyShot : RBStateBasedGame
         if( gameObject.active == false )
             gameObject.active = true;
 
-        StartLoadLevel( ValriTec.levelOverride);		
+        StartLoadLevel( GameBase.levelOverride);		
 	}
 
 	protected override void OnLoadingUpdate() {
@@ -368,7 +368,7 @@ public class BalconyShot : RBStateBasedGame
 	
 	protected override void OnSettingsBegin() {
         SetCamera( "BalconyShotIntroCamStart" );
-		if(ValriTec.levelOverride == null)
+		if(GameBase.levelOverride == null)
 			ShowLevelSelect();
 	}
 

@@ -55,7 +55,7 @@ public class SSGestureManager : MonoBehaviour
 	private List<SSRingGesture> m_RingList = new List<SSRingGesture>();
 	private List<string> m_Console = new List<string>();
 	
-	private static ValriTec _game = null;
+	private static GameBase _game = null;
 	
 	private static SSAnimationPlayer _aniPlayer = null;
 	
@@ -242,12 +242,12 @@ public class SSGestureManager : MonoBehaviour
 		}
 	}
 	
-	public static ValriTec Game
+	public static GameBase Game
 	{
 		get
 		{
 			if ( _game == null ) {
-				_game = UnityEngine.Object.FindObjectOfType(typeof(ValriTec)) as ValriTec;
+				_game = UnityEngine.Object.FindObjectOfType(typeof(GameBase)) as GameBase;
 			}
 			
 			return _game;

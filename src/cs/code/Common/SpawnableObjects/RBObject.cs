@@ -146,8 +146,8 @@ public class RBObject : Spawnable
         }
     }
 
-    private ValriTec _game;
-    public ValriTec game
+    private GameBase _game;
+    public GameBase game
     {
         get
         {
@@ -155,11 +155,11 @@ public class RBObject : Spawnable
             {
                 if ( m_MySpawnManager != null )
                 {
-                    _game = m_MySpawnManager.gameObject.GetComponent<ValriTec>();
+                    _game = m_MySpawnManager.gameObject.GetComponent<GameBase>();
                 }
                 if ( _game == null )
                 {
-                    _game = FindObjectOfType( typeof( ValriTec ) ) as ValriTec;
+                    _game = FindObjectOfType( typeof( GameBase ) ) as GameBase;
                 }
             }
             return _game;

@@ -15,11 +15,11 @@ public class LvlCompleteState : GameState
 	
 	public static string gameName;
 	public static string levelName;
-	public static ValriTec.MedalLevel medal;
+	public static GameBase.MedalLevel medal;
 	public static string[] statKeys;
 	public static float[] statVals;
 	public static int score = -1;
-	public static ValriTec game;
+	public static GameBase game;
 
     public static GameObject Obj
 	{
@@ -198,7 +198,7 @@ public class LvlCompleteState : GameState
 	public static void OnExitBtn(ITouchable sender)
     {
 		Instance.hide();
-		if(ValriTec.specialEventMode && !SpecialEventManager.Instance.UserRegistered)
+		if(GameBase.specialEventMode && !SpecialEventManager.Instance.UserRegistered)
 		{
 			SpecialEventRegisterState.continueAction = "ExitGame";
 			SpecialEventRegisterState.PushMe(sender);
@@ -215,7 +215,7 @@ public class LvlCompleteState : GameState
 	private IEnumerator onRetryRoutine()
 	{
 		this.hide();
-		if(ValriTec.specialEventMode)
+		if(GameBase.specialEventMode)
 		{
 			if(!SpecialEventManager.Instance.UserRegistered)
 			{

@@ -224,7 +224,7 @@ public class LvlSelectState : GameState
     {
 		if( GameStateManager.Instance.doesStateExistOnStack(Instance) )
 			Instance.hide();
-		ValriTec game = gameState.GetGameInstance();
+		GameBase game = gameState.GetGameInstance();
 		switch(source)
 		{
 		case Source.PAUSE_MENU:
@@ -246,7 +246,7 @@ public class LvlSelectState : GameState
 			MainMenuState.Instance.hide();
 			UIScreen._IsInited = false;
 			LoadingView.Instance.tip = PluginManager.GetNextHint(gameType);
-			ValriTec.levelOverride = levelName;
+			GameBase.levelOverride = levelName;
 			gameState.show();
 			break;
 		}

@@ -8,7 +8,7 @@ public class TalkingHeadState : GameState {
 	private static UITalkingHeadScreen _uiScreen;
 	private static GameObject _stateObj;
 	private static GameObject _screenObj;
-	public static ValriTec Game {
+	public static GameBase Game {
 		get {
 			return game;
 		}
@@ -17,7 +17,7 @@ public class TalkingHeadState : GameState {
 			gameScoremanager = ((RBStateBasedGame)game).scoreManager;
 		}
 	}
-	private static ValriTec game;
+	private static GameBase game;
 	private static ScoreManager gameScoremanager;
 	private TalkingHeadState.Context context;
 	private UIToolKitLoader m_StateUIToolkitLoader;

@@ -17,7 +17,7 @@ using System.Collections.Generic;
 
 
 
-public abstract class ValriTec : MonoBehaviour, IScoreWatcher
+public abstract class GameBase : MonoBehaviour, IScoreWatcher
 {
     protected delegate void OnButtonPressDelegate();
 
@@ -194,7 +194,7 @@ public abstract class ValriTec : MonoBehaviour, IScoreWatcher
         {
 
 #if UNITY_EDITOR
-            Debug.LogError( "Programming Error: override for <ValriTec.AvailableUIAltases> is required. Attempted to read <ValriTec.UIAltases> but this derivative has a null implementation." );
+            Debug.LogError( "Programming Error: override for <GameBase.AvailableUIAltases> is required. Attempted to read <GameBase.UIAltases> but this derivative has a null implementation." );
 #endif
 
             return new UIToolKitLoader.ToolkitInfo[ 0 ];
