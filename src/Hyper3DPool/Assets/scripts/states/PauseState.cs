@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using FeedMeStateMachine;
 
 
 public class PauseState : GameState

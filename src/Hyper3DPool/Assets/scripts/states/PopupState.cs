@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using FeedMeStateMachine;
 using System.Collections.Generic;
 
 
