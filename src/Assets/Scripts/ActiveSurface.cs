@@ -62,8 +62,7 @@ public class ActiveSurface : TSGraffitiObject
 	
 		if(theBall.OverrideCollisionResponse(this.gameObject))
 		{
-			var theNewBall = theBall as TSSoccerBall;
-			Vector3 reflVec = theNewBall.rigidbody.velocity.magnitude * theNewBall.ResponseDir().normalized * (1.0f + energyFactor);
+			Vector3 reflVec = theBall.rigidbody.velocity.magnitude * theBall.ResponseDir().normalized * (1.0f + energyFactor);
 			
 			// Limit minimum velocity
 			if (reflVec.sqrMagnitude < 4.0f*m_ballDiameter*m_ballDiameter)
@@ -71,9 +70,9 @@ public class ActiveSurface : TSGraffitiObject
 				reflVec = reflVec.normalized * 2.0f*m_ballDiameter;
 			}
 			
-			theNewBall.SetBallVelocity(reflVec);
+			theBall.SetBallVelocity(reflVec);
 
-			theNewBall.SetOverrideCollisionResponse(false, this.gameObject);
+			theBall.SetOverrideCollisionResponse(false, this.gameObject);
 		}
 		else
 		{
