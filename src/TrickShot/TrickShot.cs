@@ -755,7 +755,7 @@ public class TrickShot : RBStateBasedGame
 				
 		if(bNeedUpdate){
 			
-			Vector2 startPoint = (Vector2)Camera.mainCamera.WorldToScreenPoint(SoccerBall.transform.position);
+			Vector2 startPoint = Camera.mainCamera.WorldToScreenPoint(SoccerBall.transform.position);
 			
 			ShowArrow(startPoint, startPoint + ((endPoint - startPoint).normalized*50f));
 		}
@@ -2113,7 +2113,7 @@ public class TrickShot : RBStateBasedGame
 		txt.color = Color.white;
 		txt.text = "+" + dScore;
 		
-		float t = (0.4f + ratio/2f) * UnityEngine.Random.Range((float)0.8, (float)1.4);
+		float t = (0.4f + ratio/2f) * UnityEngine.Random.Range(0.8f, 1.4f);
 		UIAnimation easeIn = txt.scaleTo(t, Vector3.zero , Easing.Sinusoidal.easeInOut);
 		easeIn.onComplete = () => { OnScoreAnimCompleted(txtID); };
 	}
