@@ -1544,8 +1544,8 @@ public class TrickShot : RBStateBasedGame
     }
 	
 	void ShowStartHUD(){
-		AddUITextInstance("StartHUDTextShadow", "text", 3 + " " + StringManager.Get("SHOT") + "S", 0, 0);
-		AddUITextInstance("StartHUDText", "text", 3 + " " + StringManager.Get("SHOT") + "S", 0, 0);
+		AddUITextInstance("StartHUDTextShadow", "text", m_StartBallCount + " " + StringManager.Get("SHOT") + "S", 0, 0);
+		AddUITextInstance("StartHUDText", "text", m_StartBallCount + " " + StringManager.Get("SHOT") + "S", 0, 0);
 		
 		UITextInstance txt2 = AsTextInstance("StartHUDTextShadow");
 		txt2.alignMode = UITextAlignMode.Center;
