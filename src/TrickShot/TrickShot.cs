@@ -2236,15 +2236,15 @@ public class TrickShot : RBStateBasedGame
 	public void HighestScoreNetHit(SoccerNet net)
 	{
 		StringExtensions.Save("T", "TRICKSHOT_HIGHNETHIT_" + TrickShot.Instance.m_TrickShotLevel);
-		bool allLevels = false;
+		bool levelNotHit = false;
 		foreach(string s in levelsInOrder)
 		{
 			string read = StringExtensions.Load("TRICKSHOT_HIGHNETHIT_" + s);
 			if(read == null || !read.Equals("T")){
-				allLevels = true;
+				levelNotHit = true;
 			}
 		}
-		if(!allLevels){
+		if(!levelNotHit){
 			HandleAchievementConditionsMet(Achievements.VisitAllCities);
 		}
 	}
