@@ -1301,25 +1301,25 @@ public class TrickShot : RBStateBasedGame
 	
 	void ShowFailureHUD()
 	{
-		string mine = string.Empty;
+		string message = string.Empty;
 		if(m_ShotPoints<99)
 		{
-			mine = " ";
+			message = " ";
 		}
 		else if(m_ShotPoints<499)
 		{
-			mine = StringManager.Get("TS_Description2");
+			message = StringManager.Get("TS_Description2");
 		}
 		else
 		{
-			mine = StringManager.Get("TS_Description1");
+			message = StringManager.Get("TS_Description1");
 		}
 		
 		UITextInstance txt = null;
 		UITextInstance txt2 = null;
-		if(mine != string.Empty) {
-			AddUITextInstance("FailureTxtShadow", "text", mine, 0, 0);
-			AddUITextInstance("FailureTxt", "text", mine, 0, 0);
+		if(message != string.Empty) {
+			AddUITextInstance("FailureTxtShadow", "text", message, 0, 0);
+			AddUITextInstance("FailureTxt", "text", message, 0, 0);
 						
 			txt = AsTextInstance("FailureTxt");
 			txt.textScale = .7f;
@@ -1363,7 +1363,7 @@ public class TrickShot : RBStateBasedGame
 		AddUITextInstance("AchievementTitleTxt", "text", "Achievements:", 0, 0);
 		
 		
-		string mine;
+		string achievementName;
 		
 		UITextInstance txt = AsTextInstance("AchievementTitleTxt");
 		txt.textScale = .7f;
@@ -1382,10 +1382,10 @@ public class TrickShot : RBStateBasedGame
 		
 		for(int i = 0; i < achievements.Count; i++)
 		{
-			mine = scoreManager.GetAchievementName(achievements[i]);
+			achievementName = scoreManager.GetAchievementName(achievements[i]);
 			
-			AddUITextInstance("AchievementTxt" + i + "Shadow", "text", mine, 0, 0);
-			AddUITextInstance("AchievementTxt" + i, "text", mine, 0, 0);
+			AddUITextInstance("AchievementTxt" + i + "Shadow", "text", achievementName, 0, 0);
+			AddUITextInstance("AchievementTxt" + i, "text", achievementName, 0, 0);
 						
 			txt = AsTextInstance("AchievementTxt" + i);
 			txt.textScale = .5f;
@@ -1601,31 +1601,31 @@ public class TrickShot : RBStateBasedGame
 	}
 	
 	void ShowPointsHUD(){
-		int a = UI.instance.Screen_height;
-		int b = UI.instance.Screen_width;
+		int screenHeight = UI.instance.Screen_height;
+		int screenWidth = UI.instance.Screen_width;
 		if(UI.instance.isHD){
-			b/=2;
-			a/=2;
+			screenWidth/=2;
+			screenHeight/=2;
 		}
 		AddUITextInstance("BallCountText", "TSFontSmallInverse", StringManager.Get("TRIES") + ":", 0, 0);
 		AsTextInstance("BallCountText").alignMode = UITextAlignMode.Left;
 		AsTextInstance("BallCountText").verticalAlignMode = UITextVerticalAlignMode.Top;
-		AsTextInstance("BallCountText").pixelsFromBottomRight((int)(.01f*a), (int)(.5f*b));
+		AsTextInstance("BallCountText").pixelsFromBottomRight((int)(.01f*screenHeight), (int)(.5f*screenWidth));
 		
 		AddUITextInstance("BallCountLabel", "TSFontSmall", m_BallCount + "/" + m_LevelBallCount, 0, 0);
 		AsTextInstance("BallCountLabel").alignMode = UITextAlignMode.Left;
 		AsTextInstance("BallCountLabel").verticalAlignMode = UITextVerticalAlignMode.Top;
-		AsTextInstance("BallCountLabel").pixelsFromBottomRight((int)(.011f*a), (int)(.42f*b));
+		AsTextInstance("BallCountLabel").pixelsFromBottomRight((int)(.011f*screenHeight), (int)(.42f*screenWidth));
 		
 		AddUITextInstance("PointsText", "TSFontSmallInverse", StringManager.Get("SCORE") + ":", 0, 0);
 		AsTextInstance("PointsText").alignMode = UITextAlignMode.Left;
 		AsTextInstance("PointsText").verticalAlignMode = UITextVerticalAlignMode.Top;
-		AsTextInstance("PointsText").pixelsFromTopLeft((int)(.01f*a), (int)(.01f*b));
+		AsTextInstance("PointsText").pixelsFromTopLeft((int)(.01f*screenHeight), (int)(.01f*screenWidth));
 		
 		AddUITextInstance("PointsLabel", "TSFontSmall", ""+GetPoints(), 0, 0);
 		AsTextInstance("PointsLabel").alignMode = UITextAlignMode.Left;
 		AsTextInstance("PointsLabel").verticalAlignMode = UITextVerticalAlignMode.Top;
-		AsTextInstance("PointsLabel").pixelsFromTopLeft((int)(.01f*a), (int)(.18f*b));
+		AsTextInstance("PointsLabel").pixelsFromTopLeft((int)(.01f*screenHeight), (int)(.18f*screenWidth));
 		
 		UpdateMultiplier(m_Multiplier);
 	}
@@ -1635,18 +1635,18 @@ public class TrickShot : RBStateBasedGame
 		if(m != _lastMultiplier){
 		if(m>1 && m<6){
 		
-			int a = UI.instance.Screen_height;
-			int b = UI.instance.Screen_width;
+			int screenHeight = UI.instance.Screen_height;
+			int screenWidth = UI.instance.Screen_width;
 			if(UI.instance.isHD){
-				b/=2;
-				a/=2;
+				screenWidth/=2;
+				screenHeight/=2;
 			}
 			
 			if(!controls.ContainsKey("splat")){
 				AddUITexture("splat", "splat1.png", 0, 0);
 				UITexture t2 = AsUITexture("splat");
 				t2.setSize(.9f*t2.width, .9f*t2.height);
-				t2.pixelsFromTopRight((int)(0f*a), (int)(0f*b));
+				t2.pixelsFromTopRight((int)(0f*screenHeight), (int)(0f*screenWidth));
 			}
 			
 			RemoveUIControl("multiplier");
