@@ -135,7 +135,7 @@ public class SSRingAssist : MonoBehaviour
   {
     Vector2 diff = ScreenPos - touchPos;
     float distance = diff.magnitude / Screen.height;
-    if (distance < METER_ALPHA)
+    if (distance < .3f)
     {
       return true;
     }
@@ -184,14 +184,14 @@ public class SSRingAssist : MonoBehaviour
     {
       case State.Hit:
         renderer.sharedMaterial.color = new Color(0f, .71f, .95f);
-        if (Time.time - stateTime > METER_ALPHA)
+        if (Time.time - stateTime > .3f)
         {
           state = State.Neutral;
         }
         break;
       case State.FalseHit:
         renderer.sharedMaterial.color = Color.red;
-        if (Time.time - stateTime > METER_ALPHA)
+        if (Time.time - stateTime > .3f)
         {
           state = State.Neutral;
         }

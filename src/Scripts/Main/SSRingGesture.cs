@@ -202,7 +202,7 @@ public class SSRingGesture : SSGesturePlayer
 			var t = Mathf.Clamp01((Time.time - stateStartTime) / SUCCESS_TIME);
 			var c2 = new Color(0,0.71f,0.95f);
 			if( !m_bPerfect ) {
-				c2 *= MISS_SIZE;
+				c2 *= 0.6f;
 			}
 			
 			c2.a = (1-t)*0.5f+0.5f;
@@ -310,7 +310,7 @@ public class SSRingGesture : SSGesturePlayer
 			if( m_bPerfect ) {
 				startBallColor = Color.green;
 			} else {
-				startBallColor = Color.green * MISS_SIZE;
+				startBallColor = Color.green * 0.6f;
 			}
 			startBallColor.a = ALPHA;
 			while( (Time.time - stateStartTime) < SUCCESS_TIME ) {

@@ -216,7 +216,7 @@ public class SSTapGesture : SSGesturePlayer
 			m_BallRenderer.enabled = false;
 			while( UnityEngine.Time.time - stateStartTime < m_FailDuration ) {
 				float factor = (UnityEngine.Time.time - stateStartTime) / m_FailDuration;
-				m_BallTransform.localScale = Vector3.one * m_BallSize * (1 + APPEAR_TIME * Bounce.easeIn(factor));
+				m_BallTransform.localScale = Vector3.one * m_BallSize * (1 + 0.2f * Bounce.easeIn(factor));
 				yield return null;
 			}
 		}
