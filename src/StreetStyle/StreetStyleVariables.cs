@@ -17,10 +17,10 @@ public class StreetStyleVariables : ScriptableObject
 		{
 			if ( _instance == null )
 			{
-				StreetStyle	ssVariables	= FindObjectOfType( typeof( StreetStyle ) ) as StreetStyle;
-				if ( ssVariables != null )
+				StreetStyle	streetStyle	= FindObjectOfType( typeof( StreetStyle ) ) as StreetStyle;
+				if ( streetStyle != null )
 				{
-					_instance			= ssVariables.m_SSTweak;
+					_instance			= streetStyle.m_SSTweak;
 				}
 			}
 			

@@ -292,20 +292,20 @@ public class SSRingAssist : MonoBehaviour
     }
     
     int offsetStart = m_ActiveRingListOffset;
-    int i2 = 0;
+    int listIndex = 0;
     List<SSRingGesture> list = SSGestureManager.Instance.GetRingList();
     bool ideaIsNotGreat = false;
     while (m_ActiveRingListOffset != offsetStart || !ideaIsNotGreat)
     {
-      if (i2 >= list.Count)
+      if (listIndex >= list.Count)
       {
         break;
       }
       
       if (m_ActiveRingList[m_ActiveRingListOffset] == null)
       {
-        SSRingGesture ring = list[i2];
-        i2++;
+        SSRingGesture ring = list[listIndex];
+        listIndex++;
         
         if (ring == null)
         {

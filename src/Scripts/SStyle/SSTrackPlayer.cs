@@ -90,8 +90,8 @@ public class SSTrackPlayer
             m_StartTime = Time.time;
         }
         
-        int ti = ( int )( m_Instance.m_Length - ( Time.time - m_StartTime ) );
-        return ti < 0 ? 0 : ti;
+        int timeRemaining = ( int )( m_Instance.m_Length - ( Time.time - m_StartTime ) );
+        return timeRemaining < 0 ? 0 : timeRemaining;
     }
 
     ~SSTrackPlayer()

@@ -440,11 +440,11 @@ public class SSGestureManager : MonoBehaviour
 	}
 	public void ClearGestures()
 	{
-		foreach( SSGesturePlayer list in m_GestureList )
+		foreach( SSGesturePlayer gesture in m_GestureList )
 		{
-			if( list != null )
+			if( gesture != null )
 			{
-				GameObject.Destroy( list );
+				GameObject.Destroy( gesture );
 			}
 		}
 		m_GestureList.Clear();

@@ -481,15 +481,15 @@ public class StreetStyle : RBStateBasedGame
     private float _lastPointBar;
     public int m_CurrPoints;
 
-    int _la;  //Tutorial wait a couple frames thingy
+    int _tutorialWaitFrames;  //Tutorial wait a couple frames thingy
     protected override void OnTutorialBegin()
     {
-        _la = 3;
+        _tutorialWaitFrames = 3;
         HowToPlayState.PushMe(null);
     }
     protected override void OnTutorialUpdate()
     {
-        if (_la > 0) _la--;
+        if (_tutorialWaitFrames > 0) _tutorialWaitFrames--;
         else if (Time.timeScale > 0.1f)
         {
             SetState(RBStateBasedGame.State.Playing);

@@ -27,17 +27,17 @@ public class SSComboSequencePlayer
 	{
 		get
 		{
-			StreetStyleVariables v = StreetStyleVariables.Instance;
+			StreetStyleVariables stats = StreetStyleVariables.Instance;
 			int difficulty = (int)(SSGestureManager.currentDifficulty);
 			if (difficulty < 0)
 			{
 				difficulty = 0;
 			}
-			else if (difficulty >= v.m_JuggleAnimationSpeed.Length)
+			else if (difficulty >= stats.m_JuggleAnimationSpeed.Length)
 			{
-				difficulty = v.m_JuggleAnimationSpeed.Length - 1;
+				difficulty = stats.m_JuggleAnimationSpeed.Length - 1;
 			}
-			return v.m_JuggleAnimationSpeed[difficulty];
+			return stats.m_JuggleAnimationSpeed[difficulty];
 		}
 	}
 
@@ -99,30 +99,30 @@ public class SSComboSequencePlayer
             foreach (SSSubSequence.GestureTiming gesture in animDetails.m_GestureTiming)
 			{
 				GameObject go = new GameObject(gesture.m_Gesture.name);
-				SSCurveGesture test = go.AddComponent<SSCurveGesture>();
-				test.Set(gesture, triggerTime);
+				SSCurveGesture curve = go.AddComponent<SSCurveGesture>();
+				curve.Set(gesture, triggerTime);
                 if (m_bWaitingUntilTouch)
                 {
-                    test.WaitUntilTouch();
+                    curve.WaitUntilTouch();
                 }
                 else if (bFirstOne)
                 {
-                    test.UseAsLaunchGesture();
+                    curve.UseAsLaunchGesture();
                     bFirstOne = false;
                 }
-				m_CurrentGestures.Add(test);
-                test.m_startsAnim = null;
-                test.m_endsAnim = null;
-                curTime = test.GetStartTime();
+				m_CurrentGestures.Add(curve);
+                curve.m_startsAnim = null;
+                curve.m_endsAnim = null;
+                curTime = curve.GetStartTime();
                 if (curTime < minTime)
                 {
-                    earliestPlayer = test;
+                    earliestPlayer = curve;
                     minTime = curTime;
                 }
-                curTime = test.GetEndTime();
+                curTime = curve.GetEndTime();
                 if (curTime > maxTime)
                 {
-                    latestPlayer = test;
+                    latestPlayer = curve;
                     maxTime = curTime;
                 }
 			}

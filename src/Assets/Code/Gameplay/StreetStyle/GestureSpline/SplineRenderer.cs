@@ -261,10 +261,10 @@ public class SplineRenderer : MonoBehaviour
 		
 		if (m_TraceState == TraceState.WAIT_FOR_INPUT && m_Target != null)
 		{
-			float distSquared = GetDistance();
+			float distance = GetDistance();
 		
 			float radius = m_Data.m_TargetStartRadius * m_TargetScale * 0.5f + TOUCH_TOLERANCE;
-			if (distSquared <= radius*TOUCH_AREA_RATIO)
+			if (distance <= radius*TOUCH_AREA_RATIO)
 			{
 				m_TraceState = TraceState.ACTION;
 			}
@@ -279,10 +279,10 @@ public class SplineRenderer : MonoBehaviour
 			timeTotal += Time.deltaTime;
 			
 			float multFactor;
-			float distSquared = GetDistance();
+			float distance = GetDistance();
 		
 			float radius = m_Data.m_TargetStartRadius * m_TargetScale * 0.5f + TOUCH_TOLERANCE;
-			if (distSquared <= radius*TOUCH_AREA_RATIO)
+			if (distance <= radius*TOUCH_AREA_RATIO)
 			{
 				TryToAdvance();
 				
