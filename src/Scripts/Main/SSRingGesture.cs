@@ -51,8 +51,7 @@ public class SSRingGesture : SSGesturePlayer
 	public static Vector3 BallPositionGestureCam {
 		get {
 			var pos = MainCamera.WorldToViewportPoint( BallPosition );
-			var ret = GestureCamera.ViewportToWorldPoint( pos );
-			return ret;
+			return GestureCamera.ViewportToWorldPoint( pos );
 		}
 	}
 

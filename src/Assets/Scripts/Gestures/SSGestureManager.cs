@@ -653,9 +653,7 @@ public class SSGestureManager : MonoBehaviour
 		UnityEngine.Vector3 scorePosition = GetPresentation().m_ScorePosition;
 		scorePosition.z = 5.0f;
 		
-		UnityEngine.Vector3 v = GestureCamera.ViewportToWorldPoint( scorePosition );
-
-		return v;
+		return GestureCamera.ViewportToWorldPoint( scorePosition );
 	}
 	
 	public UnityEngine.Vector3 GetLastStarPosition()
@@ -726,7 +724,7 @@ public class SSGestureManager : MonoBehaviour
 			StreetStyleVariables stats =  StreetStyleVariables.Instance;
 			float tierBottomLimit = stats.m_progressionThresholds[ tier ];
 			float tierTopLimit = stats.m_progressionThresholds[ tier + 1 ];
-			trickConditionFulfillment = ( ( float )( m_progression - tierBottomLimit ) ) / ( tierTopLimit - tierBottomLimit );
+			trickConditionFulfillment = ( m_progression - tierBottomLimit ) / ( tierTopLimit - tierBottomLimit );
 		}
 		else
 		{
@@ -765,7 +763,7 @@ public class SSGestureManager : MonoBehaviour
 			
 			int bonus = 0;
 			if ( m_TimeBonusNextPoints ) {
-				bonus = (int)stats.m_TimeBonus;
+				bonus = stats.m_TimeBonus;
 				m_TimeBonusNextPoints = false;
 			}
 			

@@ -206,8 +206,7 @@ public class StreetStyle : RBStateBasedGame
         _lastPoints = -1;
         _lastClock = -1;
 
-		SSGestureManager ssgm = SSGestureManager.Instance;
-		ssgm.resetProgression();  //important to know what state the gesturemanager is in at beginning of the game
+		SSGestureManager.Instance.resetProgression();  //important to know what state the gesturemanager is in at beginning of the game
 
         if (!string.IsNullOrEmpty(GameBase.levelOverride))
         {
@@ -612,8 +611,7 @@ public class StreetStyle : RBStateBasedGame
         SSComboSequence.LocationComboInclusion locationIncl = 
             combo.m_ComboLocationInclusion[SSTrackPlayer.GAME_SCENE_INDEX_TO_GESTURE_EDITOR_SCENE_INDEX[this.m_CurrentLevel]];
 
-        SSGestureManager gm = SSGestureManager.Instance;
-        if (gm.currentProgressionTier == SSGestureManager.ProgressionTier.HardTrickOverflow)
+        if (SSGestureManager.Instance.currentProgressionTier == SSGestureManager.ProgressionTier.HardTrickOverflow)
         {
             numCombosSuccessfulWhileMaxed++;
             if (numCombosSuccessfulWhileMaxed >= 5)

@@ -283,8 +283,7 @@ public class UIStreetStyleHUD : UIAccessors
 			
 			UIResizer resizer = tex.GetComponent<UIResizer>();
 			
-			Color texCol = tex.color;
-			tex.texture.color = texCol;
+			tex.texture.color = tex.color;
 			
 			float startWidth = resizer.widthEditor;
 			float startTime = Time.realtimeSinceStartup;
