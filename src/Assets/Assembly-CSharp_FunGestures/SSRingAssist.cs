@@ -135,7 +135,7 @@ public class SSRingAssist : MonoBehaviour
   {
     Vector2 diff = ScreenPos - touchPos;
     float distance = diff.magnitude / Screen.height;
-    if (distance < METER_ALPHA)
+    if (distance < .3f)
     {
       return true;
     }
@@ -184,14 +184,14 @@ public class SSRingAssist : MonoBehaviour
     {
       case State.Hit:
         renderer.sharedMaterial.color = new Color(0f, .71f, .95f);
-        if (Time.time - stateTime > METER_ALPHA)
+        if (Time.time - stateTime > .3f)
         {
           state = State.Neutral;
         }
         break;
       case State.FalseHit:
         renderer.sharedMaterial.color = Color.red;
-        if (Time.time - stateTime > METER_ALPHA)
+        if (Time.time - stateTime > .3f)
         {
           state = State.Neutral;
         }
@@ -292,20 +292,20 @@ public class SSRingAssist : MonoBehaviour
     }
     
     int offsetStart = m_ActiveRingListOffset;
-    int i2 = 0;
+    int listIndex = 0;
     List<SSRingGesture> list = SSGestureManager.Instance.GetRingList();
     bool ideaIsNotGreat = false;
     while (m_ActiveRingListOffset != offsetStart || !ideaIsNotGreat)
     {
-      if (i2 >= list.Count)
+      if (listIndex >= list.Count)
       {
         break;
       }
       
       if (m_ActiveRingList[m_ActiveRingListOffset] == null)
       {
-        SSRingGesture ring = list[i2];
-        i2++;
+        SSRingGesture ring = list[listIndex];
+        listIndex++;
         
         if (ring == null)
         {
