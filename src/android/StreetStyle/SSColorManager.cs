@@ -135,17 +135,17 @@ public class SSColorManager : MonoBehaviour {
 
 
 	Color EvaluateColor(SSMasterColor.ColorArray cs) {
-		float mx = Mathf.Min( m_Value, m_Min);
-		float mn = Mathf.Max( m_Value, m_Max);
-		float val = Mathf.Clamp( m_Value+m_Pulse, mx, mn);
+		float low = Mathf.Min( m_Value, m_Min);
+		float high = Mathf.Max( m_Value, m_Max);
+		float val = Mathf.Clamp( m_Value+m_Pulse, low, high);
 		
 		return cs.Evaluate( val );
 	}
 	
 	public void EvaluateAllColors() {
-		float mx = Mathf.Min( m_Value, m_Min);
-		float mn = Mathf.Max( m_Value, m_Max);
-		float val = Mathf.Clamp( m_Value+m_Pulse, mx, mn);
+		float low = Mathf.Min( m_Value, m_Min);
+		float high = Mathf.Max( m_Value, m_Max);
+		float val = Mathf.Clamp( m_Value+m_Pulse, low, high);
 		
 		m_Master.EvaluateAllColors( val );
 	}
