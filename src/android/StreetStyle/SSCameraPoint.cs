@@ -30,7 +30,7 @@ public class SSCameraPoint : SSCameraBase {
 	protected override void OnPlay() {
 		// select new random rotation
 		float phi   = UnityEngine.Random.Range( -m_BottomCameraLimit,  -m_TopCameraLimit); // spherical phi
-		float theta = UnityEngine.Random.Range(m_CloseCameraLimit, m_FarCameraLimit); // distance change
+		float distanceScale = UnityEngine.Random.Range(m_CloseCameraLimit, m_FarCameraLimit); // distance change
 
 		m_AutoRotate = UnityEngine.Random.Range(m_MinSpinSpeed, m_MaxSpinSpeed);
 		if( m_ClockwiseSpin )
@@ -39,7 +39,7 @@ public class SSCameraPoint : SSCameraBase {
 		
 		Vector3 disp = transform.position - this.Parent().transform.position;
 		Vector3 axis = Vector3.Normalize( Vector3.Cross (Vector3.up, disp) );
-		disp *= theta;
+		disp *= distanceScale;
 
 		Quaternion rot = Quaternion.AngleAxis(phi, axis);
 		m_StartDisplacement = rot * (disp);

@@ -32,19 +32,19 @@ public class SSCameraVert : SSCameraBase {
 	protected override void OnPlay() {
 		// select new random rotation
 		float theta = UnityEngine.Random.Range( -m_RightCameraLimit,  -m_LeftCameraLimit); // yaw
-		float phi   = UnityEngine.Random.Range(m_CloseCameraLimit, m_FarCameraLimit); // distance change
+		float distanceScale = UnityEngine.Random.Range(m_CloseCameraLimit, m_FarCameraLimit); // distance change
 
 		m_AutoRotate = UnityEngine.Random.Range(m_MinSpinSpeed, m_MaxSpinSpeed);
 		if( m_UpClockwiseSpin )
 			if( !m_DownClockwiseSpin || UnityEngine.Random.Range(0,2)==0)
 				m_AutoRotate *= -1;
 		
-		Vector3 dispa = transform.position - this.Parent().transform.position;
-		dispa *= phi;
+		Vector3 disp = transform.position - this.Parent().transform.position;
+		disp *= distanceScale;
 
-		Quaternion disp = Quaternion.Euler(0, theta, 0);
-		m_StartDisplacement = disp * ( dispa );
-		m_StartRotation = disp * transform.rotation;
+		Quaternion rot = Quaternion.Euler(0, theta, 0);
+		m_StartDisplacement = rot * ( disp );
+		m_StartRotation = rot * transform.rotation;
 		
 		m_CurrentAngle = UnityEngine.Random.Range(m_BottomCameraLimit, m_TopCameraLimit);
 		float remaining = RemainingDuration();
