@@ -18,15 +18,15 @@ public class CrowdAnimateAssigner : MonoBehaviour
             if(gmObj.GetComponent<MeshRenderer>() == null)
                 continue;
             
-            AnimatedTextureUV needs = gmObj.AddComponent<AnimatedTextureUV>();
+            AnimatedTextureUV animatedTexture = gmObj.AddComponent<AnimatedTextureUV>();
             
             int offset = UnityEngine.Random.Range(0, numFrames);
-            needs.Init(numCols, numRows, numFrames, 16, offset, 0);
+            animatedTexture.Init(numCols, numRows, numFrames, 16, offset, 0);
             
             if(gmObj.name.Contains("top"))
-                needs.rowNumber = 0;
+                animatedTexture.rowNumber = 0;
             else if(gmObj.name.Contains("btm"))
-                needs.rowNumber = 2;
+                animatedTexture.rowNumber = 2;
         }
     }
 }

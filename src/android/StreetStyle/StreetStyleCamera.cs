@@ -24,14 +24,14 @@ public class StreetStyleCamera: MonoBehaviour
 		
 	void PickCamera( string camOverride = null ) {
 		if( m_ActiveCameras == null ) {
-			SSCameraStatic[] foo = UnityEngine.Object.FindObjectsOfType(typeof(SSCameraStatic)) as SSCameraStatic[];
-			if( foo.Length == 0 ) {
+			SSCameraStatic[] cameras = UnityEngine.Object.FindObjectsOfType(typeof(SSCameraStatic)) as SSCameraStatic[];
+			if( cameras.Length == 0 ) {
 				return;
 			}
 			
 			m_ActiveCameras = new List<SSCameraBase>();
-			foreach( SSCameraStatic tree in foo ) {
-				m_ActiveCameras.Add( tree );
+			foreach( SSCameraStatic cam in cameras ) {
+				m_ActiveCameras.Add( cam );
 			}
 		}
 		

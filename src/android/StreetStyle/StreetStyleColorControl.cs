@@ -74,11 +74,11 @@ public class StreetStyleColorControl : MonoBehaviour
 					}
 					else if( m.HasProperty("_Color") ) 	{
 						mats[i] = new Material( m );
-						MaterialData fooData;
-						fooData.m_Material = mats[i];
-						fooData.m_ColorSet = _master.Find( m.name );
-						fooData.m_NumberOfColors = CountColors( fooData.m_Material, fooData.m_ColorSet );
-						database[ m.name ] = fooData;
+						MaterialData data;
+						data.m_Material = mats[i];
+						data.m_ColorSet = _master.Find( m.name );
+						data.m_NumberOfColors = CountColors( data.m_Material, data.m_ColorSet );
+						database[ m.name ] = data;
 					}
 				}
 			}
@@ -90,11 +90,11 @@ public class StreetStyleColorControl : MonoBehaviour
 		{
 			Material m = holder.m_Material;
 			if( !database.ContainsKey(m.name) && m.HasProperty("_Color") ) 	{
-				MaterialData fooData;
-				fooData.m_Material = m;
-				fooData.m_ColorSet = _master.Find( m.name );
-				fooData.m_NumberOfColors = CountColors( fooData.m_Material, fooData.m_ColorSet );
-				database[ m.name ] = fooData;
+				MaterialData data;
+				data.m_Material = m;
+				data.m_ColorSet = _master.Find( m.name );
+				data.m_NumberOfColors = CountColors( data.m_Material, data.m_ColorSet );
+				database[ m.name ] = data;
 			}
 		}
 
@@ -108,16 +108,16 @@ public class StreetStyleColorControl : MonoBehaviour
 		
 		foreach( MaterialData md in m_MaterialDataArray ) {
 			for(int i=0; i<md.m_NumberOfColors; i++) {
-				Color foo = md.m_ColorSet.m_Color[i].m_CachedColor;
+				Color color = md.m_ColorSet.m_Color[i].m_CachedColor;
 				
 				if( m_FlashTimer >= 0.0f )
 				{
 					float x = m_FlashTimer / FLASH_DURATION;
 					x *= 2.0f;
-					foo = ((Color.white - foo) * x) + foo;
+					color = ((Color.white - color) * x) + color;
 				}
 				
-				md.m_Material.SetColor( PROPERTY_NAMES[i], foo );
+				md.m_Material.SetColor( PROPERTY_NAMES[i], color );
 			}
 		}
 	}
