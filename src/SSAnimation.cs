@@ -96,7 +96,7 @@ public class SSAnimation : ScriptableObject
 		{
 			if (la.Contains(BodyLocation.Left_Foot.ToString()))
 				return BodyLocation.Left_Foot;
-			for (int i=0; i< 7; ++i)
+			for (int i=0; i< (int)BodyLocation.Meh; ++i)
 			{
 				BodyLocation l = (BodyLocation)i;
 				if (la.Contains(l.ToString()))
