@@ -53,7 +53,7 @@ public class SSAnimationPlayer : MonoBehaviour
 		{
 			if(m_Count < POOL_SIZE)
 			{
-				int index = m_Start + m_Count - 1 + 1;
+				int index = m_Start + m_Count;
 				if(index >= POOL_SIZE)
 					index -= POOL_SIZE;
 				m_Pool[index] = item;
@@ -307,7 +307,6 @@ public class SSAnimationPlayer : MonoBehaviour
 			float old = timeToStart;
 			
 			SSAnimation.BodyLocation loc = GetQueuedEndPosition();
-			string transition = string.Empty;
 			
 			SSGestureManager gm = SSGestureManager.Instance;
 			
@@ -590,7 +589,7 @@ public class SSAnimationPlayer : MonoBehaviour
 		SSAnimation.BodyLocation loc = GetQueuedEndPosition();
 		SSAnimation anim = Instance.GetCore();
 	
-		temp[0] = loc; ;
+		temp[0] = loc;
 		if(String.IsNullOrEmpty(key))
 			key = anim.GetRandomAnimation(loc, SSAnimation.Type.Normal, temp);
 		
