@@ -106,16 +106,14 @@
                 {
                     float nt = Easing.Quartic.easeInOut(t * 2.0f);
                     cam.fov = startFOV * (1.0f - nt) + midFOV * nt;
-                    Vector3 up = Vector3.up;
-                    cam.transform.LookAt(cam.transform.position + Vector3.Slerp(startForward, (focusOn.position - cam.transform.position).normalized, nt), up);
+                    cam.transform.LookAt(cam.transform.position + Vector3.Slerp(startForward, (focusOn.position - cam.transform.position).normalized, nt), Vector3.up);
                 }
                 else
                 {
                     float nt = Easing.Quartic.easeInOut((t - 0.5f) * 2.0f);
                     cam.fov = midFOV * (1.0f - nt) + startFOV * nt;
-                    Vector3 up = Vector3.up;
                     Vector3 endForward = SSAnimationPlayer.camera.CurrentCamera.transform.forward;
-                    cam.transform.LookAt(cam.transform.position + Vector3.Slerp(endForward, (focusOn.position - cam.transform.position).normalized, 1.0f - nt), up);
+                    cam.transform.LookAt(cam.transform.position + Vector3.Slerp(endForward, (focusOn.position - cam.transform.position).normalized, 1.0f - nt), Vector3.up);
                 }
 
                 yield return null;
