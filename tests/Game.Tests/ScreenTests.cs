@@ -7,8 +7,9 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// The menu screens of issue 4's jobs 9-16. Their scenes are not written: each test builds the objects a screen finds by
-// name, in place of its scene, and drives the screen's state through the state stack, calling the handlers its buttons bind.
+// The menu screens: credits, level pack, the player's stats, achievements, user page, leaderboard, special event and news
+// feed. Their scenes are not written: each test builds the objects a screen finds by name, in place of its scene, and
+// drives the screen's state through the state stack, calling the handlers its buttons bind.
 public class ScreenTests : EngineTest
 {
 	readonly TextWriter m_Console = Console.Out;
