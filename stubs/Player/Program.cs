@@ -32,8 +32,8 @@ static class Program
 		if (input != null)
 			foreach (string line in File.ReadAllLines(input))
 			{
-				string l = line.Trim();
-				if (l.Length > 0 && !l.StartsWith("#")) script.Add(l.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
+				string trimmed = line.Trim();
+				if (trimmed.Length > 0 && !trimmed.StartsWith("#")) script.Add(trimmed.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
 			}
 
 		EngineLoop.FrameTime = 1f / fps;
@@ -62,27 +62,27 @@ static class Program
 	}
 
 	// One line of the input script: TIME touch down|move ID X Y, TIME touch up ID, TIME mouse X Y down|up, TIME key NAME down|up.
-	static void Apply(string[] a)
+	static void Apply(string[] words)
 	{
-		switch (a[1])
+		switch (words[1])
 		{
 			case "touch":
-				int id = int.Parse(a[3]);
-				if (a[2] == "up") Input.TouchUp(id);
-				else if (a[2] == "down") Input.TouchDown(id, new Vector2(Float(a[4]), Float(a[5])));
-				else Input.TouchMove(id, new Vector2(Float(a[4]), Float(a[5])));
+				int id = int.Parse(words[3]);
+				if (words[2] == "up") Input.TouchUp(id);
+				else if (words[2] == "down") Input.TouchDown(id, new Vector2(Float(words[4]), Float(words[5])));
+				else Input.TouchMove(id, new Vector2(Float(words[4]), Float(words[5])));
 				break;
 			case "mouse":
-				Input.SetMouse(new Vector3(Float(a[2]), Float(a[3]), 0f), a[4] == "down");
+				Input.SetMouse(new Vector3(Float(words[2]), Float(words[3]), 0f), words[4] == "down");
 				break;
 			case "key":
 				KeyCode key;
-				if (!Enum.TryParse(a[2], out key))
+				if (!Enum.TryParse(words[2], out key))
 					goto default;
-				Input.SetKey(key, a[3] == "down");
+				Input.SetKey(key, words[3] == "down");
 				break;
 			default:
-				Debug.LogWarning("Input script: unknown line '" + string.Join(" ", a) + "'");
+				Debug.LogWarning("Input script: unknown line '" + string.Join(" ", words) + "'");
 				break;
 		}
 	}
