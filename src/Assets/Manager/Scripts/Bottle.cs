@@ -66,7 +66,7 @@ public class Bottle : Targetable {
 				
 				if( ball.gameObject.active && gameObject.active )
 				{
-					Physics.IgnoreCollision((Collider)collider,(Collider)ball.collider);
+					Physics.IgnoreCollision(collider,ball.collider);
 				}
 				
 				

@@ -977,16 +977,16 @@ public class BalconyShot : RBStateBasedGame
 	public void ShowNormalClock()
 	{
 		if(UIBalconyShotHUD.IsReady) {
-			((UISprite)UIBalconyShotHUD.Instance.TimeFace.texture).color = Color.white;
-			((UISprite)UIBalconyShotHUD.Instance.TimeFace.texture).scale = new Vector3(1,1,1);
+			UIBalconyShotHUD.Instance.TimeFace.texture.color = Color.white;
+			UIBalconyShotHUD.Instance.TimeFace.texture.scale = new Vector3(1,1,1);
 		}
 	}
 	
 	public void ShowAngryClock()
 	{
 		if(UIBalconyShotHUD.IsReady) {
-			((UISprite)UIBalconyShotHUD.Instance.TimeFace.texture).color = Color.red;
-			((UISprite)UIBalconyShotHUD.Instance.TimeFace.texture).scale = new Vector3(1.2f,1.2f,1);
+			UIBalconyShotHUD.Instance.TimeFace.texture.color = Color.red;
+			UIBalconyShotHUD.Instance.TimeFace.texture.scale = new Vector3(1.2f,1.2f,1);
 		}
 	}
 	
@@ -1082,7 +1082,7 @@ public class BalconyShot : RBStateBasedGame
 	public override void ExitGame()
 	{
 		m_BSSounds.PlayAsMusic("MainMenu", false);
-        ((MonoBehaviour)LoadingView.Instance).StartCoroutine(ExitGameRoutine());
+        LoadingView.Instance.StartCoroutine(ExitGameRoutine());
 	}
 
     System.Collections.IEnumerator ExitGameRoutine()

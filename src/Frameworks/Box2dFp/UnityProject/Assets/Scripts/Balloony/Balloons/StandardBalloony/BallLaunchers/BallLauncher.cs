@@ -145,7 +145,7 @@ public class BallLauncher : RBObject
 		{
 			if (ball != null)
 			{
-				GameObject ballObject = (ball as SoccerBall).gameObject;
+				GameObject ballObject = ball.gameObject;
 				if (ballObject != null && ballObject.active)
 				{
 					ball.SetUseful();
@@ -950,13 +950,12 @@ public class BallLauncher : RBObject
 		List<Spawnable> spawnables = spawnPool.Outstanding(type);
 		foreach (Spawnable target in spawnables)
 		{
-			Spawnable targetObject = target as Spawnable;
-			if(targetObject != null)
+			if(target != null)
 			{
-				float distanceSqr = (pos - targetObject.transform.position).sqrMagnitude;
+				float distanceSqr = (pos - target.transform.position).sqrMagnitude;
 				if (distanceSqr < closestDistanceSqr)
 				{
-					closestTarget = targetObject;
+					closestTarget = target;
 					closestDistanceSqr = distanceSqr;
 				}
 			}
