@@ -841,7 +841,7 @@ public class BallLauncher : RBObject
 		Vector2 ballPosOnScreen = Camera.main.WorldToScreenPoint(transform.position);
 		Vector2 delta = screenPos - ballPosOnScreen;
 		float magnitude = delta.magnitude;
-		float threshold = 0.4f * Camera.main.pixelHeight;
+		float threshold = BalconyShot.m_BallTouchTolerance * Camera.main.pixelHeight;
 
 		if (magnitude < threshold)
 		{
