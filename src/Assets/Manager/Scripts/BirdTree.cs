@@ -4,7 +4,7 @@ public class BirdTree : RBObject {
 
 	const float IMMUNE_TIME = 3.55f;
 	bool m_bFlyingIn = false;
-	float m_bRuffleTime = -1.0f;
+	float m_RuffleTime = -1.0f;
 	float m_LandingTime = 0.0f;
 	
 	public float m_Lifetime = 30.0f;
@@ -13,7 +13,7 @@ public class BirdTree : RBObject {
 	{
 		base.OnSpawn();
 		m_CawDelay = ((d6 + d6) * 30);
-		m_bRuffleTime = -1.0f;
+		m_RuffleTime = -1.0f;
 		for( int i = 0; i < transform.childCount; ++i )
 		{
 			GameObject c = transform.GetChild(i).gameObject;
@@ -24,7 +24,7 @@ public class BirdTree : RBObject {
 	
 	void OnTriggerEnter(Collider collider)
 	{
-		if (m_bRuffleTime < 0.0f && IMMUNE_TIME < age && collider.gameObject != null && collider.gameObject.GetComponent<SoccerBall>() != null) {
+		if (m_RuffleTime < 0.0f && IMMUNE_TIME < age && collider.gameObject != null && collider.gameObject.GetComponent<SoccerBall>() != null) {
 			RegisterHit( collider.gameObject.GetComponent<SoccerBall>() );
 		}
 	}
@@ -41,7 +41,7 @@ public class BirdTree : RBObject {
 			c.animation.Play( "flyaway" );
 		}
 		bssound.Play( "CrowFlyAway" );
-		m_bRuffleTime = time;
+		m_RuffleTime = time;
 	}
 	
 	int m_CawDelay = -1;
@@ -64,7 +64,7 @@ public class BirdTree : RBObject {
 				m_bFlyingIn = false;
 			}
 		}
-		else if( m_bRuffleTime < 0.0f )
+		else if( m_RuffleTime < 0.0f )
 		{
 			
 			if( m_CawDelay < 0 )
@@ -83,7 +83,7 @@ public class BirdTree : RBObject {
 					c.SetActiveRecursively( true );
 					c.animation.Play( "flyaway" );
 				}
-				m_bRuffleTime = time;
+				m_RuffleTime = time;
 			}
 		}
 		else if( child.animation.isPlaying == false )

@@ -4,7 +4,7 @@ public class Crow : RBObject {
 
 	const float IMMUNE_TIME = 3.55f;
 	bool m_bFlyingIn = false;
-	float m_bRuffleTime = -1.0f;
+	float m_RuffleTime = -1.0f;
 	float m_LandedTime = -1.0f;
 	public float m_Lifetime = 30.0f;
 	public bool m_Owned = false;
@@ -15,7 +15,7 @@ public class Crow : RBObject {
 	{
 		base.OnSpawn();
 		m_CawDelay = ((d6 + d6) * 30);
-		m_bRuffleTime = -1.0f;
+		m_RuffleTime = -1.0f;
 		if( m_OffsetGot == false )
 		{
 			GameObject c = gameObject.FindChildByName( "joint13" );
@@ -29,7 +29,7 @@ public class Crow : RBObject {
 	
 	void OnTriggerEnter(Collider collider)
 	{
-		if (m_bRuffleTime < 0.0f && IMMUNE_TIME < age && collider.gameObject != null && collider.gameObject.GetComponent<SoccerBall>() != null) {
+		if (m_RuffleTime < 0.0f && IMMUNE_TIME < age && collider.gameObject != null && collider.gameObject.GetComponent<SoccerBall>() != null) {
 			RegisterHit( collider.gameObject.GetComponent<SoccerBall>() );
 		}
 	}
@@ -41,7 +41,7 @@ public class Crow : RBObject {
 		balconyShot.OnSpecialHit( BalconyShot.SpecialType.Bird, ball, transform.position );
 		child.animation.Play( "flyaway" );
 		bssound.Play( "CrowFlyAway" );
-		m_bRuffleTime = time;
+		m_RuffleTime = time;
 	}
 	
 	int m_CawDelay = -1;
@@ -60,7 +60,7 @@ public class Crow : RBObject {
 				c.transform.position = transform.TransformPoint( m_Offset );
 			}
 		}
-		else if( m_bRuffleTime < 0.0f )
+		else if( m_RuffleTime < 0.0f )
 		{
 			
 			if( m_CawDelay < 0 )
@@ -79,7 +79,7 @@ public class Crow : RBObject {
 			if( time - m_Lifetime > m_LandedTime )
 			{
 				child.animation.Play( "flyaway" );
-				m_bRuffleTime = time;
+				m_RuffleTime = time;
 			}
 		}
 		else if( child.animation["flyaway"].enabled == false )
