@@ -98,19 +98,19 @@ public class TargetLocation : Targetable
 				max += tweak.m_DrapeWeights[i];
 			}
 			
-			int v = Random.Range(0, max);
+			int roll = Random.Range(0, max);
 			for (int i=0; i<(int)BalconyShot.DrapeType.MaxDrapingTypes; ++i)
 			{
 				if (m_Floor < tweak.m_DrapeMinFloor[i]-1) continue;
 				if (m_Floor > tweak.m_DrapeMaxFloor[i]-1) continue;
 
-				if (v < tweak.m_DrapeWeights[i])
+				if (roll < tweak.m_DrapeWeights[i])
 				{
 					m_Target.SetDrape((BalconyShot.DrapeType)i);
 					break;
 				}
 				
-				v -= tweak.m_DrapeWeights[i];
+				roll -= tweak.m_DrapeWeights[i];
 			}
 		}
 		else

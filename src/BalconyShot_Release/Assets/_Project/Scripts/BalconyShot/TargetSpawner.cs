@@ -109,20 +109,20 @@ public class TargetSpawner : Spawnable
 			}
 		}
 
-		int v = Random.Range(0, total);
+		int roll = Random.Range(0, total);
 		for (int i = 0; i < m_Locations.Length; i++)
 		{
 			if (!m_Locations[i].HasTarget() || m_Locations[i].IsDraped)
 				continue;
 
 			int weight = m_Locations[i].GetDrapeWeight();
-			if (v < weight)
+			if (roll < weight)
 			{
 				m_Locations[i].Drape();
 				m_DrapeEndTimes[i] = Time.time + stats.m_DrapeSpawnLifetime;
 				break;
 			}
-			v -= weight;
+			roll -= weight;
 		}
 	}
 
