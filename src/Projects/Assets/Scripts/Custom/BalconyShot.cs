@@ -928,7 +928,7 @@ public class BalconyShot : RBStateBasedGame
 
     }
 	
-	System.Collections.IEnumerator loadLevelRoutine( string str )
+	System.Collections.IEnumerator loadLevelRoutine( string levelName )
 	{
 		ShiftToNeutral();
 		float startTime = Time.realtimeSinceStartup;
@@ -936,7 +936,7 @@ public class BalconyShot : RBStateBasedGame
 		yield return LoadingView.Instance.showView();
 		
 		
-		LoadLevel(str);
+		LoadLevel(levelName);
 		
 		//wait for the new level to finish loading
 		while(gamestate == null || gamestate.environmentManager.isLoading()) {
