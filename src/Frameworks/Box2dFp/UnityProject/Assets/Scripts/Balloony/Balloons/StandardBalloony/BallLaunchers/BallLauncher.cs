@@ -145,7 +145,7 @@ public class BallLauncher : RBObject
 		{
 			if (ball != null)
 			{
-				GameObject ballObject = (ball as SoccerBall).gameObject;
+				GameObject ballObject = ball.gameObject;
 				if (ballObject != null && ballObject.active)
 				{
 					ball.SetUseful();
@@ -841,7 +841,7 @@ public class BallLauncher : RBObject
 		Vector2 ballPosOnScreen = Camera.main.WorldToScreenPoint(transform.position);
 		Vector2 delta = screenPos - ballPosOnScreen;
 		float magnitude = delta.magnitude;
-		float threshold = 0.4f * Camera.main.pixelHeight;
+		float threshold = BalconyShot.m_BallTouchTolerance * Camera.main.pixelHeight;
 
 		if (magnitude < threshold)
 		{
@@ -950,13 +950,12 @@ public class BallLauncher : RBObject
 		List<Spawnable> spawnables = spawnPool.Outstanding(type);
 		foreach (Spawnable target in spawnables)
 		{
-			Spawnable targetObject = target as Spawnable;
-			if(targetObject != null)
+			if(target != null)
 			{
-				float distanceSqr = (pos - targetObject.transform.position).sqrMagnitude;
+				float distanceSqr = (pos - target.transform.position).sqrMagnitude;
 				if (distanceSqr < closestDistanceSqr)
 				{
-					closestTarget = targetObject;
+					closestTarget = target;
 					closestDistanceSqr = distanceSqr;
 				}
 			}
