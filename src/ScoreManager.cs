@@ -581,7 +581,7 @@ public class ScoreManager : MonoBehaviour {
 		}
 
 		HighScoresSmartSet( "Achievement " + (int)achievement, 1 );
-		PluginManager.setAchieved ((PluginManager.eAchievement)achievement);
+		PluginManager.setAchieved (achievement);
 	}
 
 	public void GrantXP( int XP, string reason )

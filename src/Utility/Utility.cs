@@ -121,7 +121,7 @@ public class Utility : MonoBehaviour
 		var AB = B-A;
 		var magnitudeAB = AB.x*AB.x + AB.y*AB.y;
 		var ABAPproduct = AP.x*AB.x + AP.y*AB.y; 
-		float t = (float)ABAPproduct/(float)magnitudeAB;
+		float t = ABAPproduct/magnitudeAB;
 		
 		if(segmentClamp){
 			if(t < 0f){

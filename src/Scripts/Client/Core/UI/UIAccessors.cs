@@ -57,7 +57,7 @@ public class UIAccessors : MonoBehaviour
 
 		if (null == trans)
 		{
-			return (T)null;
+			return null;
 		}
 		else
 		{
@@ -71,7 +71,7 @@ public class UIAccessors : MonoBehaviour
 
 		if (null == go)
 		{
-			return (T)null;
+			return null;
 		}
 		else
 		{
