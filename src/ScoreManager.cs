@@ -467,9 +467,7 @@ public class ScoreManager : MonoBehaviour {
 
 	public int GetMedalCount( string gameName, GameBase.MedalLevel medal )
 	{
-		int num = HighScoresAsInt( gameName + " " + medal.ToString() );
-
-		return num;
+		return HighScoresAsInt( gameName + " " + medal.ToString() );
 	}
 
 	public void EndGame()

@@ -508,8 +508,7 @@ public abstract class GameBase : MonoBehaviour, IScoreWatcher
     {
         ForceToolkitCreation();
 
-        UIToolkit kit = UI.instance.getToolkit( name, UI.DefaultLayer );
-        return kit;
+        return UI.instance.getToolkit( name, UI.DefaultLayer );
     }
 
     // this method is overly basic and initializes the toolkits if needed
