@@ -434,7 +434,7 @@ public class ScoreManager : MonoBehaviour {
 		case PluginManager.eScoreMode.TRICK_SHOT_4:
 		case PluginManager.eScoreMode.TRICK_SHOT_5:
 			gameType = "Trick Shot";
-			levelName = TrickShot.Levels[(int)mode - 50];
+			levelName = TrickShot.Levels[mode - PluginManager.eScoreMode.TRICK_SHOT_0];
 			break;
 
 		case PluginManager.eScoreMode.STREET_STYLE_1:
@@ -443,7 +443,7 @@ public class ScoreManager : MonoBehaviour {
 		case PluginManager.eScoreMode.STREET_STYLE_4:
 		case PluginManager.eScoreMode.STREET_STYLE_5:			
 			gameType = "Street Style";
-			levelName = StreetStyle.Levels[(int)mode - 100];
+			levelName = StreetStyle.Levels[mode - PluginManager.eScoreMode.STREET_STYLE_0];
 			break;
 		default:
 			gameType = "Extra Gametype";

@@ -161,7 +161,7 @@ public class UITextGO : MonoBehaviour, IUI
 
         if (cam3d.fov != oldFov || cam3d.transform.position != oldCamPosition)
         {
-		    float sinFov = Mathf.Sin( (Mathf.PI / 180.0f) * cam3d.fov / 2.0f );
+		    float sinFov = Mathf.Sin( Mathf.Deg2Rad * cam3d.fov / 2.0f );
 			float heightInPixel = cam3d.pixelHeight / 2.0f;
 			k = sinFov / heightInPixel;
         }
