@@ -23,9 +23,9 @@ public class UITouchableGO : MonoBehaviour
     public bool highlighted;
     public bool centerize = true;
 
-    private static char[] separators0 = { '(', ')' };
-    private static char[] separators1 = { '.', ' ' };
-    private static char[] separators2 = { ',', ' ' };
+    private static char[] parenthesisSeparators = { '(', ')' };
+    private static char[] nameSeparators = { '.', ' ' };
+    private static char[] argumentSeparators = { ',', ' ' };
 
     #endregion
 
@@ -46,35 +46,35 @@ public class UITouchableGO : MonoBehaviour
 
         _touchable.in3D = in3D;
 
-        string[] tokens = Callback.Split(separators0, StringSplitOptions.RemoveEmptyEntries);
-        string[] tokens2 = null;
+        string[] tokens = Callback.Split(parenthesisSeparators, StringSplitOptions.RemoveEmptyEntries);
+        string[] nameParts = null;
         if (tokens.Length > 0)
         {
-            tokens2 = tokens[0].Split(separators1, StringSplitOptions.RemoveEmptyEntries);
+            nameParts = tokens[0].Split(nameSeparators, StringSplitOptions.RemoveEmptyEntries);
         }
 
         if (tokens.Length == 2)
         {
-            args = tokens[1].Split(separators2, StringSplitOptions.RemoveEmptyEntries);
+            args = tokens[1].Split(argumentSeparators, StringSplitOptions.RemoveEmptyEntries);
         }
 
-        if (tokens2 != null && tokens2.Length >= 2)
+        if (nameParts != null && nameParts.Length >= 2)
         {
             if (CallbackDelegate == null)
             {
-                Type type = Type.GetType(tokens2[0]);
+                Type type = Type.GetType(nameParts[0]);
                 MethodInfo callbackMethod = null;
                 Component callbackComponent = null;
                 if (type != null)
                 {
-                    callbackMethod = type.GetMethod(tokens2[1]);
+                    callbackMethod = type.GetMethod(nameParts[1]);
                     callbackComponent = this.GetComponent(type);
                 }
                 bool canInvokeNormal = (callbackMethod != null && (callbackMethod.Attributes & MethodAttributes.Static) != MethodAttributes.Static);                
                 if (type == null || (canInvokeNormal && callbackComponent == null) || callbackMethod == null)
                 {
-                    SendMessageTarget = GameObject.Find(tokens2[0]);
-                    SendMessageMethod = tokens2[1];
+                    SendMessageTarget = GameObject.Find(nameParts[0]);
+                    SendMessageMethod = nameParts[1];
 
                     type = Type.GetType("UITouchableGO");
                     callbackMethod = type.GetMethod("SendMessageCallback");
