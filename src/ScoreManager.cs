@@ -508,8 +508,8 @@ public class ScoreManager : MonoBehaviour {
 			m_ModesNeedingNewRanks.Add ((PluginManager.eScoreMode)gameID);
 			if (SpecialEventManager.Instance.SpecialEventOnNow == true && SpecialEventManager.Instance.UserAccepted == true && GameBase.specialEventMode == true) {
 				StringExtensions.Save (GetPoints().ToString(), "SE-LastEntry-" + SpecialEventManager.Instance.eventName);
-				string temp = StringExtensions.Load ("SE-BestEntry-" + SpecialEventManager.Instance.eventName);
-				if (temp == null || float.Parse (temp) < GetPoints ()) {
+				string bestEntry = StringExtensions.Load ("SE-BestEntry-" + SpecialEventManager.Instance.eventName);
+				if (bestEntry == null || float.Parse (bestEntry) < GetPoints ()) {
 					StringExtensions.Save (GetPoints().ToString(), "SE-BestEntry-" + SpecialEventManager.Instance.eventName);
 				}
 					
@@ -521,8 +521,8 @@ public class ScoreManager : MonoBehaviour {
 	}
 
 	public void SubmitForSpecialEvent() {
-		string get = StringExtensions.Load ("SE-BestEntry-" + SpecialEventManager.Instance.eventName);
-		PluginManager.Instance.submitScore (int.Parse(get), (int)SpecialEventManager.Instance.eventID, PluginManager.eScoreNameType.EMAIL);
+		string bestEntry = StringExtensions.Load ("SE-BestEntry-" + SpecialEventManager.Instance.eventName);
+		PluginManager.Instance.submitScore (int.Parse(bestEntry), (int)SpecialEventManager.Instance.eventID, PluginManager.eScoreNameType.EMAIL);
 	}
 
 	public void CommitPoints()

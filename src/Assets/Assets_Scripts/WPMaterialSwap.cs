@@ -43,8 +43,8 @@ public class WPMaterialSwap : MonoBehaviour
     private void FindMeshRendersInLayer(int layer)
     {
         m_MeshRenderers.Clear();
-        SkinnedMeshRenderer[] m_SkinnedMeshRenderers = FindObjectsOfType(typeof(SkinnedMeshRenderer)) as SkinnedMeshRenderer[];
-        foreach (SkinnedMeshRenderer renderer in m_SkinnedMeshRenderers)
+        SkinnedMeshRenderer[] skinnedMeshRenderers = FindObjectsOfType(typeof(SkinnedMeshRenderer)) as SkinnedMeshRenderer[];
+        foreach (SkinnedMeshRenderer renderer in skinnedMeshRenderers)
         {
             if (renderer.gameObject.layer == layer)
             {

@@ -27,12 +27,12 @@ public class FollowObject : MonoBehaviour
 		if (Target == null)
 			return;
 		
-		Vector3 posigap = Target.transform.position - m_vInitialTargetPosition;
+		Vector3 targetOffset = Target.transform.position - m_vInitialTargetPosition;
 
-		Vector3 vt = transform.position;
-		Vector3 vr = (m_vInitialSelfPosition + posigap);
+		Vector3 currentPosition = transform.position;
+		Vector3 followedPosition = (m_vInitialSelfPosition + targetOffset);
 		
-		transform.position = new Vector3(X ? vr.x : vt.x, Y ? vr.y : vt.y, Z ? vr.z : vt.z);
+		transform.position = new Vector3(X ? followedPosition.x : currentPosition.x, Y ? followedPosition.y : currentPosition.y, Z ? followedPosition.z : currentPosition.z);
 
 	}
 

@@ -55,19 +55,19 @@ public class UIArray : MonoBehaviour
     public void InitArray()
     {
         int i = 0;
-        bool flag = true;
+        bool allInited = true;
                 
         foreach (bool inited in itemsInited)
         {
             if(!inited)
             {
-                flag = false;
+                allInited = false;
                 InitItem(i);
             }
             ++i;
         }
         
-        arrayInited = flag;
+        arrayInited = allInited;
     }
 
     public void Reset()
