@@ -518,8 +518,8 @@ public abstract class GameBase : MonoBehaviour, IScoreWatcher
         string sTextureFileName = FontManager.Instance.GetTextureFileName( fontName );
         fontName = FontManager.Instance.GetFontFileName( fontName );
 
-        UIText eyeOfTheRingFont = new UIText( GetToolkitByTextureName( sTextureFileName ), fontName, sTextureFileName );
-        texts[ controlName ] = eyeOfTheRingFont;
+        UIText uiText = new UIText( GetToolkitByTextureName( sTextureFileName ), fontName, sTextureFileName );
+        texts[ controlName ] = uiText;
     }
 
     // this method is overly basic and initializes the toolkits if needed

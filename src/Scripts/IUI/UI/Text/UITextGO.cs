@@ -229,8 +229,8 @@ public class UITextGO : MonoBehaviour, IUI
         }
 
         Utility.TransformBackup transformBackup = Utility.StartUIToolkitTransformChange(transform);
-        string textBeforeScale = text;
-        string textAfterScale = string.Empty;
+        string untranslatedText = text;
+        string translatedText = string.Empty;
         while (text != null && text.Length > 0)
         {
             if (text[0] == '[' && text.IndexOf(']') > 0) //find the key inside the string "level [5]"
@@ -240,20 +240,20 @@ public class UITextGO : MonoBehaviour, IUI
                 string key = text.Substring(1, indexClosingBracket - 1);
                 //transform [5] to "1"
                 string after = StringManager.Get(key);
-                textAfterScale += after;
+                translatedText += after;
                 //remove [5]
                 text = text.Substring(indexClosingBracket + 1);
             }
             else
             {
-                textAfterScale += text[0];
+                translatedText += text[0];
                 text = text.Substring(1);
             }
         }
 
         if (text != null)
         {
-            text = textAfterScale;
+            text = translatedText;
         }
         if (uitextI == null || text == null)
         {
