@@ -434,7 +434,7 @@ public class ScoreManager : MonoBehaviour {
 		case PluginManager.eScoreMode.TRICK_SHOT_4:
 		case PluginManager.eScoreMode.TRICK_SHOT_5:
 			gameType = "Trick Shot";
-			levelName = TrickShot.Levels[(int)mode - 50];
+			levelName = TrickShot.Levels[mode - PluginManager.eScoreMode.TRICK_SHOT_0];
 			break;
 
 		case PluginManager.eScoreMode.STREET_STYLE_1:
@@ -443,7 +443,7 @@ public class ScoreManager : MonoBehaviour {
 		case PluginManager.eScoreMode.STREET_STYLE_4:
 		case PluginManager.eScoreMode.STREET_STYLE_5:			
 			gameType = "Street Style";
-			levelName = StreetStyle.Levels[(int)mode - 100];
+			levelName = StreetStyle.Levels[mode - PluginManager.eScoreMode.STREET_STYLE_0];
 			break;
 		default:
 			gameType = "Extra Gametype";
@@ -467,9 +467,7 @@ public class ScoreManager : MonoBehaviour {
 
 	public int GetMedalCount( string gameName, GameBase.MedalLevel medal )
 	{
-		int num = HighScoresAsInt( gameName + " " + medal.ToString() );
-
-		return num;
+		return HighScoresAsInt( gameName + " " + medal.ToString() );
 	}
 
 	public void EndGame()
@@ -510,8 +508,8 @@ public class ScoreManager : MonoBehaviour {
 			m_ModesNeedingNewRanks.Add ((PluginManager.eScoreMode)gameID);
 			if (SpecialEventManager.Instance.SpecialEventOnNow == true && SpecialEventManager.Instance.UserAccepted == true && GameBase.specialEventMode == true) {
 				StringExtensions.Save (GetPoints().ToString(), "SE-LastEntry-" + SpecialEventManager.Instance.eventName);
-				string temp = StringExtensions.Load ("SE-BestEntry-" + SpecialEventManager.Instance.eventName);
-				if (temp == null || float.Parse (temp) < GetPoints ()) {
+				string bestEntry = StringExtensions.Load ("SE-BestEntry-" + SpecialEventManager.Instance.eventName);
+				if (bestEntry == null || float.Parse (bestEntry) < GetPoints ()) {
 					StringExtensions.Save (GetPoints().ToString(), "SE-BestEntry-" + SpecialEventManager.Instance.eventName);
 				}
 					
@@ -523,8 +521,8 @@ public class ScoreManager : MonoBehaviour {
 	}
 
 	public void SubmitForSpecialEvent() {
-		string get = StringExtensions.Load ("SE-BestEntry-" + SpecialEventManager.Instance.eventName);
-		PluginManager.Instance.submitScore (int.Parse(get), (int)SpecialEventManager.Instance.eventID, PluginManager.eScoreNameType.EMAIL);
+		string bestEntry = StringExtensions.Load ("SE-BestEntry-" + SpecialEventManager.Instance.eventName);
+		PluginManager.Instance.submitScore (int.Parse(bestEntry), (int)SpecialEventManager.Instance.eventID, PluginManager.eScoreNameType.EMAIL);
 	}
 
 	public void CommitPoints()
@@ -581,7 +579,7 @@ public class ScoreManager : MonoBehaviour {
 		}
 
 		HighScoresSmartSet( "Achievement " + (int)achievement, 1 );
-		PluginManager.setAchieved ((PluginManager.eAchievement)achievement);
+		PluginManager.setAchieved (achievement);
 	}
 
 	public void GrantXP( int XP, string reason )
