@@ -350,9 +350,9 @@ public class MainMenuState : GameState
 	// CAMERA ORIG. ASPECT RATIO
 	float baseAspect = 1.3333334f;
 
-	private float[] m_SubscreenAngles = new float[4];
-	private bool[] m_SubscreenLoaded = new bool[4]; // has the corresponding subscreen been loaded ?
-	private bool[] m_SubscreenHidden = new bool[4]; // is the corresponding subscreen hidden ?
+	private float[] m_SubscreenAngles = new float[(int)eUISubscreen.SUBSCREEN_MAX];
+	private bool[] m_SubscreenLoaded = new bool[(int)eUISubscreen.SUBSCREEN_MAX]; // has the corresponding subscreen been loaded ?
+	private bool[] m_SubscreenHidden = new bool[(int)eUISubscreen.SUBSCREEN_MAX]; // is the corresponding subscreen hidden ?
 
 	public bool spinLayout = true; 
 	private float rotationMultiplier = 0.04f;

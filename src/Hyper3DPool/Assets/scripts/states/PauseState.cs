@@ -185,7 +185,7 @@ public class PauseState : GameState
 
     public void OnTouchLvlSelect(ITouchable sender)
     {
-        int n = GameStateManager.Instance.doesStateExistOnStack(BalconyShotState.Instance) ? 1 : 2;
+        int n = GameStateManager.Instance.doesStateExistOnStack(BalconyShotState.Instance) ? MainMenuState.FORCE_BALCONYSHOT_LEVEL_SELECT_ON_LOAD : MainMenuState.FORCE_STREETSTYLE_LEVEL_SELECT_ON_LOAD;
         MainMenuState.m_forceLevelSelectOnLoad = n;
         onTouchMenu(sender);
 

@@ -241,7 +241,7 @@ public class LvlCompleteState : GameState
     public static void OnLevelSelectBtn(ITouchable sender)
     {
         LvlCompleteState lvlCompleteState = LvlCompleteState.Instance;
-		MainMenuState.m_forceLevelSelectOnLoad = ( gameName.Equals("Balcony Shot") ) ? 1 : 2;
+		MainMenuState.m_forceLevelSelectOnLoad = ( gameName.Equals("Balcony Shot") ) ? MainMenuState.FORCE_BALCONYSHOT_LEVEL_SELECT_ON_LOAD : MainMenuState.FORCE_STREETSTYLE_LEVEL_SELECT_ON_LOAD;
 		lvlCompleteState.hide();
 		lvlCompleteState.sendGameMessageDown("ExitGame");
     }

@@ -173,9 +173,9 @@ public class LvlSelectState : GameState
 		
 		PluginManager.checkNetworkStatus(null, null);
 		
-		if(MainMenuState.m_forceLevelSelectOnLoad != 0)
+		if(MainMenuState.m_forceLevelSelectOnLoad != MainMenuState.NO_LEVEL_SELECT_FORCE_ON_LOAD)
 		{
-			MainMenuState.m_forceLevelSelectOnLoad = 0;
+			MainMenuState.m_forceLevelSelectOnLoad = MainMenuState.NO_LEVEL_SELECT_FORCE_ON_LOAD;
 			LoadingView.Instance.hideView();
 		}
 		
