@@ -69,7 +69,7 @@ public class MainMenuState : GameState
 		get 
 		{ 
 			if(_Quicklinks == null)
-				_Quicklinks = (UISubscreen)m_Subscreens[(int)eUISubscreen.QUICKLINKS];
+				_Quicklinks = m_Subscreens[(int)eUISubscreen.QUICKLINKS];
 			return _Quicklinks; 
 		}
 	}
@@ -215,7 +215,7 @@ public class MainMenuState : GameState
 	{
 		eUISubscreen type = GetSubScreenType(obj.name);
 		int index = (int)type;
-		m_SubscreenPanels[(int)index] = obj.FindImmediateChildByName(obj.name + "Panel");
+		m_SubscreenPanels[index] = obj.FindImmediateChildByName(obj.name + "Panel");
 
 		obj.transform.parent = m_SubscreenRoot.transform;
 

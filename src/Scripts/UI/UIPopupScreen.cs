@@ -37,7 +37,7 @@ public class UIPopupScreen : UIIngameSubscreen
 		string next = string.Empty;
 		while(PopupText.uitextI.height > resizer.height*1.1f && PopupText.text.Length > 1)
 		{
-			int charsToKeep = (int)(PopupText.text.Length/2);
+			int charsToKeep = PopupText.text.Length/2;
 			next = PopupText.text.Substring(charsToKeep) + next;
 			string temp = PopupText.text.Substring(0, charsToKeep);
 			int newlinePos = temp.LastIndexOf('\n');

@@ -18,7 +18,7 @@ public class UISpecialEventRegisterScreen : UIIngameSubscreen
     {
         ContactAccept.selected = false;
 
-        ((UISprite)OKBtn.btn).color = Color.gray;
+        OKBtn.btn.color = Color.gray;
 
         if (PluginManager.myUserInfo != null)
         {

@@ -398,17 +398,17 @@ public class UILeaderboard : UISubscreen
             int offset = GetLevelOffsetStart();
             int count = GetLevelCount();
 
-            int level = (int)LeaderboardSelectionRadioPanel.GetCurrentRadioBtnIndex() - 1;
+            int level = LeaderboardSelectionRadioPanel.GetCurrentRadioBtnIndex() - 1;
             if (level > count)
             {
                 LeaderboardSelectionRadioPanel.ChangeCurrentRadioBtn(0, true);
             }
             level += offset;
 
-            int time = (int)LeftFilterRadioPanel.GetCurrentRadioBtnIndex() - 1;
+            int time = LeftFilterRadioPanel.GetCurrentRadioBtnIndex() - 1;
             time = (int)PluginManager.getScoreloopTimeType((PluginManager.eLeftFilter)time);
 
-            int country = (int)RightFilterRadioPanel.GetCurrentRadioBtnIndex() - 1;
+            int country = RightFilterRadioPanel.GetCurrentRadioBtnIndex() - 1;
             if (country == 3)
             {
                 country = 0;
@@ -573,7 +573,7 @@ public class UILeaderboard : UISubscreen
         int offset = GetLevelOffsetStart();
         int count = GetLevelCount();
 
-        int level = (int)LeaderboardSelectionRadioPanel.GetCurrentRadioBtnIndex() - 1;
+        int level = LeaderboardSelectionRadioPanel.GetCurrentRadioBtnIndex() - 1;
         if (level > count)
         {
             LeaderboardSelectionRadioPanel.ChangeCurrentRadioBtn(0, true);
@@ -581,10 +581,10 @@ public class UILeaderboard : UISubscreen
         }
         level += offset;
 
-        int time = (int)LeftFilterRadioPanel.GetCurrentRadioBtnIndex() - 1;
+        int time = LeftFilterRadioPanel.GetCurrentRadioBtnIndex() - 1;
         time = (int)PluginManager.getScoreloopTimeType((PluginManager.eLeftFilter)time);
 
-        int country = (int)RightFilterRadioPanel.GetCurrentRadioBtnIndex() - 1;
+        int country = RightFilterRadioPanel.GetCurrentRadioBtnIndex() - 1;
         loadLeaderboard((PluginManager.eScoreMode)level, time, country, 0);
         Utility.UpdateTransformInChildren(gameObject, true);
     }
@@ -624,8 +624,8 @@ public class UILeaderboard : UISubscreen
     {
         if (LeaderBoard_Filters_Root == null) return;
 
-        ((UITouchableSprite)LeaderBoard_LeftFilterBtn.btn).disabled = false;
-        ((UITouchableSprite)LeaderBoard_RightFilterBtn.btn).disabled = false;
+        LeaderBoard_LeftFilterBtn.btn.disabled = false;
+        LeaderBoard_RightFilterBtn.btn.disabled = false;
         if (skipAnim)
         {
             LeaderBoard_Filters_Root.transform.position = LeaderBoard_Filters_Root.Alternate.GetPosition();
@@ -639,7 +639,7 @@ public class UILeaderboard : UISubscreen
     {
         if (LeaderBoard_Selection_Root == null) return;
 
-        ((UITouchableSprite)LeaderBoard_SelectionBtn.btn).disabled = false;
+        LeaderBoard_SelectionBtn.btn.disabled = false;
         if (skipAnim)
         {
             LeaderBoard_Selection_Root.transform.position = LeaderBoard_Selection_Root.Alternate.GetPosition();
@@ -651,13 +651,13 @@ public class UILeaderboard : UISubscreen
     }
     public void MoveInFilters(ITouchable sender)
     {
-        ((UITouchableSprite)LeaderBoard_LeftFilterBtn.btn).disabled = true;
-        ((UITouchableSprite)LeaderBoard_RightFilterBtn.btn).disabled = true;
+        LeaderBoard_LeftFilterBtn.btn.disabled = true;
+        LeaderBoard_RightFilterBtn.btn.disabled = true;
         LeaderBoard_Filters_Root.animatePosition(FilterAnimDuration, FilterAnimEasingFunc, false);
     }
     public void MoveInSelection(ITouchable sender)
     {
-        ((UITouchableSprite)LeaderBoard_SelectionBtn.btn).disabled = true;
+        LeaderBoard_SelectionBtn.btn.disabled = true;
         LeaderBoard_Selection_Root.animatePosition(FilterAnimDuration, FilterAnimEasingFunc, false);
     }
 
