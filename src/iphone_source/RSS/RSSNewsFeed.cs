@@ -171,7 +171,6 @@ public class RSSNewsFeed : UIAccessors {
 		{
 			if (_NewsFeedRoot == null)
 			{
-				string name = "NewsFeedBar";
 				_NewsFeedRoot = gameObject.transform.root.gameObject;
 			}
 			return _NewsFeedRoot;

@@ -58,8 +58,7 @@ public class UIAchievements : UISubscreen {
     int pageCount
     {
     	get {
-			int c = (_achievements.Count + PER_PAGE - 1) / PER_PAGE;
-			return c;    		
+			return (_achievements.Count + PER_PAGE - 1) / PER_PAGE;
     	}
     }
     

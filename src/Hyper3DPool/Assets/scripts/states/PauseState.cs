@@ -185,8 +185,7 @@ public class PauseState : GameState
 
     public void OnTouchLvlSelect(ITouchable sender)
     {
-        int n = GameStateManager.Instance.doesStateExistOnStack(BalconyShotState.Instance) ? MainMenuState.FORCE_BALCONYSHOT_LEVEL_SELECT_ON_LOAD : MainMenuState.FORCE_STREETSTYLE_LEVEL_SELECT_ON_LOAD;
-        MainMenuState.m_forceLevelSelectOnLoad = n;
+        MainMenuState.m_forceLevelSelectOnLoad = GameStateManager.Instance.doesStateExistOnStack(BalconyShotState.Instance) ? MainMenuState.FORCE_BALCONYSHOT_LEVEL_SELECT_ON_LOAD : MainMenuState.FORCE_STREETSTYLE_LEVEL_SELECT_ON_LOAD;
         onTouchMenu(sender);
 
         return;

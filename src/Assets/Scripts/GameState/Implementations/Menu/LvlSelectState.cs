@@ -186,8 +186,7 @@ public class LvlSelectState : GameState
 	{
 		for (int i = 0; i < UIScreen.Level_list.itemCount; i++)
 		{
-			UILvlSelectItem temp = UIScreen.Level_list.items[i].GetComponent<UILvlSelectItem>();
-			temp.UpdateLock();
+			UIScreen.Level_list.items[i].GetComponent<UILvlSelectItem>().UpdateLock();
 		}
 	}
 	
@@ -195,8 +194,7 @@ public class LvlSelectState : GameState
 	{
 		for (int i = 0; i < UIScreen.Level_list.itemCount; i++)
 		{
-			UILvlSelectItem temp = UIScreen.Level_list.items[i].GetComponent<UILvlSelectItem>();
-			temp.UpdateRank();
+			UIScreen.Level_list.items[i].GetComponent<UILvlSelectItem>().UpdateRank();
 		}
 	}
     

@@ -144,26 +144,22 @@ public class UILeaderboard : UISubscreen
 
     private UILeaderboardFilter GetGameModeFilter(int itemIndex)
     {
-        UILeaderboardFilter item = LeaderBoard_GameMode_Array.items[itemIndex].GetComponent<UILeaderboardFilter>();
-        return item;
+        return LeaderBoard_GameMode_Array.items[itemIndex].GetComponent<UILeaderboardFilter>();
     }
 
     private UILeaderboardFilter GetLeftFilter(int itemIndex)
     {
-        UILeaderboardFilter item = LeaderBoard_left_filter_Array.items[itemIndex].GetComponent<UILeaderboardFilter>();
-        return item;
+        return LeaderBoard_left_filter_Array.items[itemIndex].GetComponent<UILeaderboardFilter>();
     }
 
     private UILeaderboardFilter GetRightFilter(int itemIndex)
     {
-        UILeaderboardFilter item = LeaderBoard_right_filter_Array.items[itemIndex].GetComponent<UILeaderboardFilter>();
-        return item;
+        return LeaderBoard_right_filter_Array.items[itemIndex].GetComponent<UILeaderboardFilter>();
     }
 
     private UILeaderboardSelection GetLeaderboardSelectionItem(int itemIndex)
     {
-        UILeaderboardSelection item = LeaderBoard_Selection_Array.items[itemIndex].GetComponent<UILeaderboardSelection>();
-        return item;
+        return LeaderBoard_Selection_Array.items[itemIndex].GetComponent<UILeaderboardSelection>();
     }
     #endregion
 

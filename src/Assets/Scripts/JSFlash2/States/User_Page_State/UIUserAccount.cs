@@ -156,8 +156,7 @@ public class UIUserAccount : UISubscreen
         PluginManager.checkNetworkStatus(delegate
         {
             string tweetMessage = StringManager.Get("post to facebook msg");
-            string t = "User Account";
-            PluginManager.postToSN(PluginManager.eSNType.TWITTER, t, tweetMessage, "https://cdn.game.example/images/Game_Icon.png");
+            PluginManager.postToSN(PluginManager.eSNType.TWITTER, "User Account", tweetMessage, "https://cdn.game.example/images/Game_Icon.png");
         }, delegate
         {
             PopupState.CreateAndPushNotification(" ", "[No Network]");
