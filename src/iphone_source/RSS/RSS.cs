@@ -58,14 +58,14 @@ public class RSS
 								if (content.Contains("<img"))
 								{
 									// retrieve body image
-									int ii = content.IndexOf("src=\"");
-									if (ii >= 0)
+									int imageStart = content.IndexOf("src=\"");
+									if (imageStart >= 0)
 									{
-										ii += "src=\"".Length;
-										int jj = content.IndexOf("\"",ii);
-										if (jj >= 0)
+										imageStart += "src=\"".Length;
+										int imageEnd = content.IndexOf("\"",imageStart);
+										if (imageEnd >= 0)
 										{
-											item.image = content.Substring(ii,jj-ii);
+											item.image = content.Substring(imageStart,imageEnd-imageStart);
 										}
 									}
 								}

@@ -264,18 +264,18 @@ public class UIAnchor : MonoBehaviour
 
 	public void UpdatePositionFromUIObject()
 	{
-		UIObject object_ = UIElt.uiObject;
-		if (object_ == null)
+		UIObject uiObject = UIElt.uiObject;
+		if (uiObject == null)
 			return;
-		ParentUIxAnchor = object_.anchorInfo.ParentUIxAnchor;
-		ParentUIyAnchor = object_.anchorInfo.ParentUIyAnchor;
-		UIxAnchor = object_.anchorInfo.UIxAnchor;
-		UIyAnchor = object_.anchorInfo.UIyAnchor;
-		OriginUIxAnchor = object_.anchorInfo.OriginUIxAnchor;
-		OriginUIyAnchor = object_.anchorInfo.OriginUIyAnchor;
-		AnchorPrecision = object_.anchorInfo.UIPrecision;
-		AnchorOffset.x = object_.anchorInfo.OffsetX;
-		AnchorOffset.y = object_.anchorInfo.OffsetY;
+		ParentUIxAnchor = uiObject.anchorInfo.ParentUIxAnchor;
+		ParentUIyAnchor = uiObject.anchorInfo.ParentUIyAnchor;
+		UIxAnchor = uiObject.anchorInfo.UIxAnchor;
+		UIyAnchor = uiObject.anchorInfo.UIyAnchor;
+		OriginUIxAnchor = uiObject.anchorInfo.OriginUIxAnchor;
+		OriginUIyAnchor = uiObject.anchorInfo.OriginUIyAnchor;
+		AnchorPrecision = uiObject.anchorInfo.UIPrecision;
+		AnchorOffset.x = uiObject.anchorInfo.OffsetX;
+		AnchorOffset.y = uiObject.anchorInfo.OffsetY;
 	}
 
 	void ClipPlaneAutoFix()

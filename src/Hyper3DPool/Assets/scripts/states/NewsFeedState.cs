@@ -147,9 +147,9 @@ public class NewsFeedState : GameState
 
                     NewsFeedImage.texture.refreshPosition();
 
-                    float extrassssss = UI.instance.Screen_height / 320 * 10;
+                    float borderPadding = UI.instance.Screen_height / 320 * 10;
 
-                    NewsFeedImageBdr.texture.setSize(NewsFeedImage.texture.width + extrassssss, NewsFeedImage.texture.height + extrassssss);
+                    NewsFeedImageBdr.texture.setSize(NewsFeedImage.texture.width + borderPadding, NewsFeedImage.texture.height + borderPadding);
                     NewsFeedImageBdr.texture.refreshPosition();
 
                     NewsFeedImageBdr.gameObject.HideUIElementInChildren(false);
