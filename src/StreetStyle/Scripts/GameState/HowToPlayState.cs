@@ -139,7 +139,7 @@ public  class HowToPlayState : GameState
         string title = StringManager.Get("SKIP TUTORIALS");
         string description = StringManager.Get("SKIP TUTS TEXT");
         string btn1Txt = StringManager.Get("NO");
-        string btn2Txt = StringManager.Get(TUTS_SHOWN_VALUE);
+        string btn2Txt = StringManager.Get("YES");
         PopupState.Instance.PopupScreen.SetTexts(title, description, btn1Txt, btn2Txt);
         PopupState.Instance.PopupScreen.SetTheme(false);
         PopupState.PushMe(null);

@@ -51,20 +51,20 @@ public class UILeaderboardSelectItem : UIAccessors
     public void InitArrayItem(UIArray.UIItem item)
     {
         index = item.index;
-        int col = (item.index % ROW_MAX);
-        int row = (item.index / ROW_MAX);
+        int row = (item.index % ROW_MAX);
+        int col = (item.index / ROW_MAX);
 
-        Anchor.UIxAnchor = (row % 2) == 0 ? UIxAnchor.Right : UIxAnchor.Left;
+        Anchor.UIxAnchor = (col % 2) == 0 ? UIxAnchor.Right : UIxAnchor.Left;
 
         switch (Anchor.AnchorPrecision)
         {
             case UIPrecision.Pixels:
                 anchorOffsetSpacing = Elt.Height / 2;
-                Anchor.AnchorOffset.y += col * anchorOffsetSpacing;
+                Anchor.AnchorOffset.y += row * anchorOffsetSpacing;
                 break;
             case UIPrecision.RateOfParent:
                 anchorOffsetSpacing = 1.0F / ROW_MAX;                
-                Anchor.AnchorOffset.y += col * anchorOffsetSpacing;
+                Anchor.AnchorOffset.y += row * anchorOffsetSpacing;
                 break;
         }
         
