@@ -54,7 +54,7 @@ public class UILeaderboardSelectItem : UIAccessors
         int row = (item.index % ROW_MAX);
         int col = (item.index / ROW_MAX);
 
-        Anchor.UIxAnchor = (col % 2) == 0 ? UIxAnchor.Right : UIxAnchor.Left;
+        Anchor.UIxAnchor = (col % COL_MAX) == 0 ? UIxAnchor.Right : UIxAnchor.Left;
 
         switch (Anchor.AnchorPrecision)
         {
