@@ -6,7 +6,6 @@ public class SSRingAssist : MonoBehaviour
 {
   public const float RING_SIZE = .65f;
   public const float METER_SCALE = 3f;
-  public const float METER_ALPHA = .3f;
 
   // The rings which makes up this assist item.
   public GameObject[] m_Rings;
