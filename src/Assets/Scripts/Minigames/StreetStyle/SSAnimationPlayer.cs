@@ -181,7 +181,7 @@ public class SSAnimationPlayer : MonoBehaviour
 	private Cue<AnimationEntry> m_PendingAnimations = new Cue<AnimationEntry>();
 	private Cue<JuggleEntry> m_PendingJuggles = new Cue<JuggleEntry>();
 	public float BLEND_TIME { get { return StreetStyleVariables.Instance.m_BlendTime; } }
-	private SSAnimation.BodyLocation[] temp = new SSAnimation.BodyLocation[1];
+	private SSAnimation.BodyLocation[] m_IdleEndLocations = new SSAnimation.BodyLocation[1];
 	
 	// Returns the end spot for the last queued animation
 	public SSAnimation.BodyLocation GetQueuedEndPosition()
@@ -589,9 +589,9 @@ public class SSAnimationPlayer : MonoBehaviour
 		SSAnimation.BodyLocation loc = GetQueuedEndPosition();
 		SSAnimation anim = Instance.GetCore();
 	
-		temp[0] = loc;
+		m_IdleEndLocations[0] = loc;
 		if(String.IsNullOrEmpty(key))
-			key = anim.GetRandomAnimation(loc, SSAnimation.Type.Normal, temp);
+			key = anim.GetRandomAnimation(loc, SSAnimation.Type.Normal, m_IdleEndLocations);
 		
 		if(String.IsNullOrEmpty(key))
 			return false;
@@ -805,7 +805,7 @@ public class SSAnimationPlayer : MonoBehaviour
 		m_JugglePool = null;
 		m_PendingAnimations = null;
 		m_PendingJuggles = null;
-		temp = null;
+		m_IdleEndLocations = null;
 		m_Instance = null;
 		if(_Guy != null)
 			_Guy = null;
